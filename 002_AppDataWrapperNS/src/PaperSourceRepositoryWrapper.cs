@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using AppDataDLLWrapper;
+using Microsoft.VisualC;
+using System.Runtime.ExceptionServices;
+
+namespace AppDataWrapperNS
+{
+    /// <summary>
+    /// PaperSourceRepositoryWrapper
+    /// </summary>
+    public class PaperSourceRepositoryWrapper: IDisposable
+    {
+        private unsafe IPaperSourceRepository* m_paperSourceRepository;
+        private List<WPaperSource> m_paperList;
+        private static List<WCustomSize> supportedIsoOrJisRollList;
+        private static List<int> supportedAnsiInInchesRollList;
+        private static List<int> supportedAnsiInMmRollList;
+
+        unsafe void init()
+        {
+            NativeMethods.ReleasePaperSourceRepository(m_paperSourceRepository);
+        }
+        unsafe void final()
+        {
+            NativeMethods.ReleasePaperSourceRepository(m_paperSourceRepository);
+        }
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual unsafe void Dispose(bool p)
+        {
+            // Both branches release the native repository pointer, through init on explicit
+            // disposal and through final otherwise.
+            if (p)
+            {
+                init();
+                return;
+            }
+
+            final();
+        }
+
+        /// <summary>
+        /// GetPaperSourceList
+        /// </summary>
+        public List<WPaperSource> GetPaperSourceList()
+        {
+            // Returns the stored list reference, not a copy, so changes made by callers are seen
+            // by this wrapper.
+            return m_paperList;
+        }
+        
+        /// <summary>
+        /// Dispose
+        /// </summary>
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+      
+    }
+
+}

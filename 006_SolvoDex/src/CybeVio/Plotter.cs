@@ -1,0 +1,29 @@
+using System;
+
+namespace CybeVio
+{
+    /// <summary>
+    /// Shared plotting interface for the project
+    /// </summary>
+    public abstract class Plotter
+    {
+        /// <summary>
+        /// Cancelled is 0; the other states follow as 1, 2 and 3.
+        /// </summary>
+        public enum PlotStatus
+        {
+            Cancelled = 0,
+            FileAvailable,
+            WaitForFile,
+            DontWaitForFile
+        }
+
+        /// <summary>
+        /// targetDeviceName is passed by ref, so an implementation may replace the caller's device
+        /// name.
+        /// </summary>
+        public abstract PlotStatus Plot(ref string targetDeviceName, string mediaName, string styleName, string pageSetupName, string presetName);
+        public abstract String GetOutputFileName();
+
+    }
+}

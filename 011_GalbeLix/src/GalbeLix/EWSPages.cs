@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+using System.Windows;
+using ImagingServices.ImageHandling;
+
+
+namespace GalbeLix
+{
+    /// <summary>
+    /// Interaction logic for EWSPages.xaml
+    /// </summary>
+    public partial class EWSPages : Window
+    {
+        /// <summary>
+        /// Window hosting a WebBrowser for the printer's web pages.
+        /// </summary>
+        public EWSPages()
+        {
+            InitializeComponent();
+        }
+    }
+}
