@@ -20,8 +20,8 @@ namespace ACADCustomActions
 		
 		    UnInstallHPIP ACAD_UnInstallHPIP =  new UnInstallHPIP();
 		
-		    ACAD_UnInstallHPIP.ExistOldHPIP(32);
-		    ACAD_UnInstallHPIP.GetUninstallationHPIPType(32, null);
+		    string guid = ACAD_UnInstallHPIP.ExistOldHPIP(32);
+		    ACAD_UnInstallHPIP.GetUninstallationHPIPType(32, guid);
 		
 		    miLog.WriteLog_IS("BYE NEW INstall_ACAD_IS  [Install_MAIN]");
 		    System.Windows.Forms.MessageBox.Show("BYE NEW INstall_ACAD_IS", " [Install_MAIN]");
