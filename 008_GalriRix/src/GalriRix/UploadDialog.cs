@@ -381,7 +381,7 @@ namespace GalriRix
             m_ProxyCoordinator = proxyCoordinator;
 
             // Ensure packages folder exists
-            m_PackagesFolder = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\SolvoDexJobsStorage";
+            m_PackagesFolder = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\HPrintJobsStorage";
             if (!System.IO.Directory.Exists(m_PackagesFolder))
             {
                 System.IO.Directory.CreateDirectory(m_PackagesFolder);
