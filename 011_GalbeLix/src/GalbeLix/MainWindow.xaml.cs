@@ -17,7 +17,6 @@ using SolvoDex.ViewModel;
 using HPrint.Views;
 using TorleTec.Utils;
 using TorleTec.Controls.MultiSelectTreeView;
-using TorleTec.Controls.FolderBrowser;
 using GalbeLix.FirmwareUpgrade;
 using TorleTec.Controls.TruePreview;
 using System.Windows.Threading;

@@ -2,7 +2,6 @@ using System;
 using SolvoDex.Model;
 using SolvoDex.ViewModel.Impositions;
 using TorleTec.Utils;
-using TorleTec.PipeUtils;
 
 namespace SolvoDex.ViewModel
 {

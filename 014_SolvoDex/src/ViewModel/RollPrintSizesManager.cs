@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using SolvoDex.Model;
 using SolvoDex.Utils;
-using TorleTec.Extensions;
 using Trace = System.Diagnostics.Trace;
 
 namespace SolvoDex.ViewModel

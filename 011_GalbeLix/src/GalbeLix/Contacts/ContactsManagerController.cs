@@ -9,6 +9,7 @@ using SolvoDex.Model;
 using SolvoDex.Model.Contacts;
 using SolvoDex.ViewModel;
 using SolvoDex.ViewModel.Contacts;
+using TorleTec.Utils;
 
 namespace GalbeLix.Contacts
 {

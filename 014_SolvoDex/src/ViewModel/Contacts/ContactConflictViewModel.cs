@@ -1,5 +1,6 @@
 using AppDataWrapperNS;
 using SolvoDex.Model.Contacts.ContactsUtils;
+using TorleTec.Utils;
 
 namespace SolvoDex.ViewModel.Contacts
 {

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using SolvoDex.Model.Contacts.ContactsUtils;
+using TorleTec.Utils;
 
 namespace SolvoDex.ViewModel.Contacts
 {
