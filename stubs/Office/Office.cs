@@ -1,6 +1,6 @@
 // Stands in for the Office core interop types (Microsoft.Office.Core) that the Outlook add-in
-// calls: the add-in's COM object, the ribbon interface, the command bars of a context menu and
-// the Office UI language.
+// calls: the host's record of the add-in, the ribbon interface, the command bars of a context
+// menu and the Office UI language.
 using System.Collections;
 using System.Collections.Generic;
 using stdole;
@@ -12,15 +12,9 @@ namespace Microsoft.Office.Core
 		string GetCustomUI(string RibbonID);
 	}
 
-	/// <summary>The host's record of a connected add-in.</summary>
+	/// <summary>The host's record of a connected add-in, handed to it on connection.</summary>
 	public class COMAddIn
 	{
-		public COMAddIn(string progId)
-		{
-			ProgId = progId;
-		}
-
-		public string ProgId { get; private set; }
 	}
 
 	public enum MsoControlType
@@ -38,7 +32,7 @@ namespace Microsoft.Office.Core
 	{
 		private readonly int m_uiLanguage;
 
-		public LanguageSettings(int uiLanguage)
+		internal LanguageSettings(int uiLanguage)
 		{
 			m_uiLanguage = uiLanguage;
 		}
@@ -52,7 +46,7 @@ namespace Microsoft.Office.Core
 	/// <summary>A menu: its controls in the order shown.</summary>
 	public class CommandBar
 	{
-		public CommandBar()
+		internal CommandBar()
 		{
 			Controls = new CommandBarControls(this);
 		}
@@ -96,18 +90,18 @@ namespace Microsoft.Office.Core
 
 	public class CommandBarControl
 	{
+		private readonly CommandBar m_parent;
+
 		internal CommandBarControl(CommandBar parent)
 		{
-			Parent = parent;
+			m_parent = parent;
 		}
-
-		public CommandBar Parent { get; private set; }
 
 		public string Caption { get; set; }
 
 		public void Delete(object Temporary = null)
 		{
-			Parent.Controls.m_controls.Remove(this);
+			m_parent.Controls.m_controls.Remove(this);
 		}
 
 		/// <summary>Does what clicking the control does.</summary>

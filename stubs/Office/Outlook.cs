@@ -13,7 +13,7 @@ namespace Microsoft.Office.Interop.Outlook
 
 	public class Application
 	{
-		public Application()
+		internal Application()
 		{
 			Session = new NameSpace();
 			LanguageSettings = new LanguageSettings(CultureInfo.CurrentUICulture.LCID);
@@ -44,17 +44,12 @@ namespace Microsoft.Office.Interop.Outlook
 	{
 		private readonly List<Attachment> m_attachments = new List<Attachment>();
 
-		public AttachmentSelection(IEnumerable<string> files)
+		internal AttachmentSelection(IEnumerable<string> files)
 		{
 			foreach (string file in files)
 			{
 				m_attachments.Add(new Attachment(file));
 			}
-		}
-
-		public int Count
-		{
-			get { return m_attachments.Count; }
 		}
 
 		public IEnumerator GetEnumerator()
@@ -67,7 +62,7 @@ namespace Microsoft.Office.Interop.Outlook
 	{
 		private readonly string m_file;
 
-		public Attachment(string file)
+		internal Attachment(string file)
 		{
 			m_file = file;
 		}

@@ -23,7 +23,7 @@ namespace OfficeHost
 			Type type = Assembly.LoadFrom(assemblyPath).GetTypes().First(t => t.GetCustomAttributes(typeof(ProgIdAttribute), false).Cast<ProgIdAttribute>().Any(a => a.Value == progId));
 			m_addin = (IDTExtensibility2)Activator.CreateInstance(type);
 			Array custom = new object[0];
-			m_addin.OnConnection(m_application, ext_ConnectMode.ext_cm_Startup, new Office.COMAddIn(progId), ref custom);
+			m_addin.OnConnection(m_application, ext_ConnectMode.ext_cm_Startup, new Office.COMAddIn(), ref custom);
 			m_addin.OnStartupComplete(ref custom);
 		}
 

@@ -1,7 +1,8 @@
 /* Stands in for kernel32.dll's CreateProcess (Windows API) under Mono: MisaVik's
  * [DllImport("kernel32.dll")] is mapped here by a <dllmap> in MisaVik.dll.config.
- * Backslashes in the paths become '/', the program starts in lpCurrentDirectory, and the
- * command line, which Windows hands to the program as one string, is its one argument. */
+ * Backslashes in the paths become '/', the program starts in lpCurrentDirectory, keeping only
+ * its standard streams unless bInheritHandles, and the command line, which Windows hands to the
+ * program as one string, is its one argument. */
 #define _GNU_SOURCE
 #include <errno.h>
 #include <fcntl.h>
@@ -44,6 +45,11 @@ int CreateProcess(const char *lpApplicationName, const char *lpCommandLine,
 	if (pid == 0)
 	{
 		/* The child reports through the pipe why it could not start; exec closes the pipe. */
+		if (!bInheritHandles)
+		{
+			close_range(3, status[1] - 1, 0);
+			close_range(status[1] + 1, ~0U, 0);
+		}
 		if (dir == NULL || *dir == '\0' || chdir(dir) == 0)
 			execv(app, argv);
 		err = errno;
