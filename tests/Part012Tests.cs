@@ -55,8 +55,8 @@ public class Part012Tests
         return File.Exists(file) ? File.ReadAllText(file).Trim() : null;
     }
 
-    // Clicks the add-in's button and returns the text of each message box it shows, closing it.
-    static string Click(Host host, CommandBar menu)
+    // Clicks the add-in's button; returns the text of the message box it shows (closed), or null.
+    static string Click(Host host)
     {
         string text = null;
         EventHandler dismiss = (s, e) =>
@@ -94,8 +94,8 @@ public class Part012Tests
         try
         {
             Host host = Outlook();
-            CommandBar menu = host.ShowAttachmentContextMenu(Attachments("a.pdf", "b.txt"));
-            Assert.Null(Click(host, menu));
+            host.ShowAttachmentContextMenu(Attachments("a.pdf", "b.txt"));
+            Assert.Null(Click(host));
 
             Assert.Equal(app + " " + Temp + "hpip2input.tmp", Started(app));
             Assert.Equal("content of b.txt", File.ReadAllText(Temp + "outlook/b.txt"));
@@ -118,7 +118,8 @@ public class Part012Tests
         try
         {
             Host host = Outlook();
-            Assert.Null(Click(host, host.ShowAttachmentContextMenu(Attachments("a.pdf"))));
+            host.ShowAttachmentContextMenu(Attachments("a.pdf"));
+            Assert.Null(Click(host));
             Assert.Equal(heleni + " " + Temp + "hpip2input.tmp", Started(heleni));
             Assert.False(File.Exists(Path.Combine(hpip, "started.txt")));
         }
@@ -134,7 +135,8 @@ public class Part012Tests
         try { host = Outlook(); }
         finally { Thread.CurrentThread.CurrentUICulture = culture; }
 
-        string text = Click(host, host.ShowAttachmentContextMenu(Attachments("a.pdf")));
+        host.ShowAttachmentContextMenu(Attachments("a.pdf"));
+        string text = Click(host);
         Assert.Equal("IXVEVO ePrint and Share ist nicht installiert. Installieren Sie es, um Anlagen aus Outlook zu drucken.", text);
         Assert.True(File.Exists(Temp + "hpip2input.tmp"));
     }
