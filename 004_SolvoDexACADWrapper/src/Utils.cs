@@ -8,7 +8,7 @@ namespace SolvoDex.ACAD.Wrapper
     /// <summary>
     /// 工具类
     /// </summary>
-    public abstract class Utils
+    public abstract partial class Utils
     {
         /// <summary>
         /// Being abstract, this constructor runs only through derived helper classes' constructors.

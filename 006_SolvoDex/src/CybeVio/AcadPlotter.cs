@@ -8,6 +8,8 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Exception = Autodesk.AutoCAD.Runtime.Exception;
+using Application = Autodesk.AutoCAD.ApplicationServices.Application;
+using GalbeZo.Model;
 
 using SolvoDex.Utils;
 using SolvoDex.ACAD.Model;
@@ -118,7 +120,7 @@ namespace CybeVio
             if (IsPlotEngineBusy())
             {
                 ed.WriteMessage("\n" + PlugInResources.GetString("IDS_ANOTHER_PLOT_IN_PROGRESS"));
-                return PlotStatus.Cancelled;
+                return PlotStatus.NotAttempted;
             }
             DocumentGenerator docGenerator = DocumentGenerator.MakePlotGenerator();
             PlotStatus plotStatus = PlotStatus.Cancelled;
@@ -131,14 +133,14 @@ namespace CybeVio
                 if (layout.ModelType)
                 {
                     ed.WriteMessage("\n" + PlugInResources.GetString("IDS_ONLY_FROM_PAPER_SPACE"));
-                    return PlotStatus.Cancelled;
+                    return PlotStatus.NotAttempted;
                 }
                 // A layout that has never had page settings reports a zero paper size; plotting it
                 // would have no valid sheet.
                 if (!IsLayoutProperlyInitialized(layout))
                 {
                     ed.WriteMessage("\n" + PlugInResources.GetString("IDS_LAYOUT_NOT_INITIALIZED"));
-                    return PlotStatus.Cancelled;
+                    return PlotStatus.NotAttempted;
                 }
                 String docFileName = System.IO.Path.GetFileNameWithoutExtension(db.Filename);
                 String fileName = layoutMgr.CurrentLayout;
@@ -164,7 +166,7 @@ namespace CybeVio
                             if("" == targetDeviceName)
                             {
                                 ed.WriteMessage("\n" + PlugInResources.GetString("IDS_PRESET_NOT_AVAILABLE") + ": " + presetName);
-                                return PlotStatus.Cancelled;
+                                return PlotStatus.NotAttempted;
                             }
                         }
                         else if("" != pageSetupName)
@@ -173,7 +175,7 @@ namespace CybeVio
                             if("" == targetDeviceName)
                             {
                                 ed.WriteMessage("\n" + PlugInResources.GetString("IDS_PAGE_SETUP_NOT_AVAILABLE") + ": " + pageSetupName);
-                                return PlotStatus.Cancelled;
+                                return PlotStatus.NotAttempted;
                             }
                         }
                         else

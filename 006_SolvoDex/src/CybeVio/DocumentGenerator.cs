@@ -8,7 +8,7 @@ using Autodesk.AutoCAD;
 using Autodesk.AutoCAD.Geometry;
 using System.Drawing.Printing;
 using System.IO;
-using GalbeZo.Wrapper;
+using SolvoDex.ACAD.Wrapper;
 using GalbeZo.Model;
 
 namespace CybeVio

@@ -8,14 +8,16 @@ namespace CybeVio
     public abstract class Plotter
     {
         /// <summary>
-        /// Cancelled is 0; the other states follow as 1, 2 and 3.
+        /// Cancelled is 0; the other states follow as 1, 2, 3 and 4. NotAttempted means the plot
+        /// was refused before anything was plotted.
         /// </summary>
         public enum PlotStatus
         {
             Cancelled = 0,
             FileAvailable,
             WaitForFile,
-            DontWaitForFile
+            DontWaitForFile,
+            NotAttempted
         }
 
         /// <summary>

@@ -7,6 +7,8 @@ using SolvoDex.Utils;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
 using GalbeZo.Model;
+using SolvoDex;
+using SolvoDex.ACAD.Model;
 
 namespace GalbeZo.Model
 {
@@ -16,31 +18,31 @@ namespace GalbeZo.Model
         /// Fixed table of plot scales handed to the preset dialog; as a ReadOnlyCollection it
         /// cannot be changed by the dialog.
         /// </summary>
-        private static readonly IList<GalbeZo.UI.PresetConfDlg.PlotScale> plotScalesTable;
+        private static readonly IList<SolvoDex.ACAD.UI.PresetConfDlg.PlotScale> plotScalesTable;
         // When creating an instance of HPrintCmds the first time,
         // using a static constructor instead of the constructor...
         static HPrintCmds()
         {
-            GalbeZo.UI.PresetConfDlg.PlotScale[] plotScales = new GalbeZo.UI.PresetConfDlg.PlotScale[] {
-                new GalbeZo.UI.PresetConfDlg.PlotScale(16, 1,    1),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(17, 1,    2),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(18, 1,    4),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(20, 1,    8),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(21, 1,   10),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(22, 1,   16),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(23, 1,   20),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(24, 1,   30), 
-                new GalbeZo.UI.PresetConfDlg.PlotScale(25, 1,   40),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(26, 1,   50),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(27, 1,  100),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(28, 2,    1),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(29, 4,    1),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(30, 8,    1),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(31, 10,   1),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(32, 100,  1),
-                new GalbeZo.UI.PresetConfDlg.PlotScale(33, 1000, 1),
+            SolvoDex.ACAD.UI.PresetConfDlg.PlotScale[] plotScales = new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale[] {
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(16, 1,    1),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(17, 1,    2),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(18, 1,    4),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(20, 1,    8),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(21, 1,   10),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(22, 1,   16),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(23, 1,   20),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(24, 1,   30), 
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(25, 1,   40),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(26, 1,   50),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(27, 1,  100),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(28, 2,    1),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(29, 4,    1),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(30, 8,    1),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(31, 10,   1),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(32, 100,  1),
+                new SolvoDex.ACAD.UI.PresetConfDlg.PlotScale(33, 1000, 1),
             };
-            plotScalesTable = new ReadOnlyCollection<GalbeZo.UI.PresetConfDlg.PlotScale>(plotScales);
+            plotScalesTable = new ReadOnlyCollection<SolvoDex.ACAD.UI.PresetConfDlg.PlotScale>(plotScales);
         }
 
         
@@ -71,7 +73,7 @@ namespace GalbeZo.Model
             HPIPUtility hpipUtility = new HPIPUtility();
             if (!hpipUtility.IsHPIPInstalled() && !hpipUtility.IsHeleniInstalled())
             {
-                ed.WriteMessage("\n" + PlugInResources.GetString("IDS_NO_HELENI_NOR_HPIP"));
+                ed.WriteMessage("\n" + PlugInResources.GetString("IDS_NO_HELENI_NOR_TALREVIA"));
                 return false;
             }
 
@@ -97,7 +99,7 @@ namespace GalbeZo.Model
             Autodesk.AutoCAD.DatabaseServices.Database acCurDb = acDoc.Database;
             Autodesk.AutoCAD.EditorInput.Editor ed = acDoc.Editor;
             string docFilename = System.IO.Path.GetFileNameWithoutExtension(acCurDb.Filename);
-            Autodesk.AutoCAD.DatabaseServices.Layout layout = LayoutManager.Current.CurrentLayout;
+            string layout = LayoutManager.Current.CurrentLayout;
 
             CybeVio.AcadPlotter plotter = new CybeVio.AcadPlotter();
             CybeVio.Plotter.PlotStatus plotStatus = plotter.Plot(ref outputFileName, mediaName, styleName, pageSetupName, presetName);
@@ -187,7 +189,7 @@ namespace GalbeZo.Model
 
             using (Transaction Tr = acCurDb.TransactionManager.StartTransaction())
             {
-                GalbeZo.UI.PresetConfDlg configDlg = new GalbeZo.UI.PresetConfDlg(presetRep);
+                SolvoDex.ACAD.UI.PresetConfDlg configDlg = new SolvoDex.ACAD.UI.PresetConfDlg(presetRep);
                 Autodesk.AutoCAD.DatabaseServices.LayoutManager layManager = Autodesk.AutoCAD.DatabaseServices.LayoutManager.Current;
                 Autodesk.AutoCAD.DatabaseServices.ObjectId layoutId = layManager.GetLayoutId(layManager.CurrentLayout);
                 Autodesk.AutoCAD.DatabaseServices.Layout acLayout = (Autodesk.AutoCAD.DatabaseServices.Layout)Tr.GetObject(layoutId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);

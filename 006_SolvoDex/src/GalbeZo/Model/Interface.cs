@@ -4,6 +4,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using System.Collections.Specialized;
 using System.IO;
+using SolvoDex.ACAD.Model;
 
 namespace GalbeZo.Model
 {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using System.IO;
+using SolvoDex;
 
 namespace GalbeZo.Model
 {

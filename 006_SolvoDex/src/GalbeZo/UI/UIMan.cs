@@ -8,6 +8,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using Autodesk.AutoCAD.Windows;
+using SolvoDex.ACAD.UI;
 
 namespace GalbeZo.UI
 {
@@ -19,8 +20,8 @@ namespace GalbeZo.UI
         /// <summary>
         /// Private variables
         /// </summary>
-        private HPrintMenu m_contextMenu;
-        private HPrintMainMenu m_mainMenu;
+        private SolvoDexMenu m_contextMenu;
+        private SolvoDexMainMenu m_mainMenu;
 
         /// <summary>
         /// Constructor
@@ -56,10 +57,10 @@ namespace GalbeZo.UI
                 uiInterface.PresetRepository.PresetRepositoryChanged+=new EventHandler(PresetRepository_PresetRepositoryChanged);
 
                 
-                m_contextMenu = new HPrintContextMenuPreset();
+                m_contextMenu = new SolvoDexContextMenuPreset();
                 m_contextMenu.Attach();
 
-                m_mainMenu = new HPrintMainMenu();
+                m_mainMenu = new SolvoDexMainMenu();
                 m_mainMenu.Attach();
 
                 return true;

@@ -4,6 +4,7 @@ using System;
 using System.Text;
 using SolvoDex.Utils;
 using SolvoDex.ACAD.UI;
+using GalbeZo.UI;
 
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices;

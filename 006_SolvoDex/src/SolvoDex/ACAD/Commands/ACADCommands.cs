@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.EditorInput;
 
 using SolvoDex.Utils;
 using SolvoDex.ACAD.Model;
+using GalbeZo.Model;
 
 #endregion
 

@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using SolvoDex.ACAD.Commands;
 using SolvoDex.ACAD.Model;
 using SolvoDex.Utils;
+using GalbeZo.Model;
 
 namespace SolvoDex.ACAD.UI
 {

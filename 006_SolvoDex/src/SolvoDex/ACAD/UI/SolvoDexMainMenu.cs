@@ -80,7 +80,7 @@ namespace SolvoDex.ACAD.UI
             catch (Autodesk.AutoCAD.Runtime.Exception ex)
             {
                 message = String.Format("\n{0}\n\t: {1}\n{2}\n{3}",
-                    PlugInResources.GetString("IDS_EXCEPTION_AT_InsertHPIPMainMenu"),
+                    PlugInResources.GetString("IDS_EXCEPTION_AT_InsertTALREVIAMainMenu"),
                     ex.TargetSite,
                     ex.Message,
                     ex.StackTrace);
@@ -90,7 +90,7 @@ namespace SolvoDex.ACAD.UI
             {
                 // Construct a message for this exception
                 message = String.Format("\n{0}\n\t: {1}\n{2}\n{3}",
-                    PlugInResources.GetString("IDS_EXCEPTION_AT_InsertHPIPMainMenu"),
+                    PlugInResources.GetString("IDS_EXCEPTION_AT_InsertTALREVIAMainMenu"),
                     exslash.TargetSite,
                     exslash.Message,
                     exslash.StackTrace);
@@ -194,9 +194,9 @@ namespace SolvoDex.ACAD.UI
             int currentMenuIdx = subMenuIdx;
             // The preset submenus are inserted, the return value currentMenuIdx indicates
             // the last inserted menu entry.
-            foreach (SolvoDex.ACAD.Model.Preset p in Model.Interface.Instance.GetPresetList())
+            foreach (SolvoDex.ACAD.Model.Preset p in GalbeZo.Model.Interface.Instance.GetPresetList())
                 InsertSubMenu(menu, currentMenuIdx++, p.Name, "HPIPPreset", 
-                        Model.Interface.IsPlotStyleEnabled(p.PlotStyle));
+                        GalbeZo.Model.Interface.IsPlotStyleEnabled(p.PlotStyle));
             
             // was there no presets available?
             if (currentMenuIdx == subMenuIdx)
@@ -220,7 +220,7 @@ namespace SolvoDex.ACAD.UI
 
         static int InsertPageSetupsSubMenu(AcadPopupMenu menu, int subMenuIdx)
         {
-            return InsertStringSubMenu(menu, Model.Interface.GetPageSetups(), 
+            return InsertStringSubMenu(menu, GalbeZo.Model.Interface.GetPageSetups(), 
                     "HPIPPS", PlugInResources.GetString("IDS_NO_PAGE_SETUPS_AVAILABLE"), subMenuIdx);
         }
 
