@@ -186,6 +186,13 @@ namespace AutoCADHost
                 Console.Write("\n" + path + " is already loaded.");
                 return;
             }
+            // The plug-in's own dependencies are taken from its folder, whatever version it names.
+            string folder = Path.GetDirectoryName(path);
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+            {
+                string file = Path.Combine(folder, new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
             Assembly assembly = Assembly.LoadFrom(path);
             foreach (Type type in assembly.GetTypes())
             {
