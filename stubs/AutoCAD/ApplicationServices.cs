@@ -82,13 +82,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
             DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             return doc;
         }
-
-        internal void Close(Document doc)
-        {
-            DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(doc));
-            m_documents.Remove(doc);
-            MdiActiveDocument = m_documents.Count > 0 ? m_documents[m_documents.Count - 1] : null;
-        }
     }
 
     public class Document

@@ -115,7 +115,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id.Object;
         }
 
-        public void Commit() { }
         public void Dispose() { }
     }
 

@@ -39,10 +39,7 @@ namespace Autodesk.Windows
         public RibbonItemSize Size { get; set; }
     }
 
-    public class RibbonItemEventArgs : EventArgs
-    {
-        public RibbonItem Item { get; set; }
-    }
+    public class RibbonItemEventArgs : EventArgs { }
 
     public class RibbonRowBreak : RibbonItem { }
     public class RibbonLabel : RibbonItem { }
@@ -98,7 +95,7 @@ namespace Autodesk.Windows
 
     public static class ComponentManager
     {
-        public static RibbonControl Ribbon { get; internal set; }
+        public static RibbonControl Ribbon { get; }
         public static ApplicationMenu ApplicationMenu { get; } = new ApplicationMenu();
         public static event EventHandler<RibbonItemEventArgs> ItemInitialized;
     }
