@@ -64,6 +64,37 @@ namespace IXVEVO.Windows.Interop.AdPDK
             }
         }
 
+        /// <summary>
+        /// Opens the document in the PDK and returns its handle; a PDK error code becomes the
+        /// matching exception.
+        /// </summary>
+        private static unsafe IntPtr AdDocOpenManaged(Stream stream, QueryPasswordDelegate password)
+        {
+            PDK.CAdPrinterToolkit* native;
+            int code = PDK.AdDocStorageOpen(stream, password != null ? new Func<string>(password) : null, out native);
+            if (code != 0)
+            {
+                AdException.ThrowExceptionForAdPDKError(code, "The document could not be opened.");
+            }
+
+            return (IntPtr)native;
+        }
+
+        private static IntPtr AdDocOpenManaged(String path, QueryPasswordDelegate password)
+        {
+            // The PDK reads the file through the stream for as long as the document is open.
+            Stream stream = File.OpenRead(path);
+            try
+            {
+                return AdDocOpenManaged(stream, password);
+            }
+            catch
+            {
+                stream.Dispose();
+                throw;
+            }
+        }
+
         #endregion
 
         //

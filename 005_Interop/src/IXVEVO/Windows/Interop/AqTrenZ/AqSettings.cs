@@ -37,7 +37,9 @@ namespace IXVEVO.Windows.Interop.AqTrenZ
             if (c == PixelFormats.Gray16) { return 3; }
             if (c == PixelFormats.Rgb48) { return 4; }
             if (c == PixelFormats.Cmyk32) { return 7; }
-            if (c == PixelFormats.Cmyk64) { return 8; }
+            // WPF has no 64-bit CMYK format: code 8, CMYK at 16 bits a channel, travels as the other
+            // format of four 16-bit channels, so each code keeps one format of its own.
+            if (c == PixelFormats.Prgba64) { return 8; }
 
             // Any other format, such as Bgra32 or Indexed8, has no code and throws here.
             throw new ArgumentOutOfRangeException();
@@ -55,7 +57,7 @@ namespace IXVEVO.Windows.Interop.AqTrenZ
                 case 5: return PixelFormats.Rgba64;
                 case 6: return PixelFormats.Bgr32;
                 case 7: return PixelFormats.Cmyk32;
-                case 8: return PixelFormats.Cmyk64;
+                case 8: return PixelFormats.Prgba64;
             }
 
             // Codes outside 0 to 8 have no pixel format and throw here.
@@ -74,6 +76,39 @@ namespace IXVEVO.Windows.Interop.AqTrenZ
             }
 
             Destroy();
+        }
+
+        private void ReleaseHandle()
+        {
+            unsafe
+            {
+                QSRouter.ISettings* settings = settings_.op_MemberSelection();
+                if (settings != null)
+                {
+                    settings->Release();
+                    settings_ = new SettingsPointer(IntPtr.Zero);
+                }
+            }
+        }
+
+        private void Destroy()
+        {
+            ReleaseHandle();
+        }
+
+        #endregion
+
+        #region IEnumerable Implementation
+
+        /// <summary>
+        /// Yields each setting as a DictionaryEntry of its name and value.
+        /// </summary>
+        public IEnumerator GetEnumerator()
+        {
+            unsafe
+            {
+                return new AqEnumerator(new ItemPropertiesPointer((IntPtr)settings_.op_MemberSelection()->EnumItems()));
+            }
         }
 
         #endregion
