@@ -13,7 +13,8 @@ namespace QSRouter
         private IntPtr items_;
 
         /// <summary>
-        /// Made by the rasterizer for each context it enters.
+        /// How the rasterizer makes the settings that it hands to a job's EnterContext; the
+        /// rasterizer stand-in (stubs/AqTrenZ) renders nothing and so makes none.
         /// </summary>
         public static ISettings* Create(IDictionary items)
         {
