@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using HPIP;
@@ -10,27 +11,12 @@ namespace AppDataWrapperNS
     /// handed to native code must stay referenced for as long as it may be called.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    public delegate void OnStartRenderEventHandler(Int32 jid, string filename, [In, Out] UInt32 pages, [In, Out]uint copies, [In, Out]uint pid);
-
-    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    public delegate void OnStartPrintEventHandler(Int32 jid, string filename, [In, Out] UInt32 pages, [In, Out]uint copies, [In, Out]uint pid);
-
-    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
     public delegate void EndRenderEventHandler(WrapperJob job);
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
     public delegate void EndPrintingEventHandler(WrapperJob job, [MarshalAs(UnmanagedType.U1)] bool isOk);
 
-    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    public delegate void OnProgressEventHandler(Int32 jid, string name, UInt32 pages, [In, Out]uint copies, [In, Out]uint pid);
-
-    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    public delegate void OnJobErrorEventHandler(WrapperJob job, [MarshalAs(UnmanagedType.U1)] bool IsItPrintingError);
-
-    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    public delegate void OnQueueDepletedEventHandler();
-
-    public partial class AppDataWrapper : IDisposable, IAppDataWrapper
+    public partial class AppDataWrapper : IDisposable, IAppDataWrapper, IAppDataEvents
     {
         /// <summary>
         /// Handlers run on whichever thread raises the event. An exception thrown by one handler
@@ -148,7 +134,96 @@ namespace AppDataWrapperNS
         }
         #endregion
 
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual unsafe bool SendRenderJob(string pFileName, int id)
+        {
+            return m_pAppData->sendRenderJob(pFileName, id);
+        }
+
+        /// <summary>
+        /// Only a job the engine rendered can be printed; any other WrapperJob is refused. Each
+        /// page goes with its own settings; the paper options become native ones on first use
+        /// and are freed when the PaperOptions is disposed.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual unsafe bool SendPrintJob(WrapperJob pWJob, string printerName, bool bCollate, List<PageWrapper> pageWrapperList, PaperOptions paperOptions, RollSelectionW currentMediaSourceTypeBidi, bool allowsPassthrough)
+        {
+            if (pWJob == null || pWJob.Job == null)
+                return false;
+
+            List<PageTicket> pages = new List<PageTicket>();
+            foreach (PageWrapper page in pageWrapperList)
+            {
+                PageTicket ticket = new PageTicket();
+                ticket.index = page.PageIndex;
+                ticket.copies = page.Copies;
+                ticket.quality = (int)page.Quality;
+                ticket.colorMode = (int)page.RGBColorMode;
+                ticket.rotation = page.Rotation;
+                ticket.roll = (int)page.RollSelection;
+                ticket.medium = page.MediumName;
+                pages.Add(ticket);
+            }
+
+            CPaperOptions* pPaperOptions = null;
+            if (paperOptions != null)
+            {
+                if (paperOptions.m_pPaperOptions == null)
+                    paperOptions.m_pPaperOptions = HPIPEngineLibW_CSharp_Wrapper.CPaperOptions_new(paperOptions.Source, paperOptions.Portrait, paperOptions.PaperType, paperOptions.PaperTypeRasterLib, paperOptions.Size);
+                pPaperOptions = paperOptions.m_pPaperOptions;
+            }
+
+            return m_pAppData->sendPrintJob(pWJob.Job, printerName, bCollate, pages, pPaperOptions, (int)currentMediaSourceTypeBidi, allowsPassthrough);
+        }
+
+        /// <summary>
+        /// Drops the queued jobs that have not started; the one running goes on.
+        /// </summary>
+        public virtual unsafe void CancelPendingTasks()
+        {
+            m_pAppData->cancelPendingTasks();
+        }
+
         #region private function
+        /// <summary>
+        /// Starts the engine's job queue with this object's handlers as its callbacks.
+        /// </summary>
+        private unsafe void prv_init()
+        {
+            m_myRenderCallbacks = MyRenderCallbacks.Create(new JobProgressCallback(onStartRender), new JobProgressCallback(onProgress),
+                new JobCallback(onJobRendered), new JobProgressCallback(onStartPrint), new JobResultCallback(onJobPrinted),
+                new JobResultCallback(onJobError), new QueueCallback(onQueueDepleted));
+            m_pAppData = HPIPEngineLibW_CSharp_Wrapper.AppData_init(m_myRenderCallbacks);
+        }
+
+        /// <summary>
+        /// Both pointers are nulled, so a second call does nothing.
+        /// </summary>
+        private unsafe void prv_free()
+        {
+            if (m_pAppData != null)
+                HPIPEngineLibW_CSharp_Wrapper.AppData_close(m_pAppData);
+            m_pAppData = null;
+            if (m_myRenderCallbacks != null)
+                MyRenderCallbacks.Delete(m_myRenderCallbacks);
+            m_myRenderCallbacks = null;
+        }
+
+        private unsafe void onStartRender(HPIP.IJob* pJob, uint curProgress, uint curRange, uint queueSize)
+        {
+            raise_onStartRenderEventHandler(pJob->getInt("id"), pJob->getString("fullPath"), curProgress, curRange, queueSize);
+        }
+
+        private unsafe void onStartPrint(HPIP.IJob* pJob, uint curProgress, uint curRange, uint queueSize)
+        {
+            raise_onStartPrintEventHandler(pJob->getInt("id"), pJob->getString("fullPath"), curProgress, curRange, queueSize);
+        }
+
+        private unsafe void onProgress(HPIP.IJob* pJob, uint curProgress, uint curRange, uint queueSize)
+        {
+            raise_onProgressEventHandler(pJob->getInt("id"), pJob->getString("fullPath"), curProgress, curRange, queueSize);
+        }
+
         /// <summary>
         /// A new CWrapperJob is built for every callback, so two events for the same native job
         /// deliver different objects. Match them by JobID, not by reference.

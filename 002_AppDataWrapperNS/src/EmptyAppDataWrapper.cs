@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.VisualC;
-using AppDataDLLWrapper;
 using System.Runtime.ExceptionServices;
 
 namespace AppDataWrapperNS
@@ -9,7 +7,7 @@ namespace AppDataWrapperNS
     /// <summary>
     /// EmptyAppDataWrapper
     /// </summary>
-    public class EmptyAppDataWrapper: IAppDataWrapper, IDisposable
+    public class EmptyAppDataWrapper: IAppDataWrapper, IAppDataEvents, IDisposable
     {
         /// <summary>
         /// Every raise_ method copies the delegate to a local before the null check, so a handler

@@ -39,6 +39,15 @@ namespace AppDataWrapperNS
         {
         }
 
+        /// <summary>
+        /// There is no engine to start, so initialisation always succeeds.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool Init()
+        {
+            return true;
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool RefreshPrinterList()
         {

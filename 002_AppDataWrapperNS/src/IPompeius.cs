@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Collections.Generic;
 
 using HPIP;
-using HPIP.m34;
 
 namespace AppDataWrapperNS
 {
@@ -41,7 +40,8 @@ interface IPompeius
     bool QueryAliveStatus ( string printerID );
     /// <summary>
     /// The state comes back boxed as System.Enum, so callers cast it to the concrete enum type.
+    /// It is passed by ref, so a state the printer does not report keeps the caller's value.
     /// </summary>
-    int GetStackerState ( string printerName, out Enum state );
+    int GetStackerState ( string printerName, ref Enum state );
 };
 }

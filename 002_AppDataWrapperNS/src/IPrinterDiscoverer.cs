@@ -4,6 +4,38 @@ using System.Runtime.InteropServices;
 
 namespace AppDataWrapperNS
 {
+     /// <summary>
+     /// A printer that discovery found on the network; it prints without an installed driver.
+     /// Its name is the device's own, which is also its model.
+     /// </summary>
+     public class DriverlessPrinter
+     {
+         public DriverlessPrinter(string name, string address, string hostName, string serialNumber, string fwVersion, bool isUPDPCL6Printer, string printerID, int connectionType, uint index)
+         {
+             FriendlyName = name;
+             Model = name;
+             Address = address;
+             HostName = hostName;
+             SerialNumber = serialNumber;
+             FWVersion = fwVersion;
+             IsUPDPCL6Printer = isUPDPCL6Printer;
+             PrinterID = printerID;
+             ConnectionType = connectionType;
+             Index = index;
+         }
+
+         public string FriendlyName { get; private set; }
+         public string Model { get; private set; }
+         public string Address { get; private set; }
+         public string HostName { get; private set; }
+         public string SerialNumber { get; private set; }
+         public string FWVersion { get; private set; }
+         public bool IsUPDPCL6Printer { get; private set; }
+         public string PrinterID { get; private set; }
+         public int ConnectionType { get; private set; }
+         public uint Index { get; private set; }
+     }
+
      [ComVisible(true)]
      public delegate void OnDiscoveryProgressEventHandler(uint curProgress, uint curRange);
 

@@ -13,7 +13,43 @@ namespace AppDataWrapperNS
     /// collect it.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    public delegate void OnNewPrinterAddedEventHandler(string filename);
+    [ComVisible(true)]
+    public delegate void OnNewPrinterAddedEventHandler(string printerName);
+
+     /// <summary>
+     /// COM clients locate this interface by this fixed GUID. Changing it, or renaming members of
+     /// this dispatch interface, breaks existing callers.
+     /// </summary>
+     [ComVisible(true)]
+     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+     [GuidAttribute("989699b3-ef5a-4aec-b0ab-ce9caf5878e3")]
+     public interface IPrinterMgr
+     {
+
+         [return: MarshalAs(UnmanagedType.U1)]
+         bool Init();
+
+         [return: MarshalAs(UnmanagedType.U1)]
+         bool RefreshPrinterList();
+
+         int GetNumAvailablePrinters();
+         string GetPrinterFromPos(int pos);
+         string GetPrinterDriverNameFromPos(int pos);
+
+
+         event OnNewPrinterAddedEventHandler onNewPrinterAddedEventHandler;
+
+         /// <summary>
+         /// erasable is marshalled as one byte, matching the U1 bool returns. The connection type
+         /// crosses as a plain int.
+         /// </summary>
+         [return: MarshalAs(UnmanagedType.U1)]
+         bool AddNewPrinter(string printerName, string printerDriverName, string printerID, int connection_type, string sn, string address, [MarshalAs(UnmanagedType.U1)] bool erasable);
+         void ErasePrinter(string printerName);
+         void SaveListOfUserPrinters();
+
+         PompeiusWrapper GetPompeius();
+     }
 
     public class PrinterMgr : IDisposable, IPrinterMgr
     {
@@ -111,6 +147,60 @@ namespace AppDataWrapperNS
         public unsafe HPIP.IPrinterMgr* GetPrinterMgr()
         {
             return m_pIPrinterMgr;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual unsafe bool RefreshPrinterList()
+        {
+            return m_pIPrinterMgr->refreshPrinterList();
+        }
+
+        public virtual unsafe int GetNumAvailablePrinters()
+        {
+            return m_pIPrinterMgr->getNumPrinters();
+        }
+
+        public virtual unsafe string GetPrinterFromPos(int pos)
+        {
+            return m_pIPrinterMgr->getPrinterName(pos);
+        }
+
+        public virtual unsafe string GetPrinterDriverNameFromPos(int pos)
+        {
+            return m_pIPrinterMgr->getDriverName(pos);
+        }
+
+        /// <summary>
+        /// Subscribers hear of the printer only when the engine took it; a name already in the
+        /// list is refused.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual unsafe bool AddNewPrinter(string printerName, string printerDriverName, string printerID, int connection_type, string sn, string address, [MarshalAs(UnmanagedType.U1)] bool erasable)
+        {
+            bool bResult = m_pIPrinterMgr->addPrinter(printerName, printerDriverName, printerID, connection_type, sn, address, erasable);
+            if (bResult)
+                raise_onNewPrinterAddedEventHandler(printerName);
+            return bResult;
+        }
+
+        public virtual unsafe void ErasePrinter(string printerName)
+        {
+            m_pIPrinterMgr->erasePrinter(printerName);
+        }
+
+        public virtual unsafe void SaveListOfUserPrinters()
+        {
+            m_pIPrinterMgr->saveUserPrinters();
+        }
+
+        /// <summary>
+        /// Made on first use and kept, so callers can use the result without a null check.
+        /// </summary>
+        public virtual unsafe PompeiusWrapper GetPompeius()
+        {
+            if (m_pPompeius == null)
+                m_pPompeius = new PompeiusWrapper(m_pIPrinterMgr->getPompeius());
+            return m_pPompeius;
         }
         #endregion
     }

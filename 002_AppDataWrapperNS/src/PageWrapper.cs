@@ -34,6 +34,13 @@ namespace AppDataWrapperNS
             ERGBColorModeW m_rgbColorModelOriginal;
             int m_numOfCopies;
             RollSelectionW m_eRollSelection;
+            CSize m_size = new CSize();
+            CMargins m_margins = new CMargins();
+            bool m_clipContentsByMargins;
+            string m_thumbPath;
+            string m_prevPath;
+            int m_dpiX;
+            int m_dpiY;
 
             /// <summary>
             /// For derived classes: the page has no job (null pointer) and index 0.
@@ -227,6 +234,23 @@ namespace AppDataWrapperNS
                 m_pageCropBox.bottom = 0;
                 m_pageCropBox.left = 0;
                 m_pageCropBox.right = 0;
+
+                // What the engine found of the page when it rendered the job; sizes in mm.
+                if (pJob != null)
+                {
+                    PageInfo page = pJob->getPage(pageIdx);
+                    m_size.cx = page.width;
+                    m_size.cy = page.height;
+                    m_margins.cTop = page.top;
+                    m_margins.cLeft = page.left;
+                    m_margins.cRight = page.right;
+                    m_margins.cBottom = page.bottom;
+                    m_clipContentsByMargins = page.clipContentsByMargins;
+                    m_thumbPath = page.thumbPath;
+                    m_prevPath = page.prevPath;
+                    m_dpiX = page.dpiX;
+                    m_dpiY = page.dpiY;
+                }
             }
             # region private member
             public int Copies
@@ -264,6 +288,59 @@ namespace AppDataWrapperNS
                 set
                 {
                     m_eQuality = value;
+                }
+            }
+
+            /// <summary>
+            /// The page's size and margins in mm, as rendered.
+            /// </summary>
+            public CSize Size
+            {
+                get
+                {
+                    return m_size;
+                }
+            }
+            public CMargins Margins
+            {
+                get
+                {
+                    return m_margins;
+                }
+            }
+            public bool ClipContentsByMargins
+            {
+                get
+                {
+                    return m_clipContentsByMargins;
+                }
+            }
+            public string ThumbPath
+            {
+                get
+                {
+                    return m_thumbPath;
+                }
+            }
+            public string PrevPath
+            {
+                get
+                {
+                    return m_prevPath;
+                }
+            }
+            public int DPIX
+            {
+                get
+                {
+                    return m_dpiX;
+                }
+            }
+            public int DPIY
+            {
+                get
+                {
+                    return m_dpiY;
                 }
             }
 

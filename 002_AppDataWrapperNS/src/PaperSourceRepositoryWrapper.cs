@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AppDataDLLWrapper;
-using Microsoft.VisualC;
 using System.Runtime.ExceptionServices;
 
 namespace AppDataWrapperNS
@@ -16,6 +14,29 @@ namespace AppDataWrapperNS
         private static List<WCustomSize> supportedIsoOrJisRollList;
         private static List<int> supportedAnsiInInchesRollList;
         private static List<int> supportedAnsiInMmRollList;
+
+        /// <summary>
+        /// The paper sources the engine knows for a printer model; "" gives the standard rolls.
+        /// </summary>
+        public unsafe PaperSourceRepositoryWrapper(string printerModel)
+        {
+            m_paperSourceRepository = NativeMethods.CreatePaperSourceRepository(printerModel);
+            m_paperList = new List<WPaperSource>();
+            foreach (PaperSourceInfo source in m_paperSourceRepository->getPaperSources())
+            {
+                WPaperSource paperSource = new WPaperSource();
+                paperSource.MediaSourceType = source.mediaSourceType;
+                paperSource.StandardName = source.standardName;
+                paperSource.SizeName = source.sizeName;
+                paperSource.PaperType = source.paperType;
+                paperSource.MediaSourceNumber = source.mediaSourceNumber;
+                paperSource.IsWidthNotSupported = source.isWidthNotSupported;
+                paperSource.Width = source.width;
+                paperSource.Height = source.height;
+                paperSource.Units = (WPaperLengthUnits)source.units;
+                m_paperList.Add(paperSource);
+            }
+        }
 
         unsafe void init()
         {

@@ -1,9 +1,7 @@
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 
-using GISPIP;
 using HPIP;
-using HPIP.m34;
 
 namespace AppDataWrapperNS
 {

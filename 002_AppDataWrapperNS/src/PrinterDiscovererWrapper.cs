@@ -1,8 +1,6 @@
 using System;
-using AppDataDLLWrapper;
+using System.Collections.Generic;
 using TALREVIA;
-using PompeiusWrapperNS;
-using Microsoft.VisualC;
 using nmspc_pompeius;
 using System.Runtime.ExceptionServices;
 
@@ -28,11 +26,76 @@ namespace AppDataWrapperNS
 
             return true;
         }
-        private PrinterMgr m_printerMgr = null;
+        private IPrinterMgr m_printerMgr = null;
         private unsafe IPrinterList* m_pPompeiousPrinters = null;
         private unsafe TALREVIA.IPrinterDiscoverer* m_pPrinterDiscovererSingleton = null;
         private unsafe MyDiscovererCallbacks* m_pMyDiscovererCallbacks = null;
  
+        /// <summary>
+        /// Takes the engine's discoverer and the status library's printer list; a committed
+        /// printer goes into printerMgr.
+        /// </summary>
+        public unsafe PrinterDiscovererWrapper(IPrinterMgr printerMgr)
+        {
+            m_printerMgr = printerMgr;
+            m_pPrinterDiscovererSingleton = TALREVIA.IPrinterDiscoverer.GetInstance();
+            m_pMyDiscovererCallbacks = MyDiscovererCallbacks.Create(new DiscovererProgressCallback(onProgress));
+            m_pPompeiousPrinters = printerMgr.GetPompeius().GetPrinterList();
+        }
+
+        /// <summary>
+        /// Releases the callbacks; a second call finds them released and does nothing.
+        /// </summary>
+        unsafe void init()
+        {
+            if (m_pMyDiscovererCallbacks != null)
+                MyDiscovererCallbacks.Delete(m_pMyDiscovererCallbacks);
+            m_pMyDiscovererCallbacks = null;
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public virtual unsafe bool IsAvailable()
+        {
+            return m_pPrinterDiscovererSingleton->isAvailable();
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public virtual unsafe bool GeneralSearch()
+        {
+            return m_pPrinterDiscovererSingleton->generalSearch(m_pMyDiscovererCallbacks);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public virtual unsafe bool SearchByIP(string pIPAddress)
+        {
+            return m_pPrinterDiscovererSingleton->searchByIP(pIPAddress, m_pMyDiscovererCallbacks);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public virtual unsafe bool SearchByHostName(string pHostName)
+        {
+            return m_pPrinterDiscovererSingleton->searchByHostName(pHostName, m_pMyDiscovererCallbacks);
+        }
+
+        /// <summary>
+        /// The printers the last search found.
+        /// </summary>
+        public virtual unsafe List<DriverlessPrinter> GetList()
+        {
+            List<DriverlessPrinter> list = new List<DriverlessPrinter>();
+            foreach (DiscoveredDevice d in m_pPrinterDiscovererSingleton->getList())
+                list.Add(new DriverlessPrinter(d.name, d.address, d.hostName, d.serialNumber, d.fwVersion, d.isUPDPCL6, d.printerID, d.connectionType, d.index));
+            return list;
+        }
+
+        /// <summary>
+        /// Has the status library watch the printer, so its status can be asked by its ID.
+        /// </summary>
+        private unsafe void AddPrinterToUserList(DriverlessPrinter printer)
+        {
+            m_pPompeiousPrinters->add(printer.PrinterID, printer.Address);
+        }
+
         /// <summary>
         /// final delegates to init, so explicit and non-explicit disposal run the same cleanup.
         /// </summary>

@@ -1,6 +1,3 @@
-using HPIP;
-using HPIP.m34;
-
 namespace AppDataWrapperNS
 {
 /// <summary>
@@ -36,7 +33,8 @@ public enum OutputBinStateW
 	Full		= 0x4,
 	Attended	= 0x8,
 	Closed		= 0x10,
-	Open   		= 0x20
+	Open   		= 0x20,
+	OutputBinEmpty	= 0x40
 }
 
 // Specify lengths units (fixed)
@@ -55,8 +53,55 @@ public enum WPaperLengthUnits
     DMMM                        =  5,
     PT72                        =  6,
     PT9600                      =  7,
+    DOT9600                     =  PT9600,
     __LengthUnits_last__        =  7,
     __LengthUnits_num__         =  8
+}
+
+/// <summary>
+/// The print quality of a page. The print app names each level in several ways (the analysed
+/// job's High/Normal/Better/Best, the print tickets' QUALITY_NORMALFAST/QUALITY_NORMALBEST, its
+/// view models' FAST/NORMAL/BEST/BEST_EXTRA); each name is an alias of one of the four levels,
+/// fastest first. The job's EHigh is its high-speed quality (PQ_FAST), so High is eq_fast.
+/// </summary>
+public enum EQualityW
+{
+    eq_fast = 0,
+    eq_normal = 1,
+    eq_good = 2,
+    eq_maximum = 3,
+    FAST = eq_fast,
+    NORMAL = eq_normal,
+    BEST = eq_good,
+    BEST_EXTRA = eq_maximum,
+    QUALITY_NORMALFAST = eq_fast,
+    QUALITY_NORMALBEST = eq_good,
+    High = eq_fast,
+    Normal = eq_normal,
+    Better = eq_good,
+    Best = eq_maximum
+}
+
+/// <summary>
+/// How a page's colours are printed, as WrapperJob.RenderModeType without its undefined state;
+/// GRAYSCALE and BLACK_AND_WHITE_DITHER are other names of Grayscale and BlackAndWhite.
+/// </summary>
+public enum ERGBColorModeW
+{
+    Normal = 0,
+    Grayscale = 1,
+    TrueBlack = 2,
+    BlackAndWhite = 3,
+    GRAYSCALE = Grayscale,
+    BLACK_AND_WHITE_DITHER = BlackAndWhite
+}
+
+public enum EScalingW
+{
+}
+
+public enum EBorderlessMethodW
+{
 }
 
 }

@@ -58,7 +58,17 @@ namespace AppDataWrapperNS
                 MEDIA_SOURCE_ROLL2,		///<A roll loaded manually, no cutter, is front-lit ?(19_42u)
                 MEDIA_SOURCE_ROLL3,		///<A roll loaded onto the optional auto-load device ?(26_507u)
                 MEDIA_SOURCE_AUTO,		///<The printer will do Roll Auto Selection. ?(22_151)
-                MEDIA_SOURCE_TRAY		///<The printer will print to a cut sheet paper tray ?(26_38)
+                MEDIA_SOURCE_TRAY,		///<The printer will print to a cut sheet paper tray ?(26_38)
+                // The names the print app (SolvoDex) uses for the members above.
+                EPageSizeNotSet = MEDIA_SOURCE_NONE,
+                EMediaSourceDefault = MEDIA_SOURCE_DEFAULT,
+                EPageSizeManual = MEDIA_SOURCE_MANUAL_FEED,
+                EPageSizeNotSupported = MEDIA_SOURCE_ROLL,
+                EPageSizeRoll1 = MEDIA_SOURCE_ROLL1,
+                EPageSizeRoll2 = MEDIA_SOURCE_ROLL2,
+                EPageSizeRoll3 = MEDIA_SOURCE_ROLL3,
+                EPageSizeA3 = MEDIA_SOURCE_AUTO,
+                EPageSizeTray1 = MEDIA_SOURCE_TRAY,
             };
 
 
@@ -73,6 +83,12 @@ namespace AppDataWrapperNS
                 RENDER_MODE_GRAYSCALE,		///<Render color pixels as a grayscale.
                 RENDER_MODE_TRUEBLACK,		///<Render color pixels as TRUE black (0.0%, 0.0%, 0.0%)[used primarily for exporting through PDF]
                 RENDER_MODE_BLACKANDWHITE,	///<Render color pixels as a black and white.
+                // The names the print app (SolvoDex) uses for the members above.
+                eRenderMode_Undefined = RENDER_MODE_UNDEFINED,
+                eRenderMode_Color = RENDER_MODE_COLOR,
+                eRenderMode_GrayScale = RENDER_MODE_GRAYSCALE,
+                eRenderMode_TrueBlack = RENDER_MODE_TRUEBLACK,
+                eRenderMode_BlackAndWhite = RENDER_MODE_BLACKANDWHITE,
             };
             /// <summary>
             /// COLOR_TYPE_UNDEFINED is 0 and so is the value of an unassigned field. The members
@@ -130,6 +146,55 @@ namespace AppDataWrapperNS
                 COLOR_TYPE_DJ4500,				///<Railroad color space to emulate DJ4500 cmyk color emulation.
                 COLOR_TYPE_DJ5500,				///<Railroad color space to emulate DJ5500 cmyk color emulation.
                 COLOR_TYPE_DJ5500UV,			///<Railroad color space to emulate DJ5500UV cmyk color emulation.
+                // The names the print app (SolvoDex) uses for the members above.
+                EUndefined = COLOR_TYPE_UNDEFINED,
+                ENative = COLOR_TYPE_NATIVE,
+                ERestrictedNative = COLOR_TYPE_RESTRICTED_NATIVE,
+                ECalibrated = COLOR_TYPE_CALIBRATED,
+                ESRGB = COLOR_TYPE_SRGB,
+                EAppleRGB = COLOR_TYPE_APPLE_RGB,
+                EAdobeRGB = COLOR_TYPE_ADOBE_RGB,
+                EColormatchRGB = COLOR_TYPE_COLORMATCH_RGB,
+                ECustom1 = COLOR_TYPE_CUSTOM_1,
+                ESWOP_COATED = COLOR_TYPE_SWOP_COATED,
+                EToyoCoated = COLOR_TYPE_TOYO_COATED,
+                EEUROSCALE_COATED = COLOR_TYPE_EURO_COATED,
+                EDICCoated = COLOR_TYPE_DIC_COATED,
+                EJMPA = COLOR_TYPE_JMPA,
+                ECmykPlus = COLOR_TYPE_CMYK_PLUS,
+                EUSWebUncoated = COLOR_TYPE_USWEB_UNCOATED,
+                EUSSheetfedCoated = COLOR_TYPE_USSHEETFED_COATED,
+                EUSSheetfedUncoated = COLOR_TYPE_USSHEETFED_UNCOATED,
+                EEuropeISOUncoated_ECI = COLOR_TYPE_EUROSCALE_UNCOATED,
+                EPHOTOSHOP4 = COLOR_TYPE_PHOTOSHOP4,
+                EPhotoshop5 = COLOR_TYPE_PHOTOSHOP5,
+                EJapanWebCoated = COLOR_TYPE_JAPANWEB_COATED,
+                EJAPAN2001Coated = COLOR_TYPE_JAPAN2001_COATED,
+                EJAPAN2001Uncoated = COLOR_TYPE_JAPAN2001_UNCOATED,
+                EGRAY30 = COLOR_TYPE_GRAY30,
+                EGRAY22 = COLOR_TYPE_GRAY22,
+                EGRAY18 = COLOR_TYPE_GRAY18,
+                EHEXACHROME = COLOR_TYPE_HEXACHROME,
+                ESRGB_ICC = COLOR_TYPE_SRGB_ICC,
+                EAdobeRGB_ICC = COLOR_TYPE_ADOBE_RGB_ICC,
+                EEuropeISOCoatedFOGRA27 = COLOR_TYPE_EUROPEISO_COATEDFOGRA27,
+                EJapanColor2002Newspaper = COLOR_TYPE_JAPANCOLOR2002_NEWSPAPER,
+                EDJ1055Coated = COLOR_TYPE_DJ1055_COATED,
+                EDJ1055Glossy = COLOR_TYPE_DJ1055_GLOSSY,
+                EDJ5000Coated = COLOR_TYPE_DJ5000_COATED,
+                EDJ5000Glossy = COLOR_TYPE_DJ5000_GLOSSY,
+                EDJ5500Coated = COLOR_TYPE_DJ5500_COATED,
+                EDJ5500Glossy = COLOR_TYPE_DJ5500_GLOSSY,
+                EDJ5500Photoglossy = COLOR_TYPE_DJ5500_PHOTOGLOSSY,
+                EPantoneCoated = COLOR_TYPE_PANTONE_COATED,
+                EDJ1055RGB = COLOR_TYPE_DJ1055_RGB,
+                EDJ1055EmuRGB = COLOR_TYPE_DJ1055_EMU_RGB,
+                EDJ800RGB = COLOR_TYPE_DJ800_RGB,
+                EDJ800 = COLOR_TYPE_DJ800,
+                EDJ1055 = COLOR_TYPE_DJ1055,
+                EDJ4500 = COLOR_TYPE_DJ4500,
+                EDJ5500 = COLOR_TYPE_DJ5500,
+                EDJ5500UV = COLOR_TYPE_DJ5500UV,
             };
 
             /// <summary>
@@ -143,6 +208,13 @@ namespace AppDataWrapperNS
                 PALETTE_DEV_A,
                 PALETTE_DEV_B,
                 PALETTE_FACTORY,
+                // The names the print app (SolvoDex) uses for the members above.
+                ePaletteSource_Undefined = PALETTE_UNDEFINED,
+                ePaletteSource_Software = PALETTE_SOFTWARE,
+                ePaletteSource_Device = PALETTE_DEVICE,
+                ePaletteSource_DevA = PALETTE_DEV_A,
+                ePaletteSource_DevB = PALETTE_DEV_B,
+                ePaletteSource_Factory = PALETTE_FACTORY,
             };
             /// <summary>
             /// MARGIN_LAYOUT_STANDARD is 0, so standard is the default layout.
@@ -152,6 +224,10 @@ namespace AppDataWrapperNS
                 MARGIN_LAYOUT_STANDARD,
                 MARGIN_LAYOUT_OVERSIZE,
                 MARGIN_LAYOUT_CLIP_INSIDE,
+                // The names the print app (SolvoDex) uses for the members above.
+                EMarginLayoutStandard = MARGIN_LAYOUT_STANDARD,
+                EMarginLayoutOversize = MARGIN_LAYOUT_OVERSIZE,
+                EMarginLayoutClipContents = MARGIN_LAYOUT_CLIP_INSIDE,
             };
 
             /// <summary>
@@ -162,6 +238,10 @@ namespace AppDataWrapperNS
                 ORIENT_UNDEFINED,
                 ORIENT_LANDSCAPE,
                 ORIENT_PORTRAIT,
+                // The names the print app (SolvoDex) uses for the members above.
+                Undefined = ORIENT_UNDEFINED,
+                Landscape = ORIENT_LANDSCAPE,
+                Portrait = ORIENT_PORTRAIT,
             };
 
             /// <summary>
@@ -173,6 +253,10 @@ namespace AppDataWrapperNS
                 OUTPUT_BIN_STACKER,
                 OUTPUT_BIN_BASKET,
                 OUTPUT_BIN_FOLDER,
+                // The names the print app (SolvoDex) uses for the members above.
+                eOutputBin_Undefined = OUTPUT_BIN_UNKNOWN,
+                eOutputBin_Stacker = OUTPUT_BIN_STACKER,
+                eOutputBin_Basket = OUTPUT_BIN_BASKET,
             };
 
             /// <summary>
@@ -190,7 +274,18 @@ namespace AppDataWrapperNS
                 JobType_TIFF,		/* (Group IV) TrueVision TIFF and Baseline TIFF (little + big endian) */
                 JobType_JPG,		/* JPEG images (YCC, non-XYB) */
                 JobType_PCL3,		/* PCL3-GUI XL */
-                JobType_UNKNOWN
+                JobType_UNKNOWN,
+                // The names the print app (SolvoDex) uses for the members above.
+                Client_Job_Type_NOTSUPPORTED = JobType_NOTSUPPORTED,
+                Client_Job_Type_PLT = JobType_PLT,
+                Client_Job_Type_PPT = JobType_PPT,
+                Client_Job_Type_PDF = JobType_PDF,
+                Client_Job_Type_YELLOW = JobType_YELLOW,
+                Client_Job_Type_DWF = JobType_DWF,
+                Client_Job_Type_TIFF = JobType_TIFF,
+                Client_Job_Type_JPG = JobType_JPG,
+                Client_Job_Type_PCL3 = JobType_PCL3,
+                Client_Job_Type_UNKNOWN = JobType_UNKNOWN,
             };
 
             /// <summary>
@@ -205,6 +300,12 @@ namespace AppDataWrapperNS
                 PQ_NORMAL,	///<Request normal quality.
                 PQ_BEST,		///<Request the best printer mode for the quality of the media
                 PQ_MARVELOUS,	///<Same as PQ_BEST.
+                // The names the print app (SolvoDex) uses for the members above.
+                EUndefined = PQ_UNDEFINED,
+                EHigh = PQ_FAST,		///<High speed: the fastest mode
+                EMedium = PQ_NORMAL,
+                EBetter = PQ_BEST,
+                EBest = PQ_MARVELOUS,
             };
 
             /// <summary>
@@ -218,6 +319,8 @@ namespace AppDataWrapperNS
                 RENDER_INTENT_RELATIVE_COLORIMETRIC,///<A color space conversion method that matches in-gamut colors and uses either closest in-gamut color or colors tolerance.The RENDER_INTENT_RELATIVE_COLORIMETRICcan be modified by one of these job options: EBorderlessMethodW,ECropToMediaW,EUseBPC
                 RENDER_INTENT_SATURATION,			///<"Use this when a first priority is to make attractive colors. This will enhance the saturation and make colors more vivid. This should be used for business graphics.
                 RENDER_INTENT_ABSOLUTE_COLORIMETRIC,///<This color space conversion method sets the color of an out-of-gamut color to a constant value, which is the closest color. This rendering intent is almost never used.
+                // The names the print app (SolvoDex) uses for the members above.
+                Undefined = RENDER_INTENT_UNDEFINED,
 
             };
             /// <summary>
@@ -249,7 +352,9 @@ namespace AppDataWrapperNS
                 /// <summary>
                 /// Means Standard margins and cutmarks. Note(d) is nessesary.
                 /// </summary>
-                MARGINS_CROPMARKS		
+                MARGINS_CROPMARKS,
+                // The names the print app (SolvoDex) uses for the members above.
+                EMargin_None = MARGINS_UNDEFINED,
             };
 
             #endregion enum
