@@ -141,7 +141,7 @@ public class Part002Tests
     [Fact]
     public void PaperSources_OfAModelAndTheStandardRolls()
     {
-        Engine();
+        PompeiusWrapper pompeius = Engine().GetPompeius();
         List<WPaperSource> rolls = new PaperSourceRepositoryWrapper("").GetPaperSourceList();
         Assert.Equal(new[] { "A1 roll", "36 inch roll" }, rolls.ConvertAll(r => r.SizeName));
         Assert.Equal("ROLL", rolls[0].MediaSourceType);
@@ -152,9 +152,9 @@ public class Part002Tests
         Assert.Equal(3, sheet.MediaSourceNumber);
 
         MediumProperties medium = new MediumProperties();
-        Assert.True(new PrinterMgr().GetPompeius().IsRollStandard(35.9f, medium));
+        Assert.True(pompeius.IsRollStandard(35.9f, medium));
         Assert.Equal(36, medium.WidthInch, 3);
-        Assert.False(new PrinterMgr().GetPompeius().IsRollStandard(30f, new MediumProperties()));
+        Assert.False(pompeius.IsRollStandard(30f, new MediumProperties()));
     }
 
     static string Pdf(int pages)
