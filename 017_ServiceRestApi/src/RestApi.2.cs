@@ -473,6 +473,8 @@ namespace ServiceRestApi
                     }
                     var reader = new StreamReader(response.GetResponseStream());
                     var textResponse = reader.ReadToEnd();
+                    // Frees the connection for the next request (Mono keeps it until the close).
+                    response.Close();
                     m_consoleTraces.WriteLine("Server response body:");
                     m_consoleTraces.WriteLine(textResponse);
 

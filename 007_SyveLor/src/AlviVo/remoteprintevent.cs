@@ -34,9 +34,7 @@ namespace AlviVo
             XmlUri.TypeRequest requestType;
             var webApiCallInfo = XmlUri.GetUriAndFields(m_proxyCoordinator, m_printQuery, out queryFields, out requestType);
 
-            // GET requests are not accepted by this check, so the Get case below is not reached
-            // from here; Undefined gets the API but matches neither case.
-            if (requestType == XmlUri.TypeRequest.Post || requestType == XmlUri.TypeRequest.Undefined)
+            if (requestType == XmlUri.TypeRequest.Post || requestType == XmlUri.TypeRequest.Get)
             {
                 var counter = 0;
                 IWebApiCommander webApi;

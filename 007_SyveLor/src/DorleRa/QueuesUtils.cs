@@ -9,7 +9,7 @@ namespace DorleRa
         /// 0x0001000200030004 gives 1.2.3.4. A word of 0x8000 or more becomes negative as a short
         /// and Version throws.
         /// </summary>
-        public static Version ConvertDriverVersion(ulong driverVersion)
+        public static Version ConvertDriverVersion(this ulong driverVersion)
         {
             short word4 = (short)((driverVersion & 0xFFFF000000000000L) >> 48);
             short word3 = (short)((driverVersion & 0x0000FFFF00000000L) >> 32);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SyveLor;
 using System.IO;
-using GalriRix.JavascriptBridge;
 using EldaRel;
 using ObvaTo;
 

@@ -43,9 +43,7 @@ namespace ObvaTo
 
 			try
 			{
-				System.Type t = System.Type.GetTypeFromCLSID
-				(new System.Guid("4E65D48A-DC43-438D-B126-07E50100C3B9"));
-				HeleniPackingInterface32Lib.HeleniPacking obj = (HeleniPackingInterface32Lib.HeleniPacking)System.Activator.CreateInstance(t);
+				HeleniPackingInterface32Lib.HeleniPacking obj = new HeleniPackingInterface32Lib.HeleniPackingClass();
 				try
 				{
 					obj.Init(m_WorkingFolder);
@@ -64,8 +62,8 @@ namespace ObvaTo
 			}
 			catch (Exception e)
 			{
-				// Covers the COM class not being registered or not castable, where no object
-				// exists to shut down.
+				// Covers the COM class not being registered, where no object exists to shut
+				// down.
 				m_AnnounceTmpFilename = "";
                 EldaRel.ProxyLogs.LogMessage("Loading Package Lib", e.Message);
 			}
