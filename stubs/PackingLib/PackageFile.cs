@@ -49,6 +49,28 @@ namespace PackingLib
             }
         }
 
+        /// <summary>
+        /// Writes a changed manifest back into its package.
+        /// </summary>
+        public static void WriteManifest(string package, XDocument manifest)
+        {
+            try
+            {
+                using (var zip = new ZipArchive(new FileStream(package, FileMode.Open, FileAccess.ReadWrite), ZipArchiveMode.Update))
+                {
+                    zip.GetEntry(ManifestEntry).Delete();
+                    using (Stream entry = zip.CreateEntry(ManifestEntry).Open())
+                    {
+                        manifest.Save(entry);
+                    }
+                }
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                throw new COMException(e.Message, e.HResult);
+            }
+        }
+
         private static XDocument Read(string package, bool withSizes)
         {
             try

@@ -72,7 +72,29 @@ namespace GalriRix
         private static bool ProgramAlreadyRunning()
         {
             var proc = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
-            return (proc.Length > 1);
+            // Mono names every other managed process after the runtime; those that have loaded
+            // this program are copies of it too.
+            var copiesUnderMono = Array.FindAll(Process.GetProcessesByName("mono-sgen"), p => HasLoaded(p, Definitions.ThisProcessName + ".exe"));
+            return (proc.Length + copiesUnderMono.Length > 1);
+        }
+
+        private static bool HasLoaded(Process process, string moduleName)
+        {
+            try
+            {
+                foreach (ProcessModule module in process.Modules)
+                {
+                    if (string.Equals(module.ModuleName, moduleName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return true;
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // A process that has ended or belongs to another user is not a copy we can see.
+            }
+            return false;
         }
 
         private static void SystemEvents_SessionEnding(object sender, Microsoft.Win32.SessionEndingEventArgs e)

@@ -112,6 +112,9 @@ namespace GalriRix
                 // timer keeps ticking inside the dialog's message loop, so later ticks must not
                 // see RequestedUserData and open a second credentials dialog.
                 m_ProxyCoordinator.SetUserSessionStatus(Coordinator.UserSessionStatus.RequestUserDataInProgress);
+                // Mono's timer does not tick again while its Tick handler runs the dialog, so the
+                // sign-in is marked as coming from the uploader here too.
+                m_ProxyCoordinator.SetLoginFromUploader(true);
 
                 AutenticationDlg login = new AutenticationDlg(ConfigRegistry.geUserName());
                 if (login.ShowDialog() == DialogResult.OK)

@@ -80,9 +80,13 @@ namespace SyveLor
 			RegistryKey l_Rk = m_Rk.OpenSubKey(m_IPCKeyPath);
 			if (l_Rk != null)
 			{
-                 // The unboxing cast throws if the Status value is missing or is not a DWord.
-                 status = (int) l_Rk.GetValue(m_IPCStatusValue);
+                 object value = l_Rk.GetValue(m_IPCStatusValue);
+                 // Closed before the cast: under Mono a key left open keeps the values this process
+                 // read, so a read that caught the other process's write half done would never
+                 // see a later write.
                  l_Rk.Close();
+                 // The unboxing cast throws if the Status value is missing or is not a DWord.
+                 status = (int) value;
                  bResult = true;
 			}
 			return bResult;

@@ -30,9 +30,10 @@ namespace WebAPIClient
       }
 
       // 2) Create Announce FileName
-      char[] separator          = { '\\' };
+      char[] separator          = { '\\', '/' };
       // Keeps only the last path segment. For example, "C:\pkgs\job.hpp" gives "job.hpp" inside
-      // the working folder. A name without backslashes is used whole.
+      // the working folder (under Mono the folders found are joined with '/'). A name without
+      // separators is used whole.
       String[] splitPackageName = packageName.Split(separator);
       m_AnnounceTmpFilename     = m_WorkingFolder + @"\" + splitPackageName[splitPackageName.GetLength(0) - 1];
 
