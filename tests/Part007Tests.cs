@@ -1,0 +1,494 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using AlviVo;
+using EldaRel;
+using FenroNor;
+using Microsoft.Win32;
+using ObvaTo;
+using SyveLor;
+using Xunit;
+using Status = SyveLor.Coordinator.UserSessionStatus;
+using Upload = SyveLor.Coordinator.UploadStatus;
+using Completion = SyveLor.Coordinator.UploadCompletion;
+
+/// <summary>
+/// The newer uploader core as its host joins it: the settings point at the cloud stand-in
+/// (stubs/CloudServer) started here on a free port, one coordinator holds the web API, and the
+/// workers run on it.
+/// </summary>
+sealed class UploaderHost : IDisposable
+{
+    public const string Users = @"<users>
+  <user name='ann@example.com' password='s3cret' id='u1' verified='true'>
+    <contact name='Bob' email='bob@example.com' />
+    <contact name='Carla' email='carla@example.com' />
+    <printer id='p1' name='Plotter' printSeconds='3' />
+  </user>
+  <user name='tom@example.com' password='pw' id='u2' verified='true' quota='1000' />
+  <user name='new@example.com' password='pw' id='u3' verified='false' />
+</users>";
+
+    public static readonly string Storage = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "HPrintJobsStorage");
+
+    readonly CloudServer.Server m_server;
+    readonly string m_directory = Environment.CurrentDirectory;
+    readonly List<InterfaceWorker> m_workers = new List<InterfaceWorker>();
+    public ICoordinator Coordinator;
+    public readonly string ServiceUri;
+
+    // xunit runs the tests in an application domain of their own, which has no entry assembly; the
+    // user agent reads the version of the program around it. Run once, the stand-in server's exe
+    // (it only prints its usage) becomes that program. Each worker holds a pool thread for good,
+    // and Mono's pool grows slowly: the web requests that wait on pool threads get enough.
+    static UploaderHost()
+    {
+        if (Assembly.GetEntryAssembly() == null) AppDomain.CurrentDomain.ExecuteAssembly(typeof(CloudServer.Program).Assembly.Location);
+        ThreadPool.SetMinThreads(32, 32);
+    }
+
+    public UploaderHost(bool http = true)
+    {
+        if (Directory.Exists(Storage)) Directory.Delete(Storage, true);
+        string cloud = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(cloud);
+        File.WriteAllText(Path.Combine(cloud, "users.xml"), Users);
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        ServiceUri = "127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        m_server = new CloudServer.Server(Path.Combine(cloud, "users.xml"), Path.Combine(cloud, "uploads"));
+        m_server.Start("http://" + ServiceUri + "/");
+
+        ConfigRegistry.InitDefaultValues();
+        ConfigRegistry.SetDefaultServiceUri(ServiceUri);
+        SetSetting("http", http ? 1 : 0);
+        SetSetting("traces", 0);
+        ConfigRegistry.DeleteCurrentSession();
+        Start();
+    }
+
+    /// <summary>
+    /// A start of the uploader: a new coordinator and web API, the session of the last start
+    /// restored from the registry, the account worker running.
+    /// </summary>
+    public void Start()
+    {
+        Coordinator = new Coordinator();
+        Coordinator.SetWebApi(new WebApiCommander());
+        string userName, userId, token;
+        if (ConfigRegistry.GetCurrentSession(out userName, out userId, out token))
+        {
+            IWebApiCommander commander;
+            Coordinator.GetWebApiForInfo(out commander);
+            commander.RestoreSession(userId, token);
+            Coordinator.SetUserInfo(userName, "", false);
+            Coordinator.SetUserSessionInfo(userId, token);
+        }
+        EldaRel.UploaderService.UploaderCoordinator = Coordinator;
+        Run(new AccountInterface(ref Coordinator));
+    }
+
+    public static void SetSetting(string name, int value)
+    {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrintUploader"))
+            key.SetValue(name, value, RegistryValueKind.DWord);
+    }
+
+    /// <summary>
+    /// Runs a worker outside the test's synchronization context, which would wait for the worker's
+    /// end before the test ends.
+    /// </summary>
+    public T Run<T>(T worker) where T : InterfaceWorker
+    {
+        m_workers.Add(worker);
+        SynchronizationContext test = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(null);
+        worker.Run();
+        SynchronizationContext.SetSynchronizationContext(test);
+        return worker;
+    }
+
+    public Status SignIn(string user, string password, bool sessionExpires = false)
+    {
+        Coordinator.SetUserInfo(user, password, sessionExpires);
+        Coordinator.SetUserSessionStatus(Status.RequestedSignIn);
+        WaitFor(() => Coordinator.GetUserSessionStatus() != Status.RequestedSignIn && Coordinator.GetUserSessionStatus() != Status.SignInProgress);
+        return Coordinator.GetUserSessionStatus();
+    }
+
+    public IWebApiCommander WebApi()
+    {
+        IWebApiCommander commander;
+        Coordinator.GetWebApiForInfo(out commander);
+        return commander;
+    }
+
+    public static void WaitFor(Func<bool> condition, int seconds = 30)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!condition())
+        {
+            Assert.True(DateTime.Now < end, "timed out");
+            Thread.Sleep(50);
+        }
+    }
+
+    /// <summary>
+    /// A print package in the shared package format (stubs/PackingLib): package.xml and one job.
+    /// </summary>
+    public static string Package(string name, int bytes)
+    {
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pkg");
+        using (var zip = new ZipArchive(File.Create(file), ZipArchiveMode.Create))
+        {
+            using (var manifest = new StreamWriter(zip.CreateEntry("package.xml").Open()))
+                manifest.Write(new XElement("package", new XAttribute("name", name),
+                    new XElement("job", new XAttribute("name", "Sheet 1"), new XAttribute("author", ""), new XAttribute("file", "1.plt"))));
+            var data = new byte[bytes];
+            new Random(bytes).NextBytes(data);
+            using (Stream job = zip.CreateEntry("1.plt", CompressionLevel.NoCompression).Open())
+                job.Write(data, 0, data.Length);
+        }
+        return file;
+    }
+
+    public void Dispose()
+    {
+        foreach (InterfaceWorker worker in m_workers) worker.Stop();
+        m_server.Stop();
+        Environment.CurrentDirectory = m_directory;
+    }
+}
+
+public class Part007Tests : IDisposable
+{
+    readonly UploaderHost m_host = new UploaderHost();
+
+    public void Dispose() { m_host.Dispose(); }
+
+    [Fact]
+    public void SignIn_KeepsTheSessionForTheNextStart_SignOutEndsItOnTheServer()
+    {
+        Assert.Equal(Status.SignInSucess, m_host.SignIn("ann@example.com", "s3cret"));
+        Assert.True(m_host.Coordinator.IsUserLogged());
+        string token, userId, user;
+        Assert.True(ConfigRegistry.GetCurrentSession(out user, out userId, out token));
+        Assert.Equal("u1", userId);
+
+        // The next start signs in with the kept session alone.
+        m_host.Start();
+        string contacts;
+        WebApiCommander.TaskCompletion completion;
+        Assert.True(m_host.WebApi().GetContactList(out contacts, out completion));
+        Assert.Equal("Logged", new EldaRel.UploaderService().Account_GetCurrentUserLogged(out user));
+        Assert.Equal("ann@example.com", user);
+
+        new EldaRel.UploaderService().Account_SignOut();
+        UploaderHost.WaitFor(() => m_host.Coordinator.GetUserSessionStatus() == Status.SignOutSucess && !m_host.Coordinator.IsUserLogged());
+        Assert.False(ConfigRegistry.GetCurrentSession(out user, out userId, out token));
+        var stale = new WebApiCommander(new ServiceRestApi.RestApi(m_host.ServiceUri, new ServiceRestApi.WebApi("", false, "", null), true));
+        stale.RestoreSession(userId, token);
+        Assert.False(stale.GetContactList(out contacts, out completion));
+    }
+
+    [Fact]
+    public void SignIn_WrongPasswordAndUnverifiedAccount_GiveTheirStates()
+    {
+        string user;
+        Assert.Equal(Status.SignInWrongCredentials, m_host.SignIn("ann@example.com", "wrong"));
+        Coordinator.ProxyRequests request;
+        m_host.Coordinator.GetProxyRequest(out request);
+        Assert.Equal(Coordinator.ProxyRequests.ShowStatus, request);
+        Assert.Equal("WrongCredentials", new EldaRel.UploaderService().Account_GetCurrentUserLogged(out user));
+
+        Assert.Equal(Status.SignInNotVerified, m_host.SignIn("new@example.com", "pw"));
+        Assert.Equal("NotVerified", new EldaRel.UploaderService().Account_GetCurrentUserLogged(out user));
+        Assert.False(m_host.Coordinator.IsUserLogged());
+    }
+
+    [Fact]
+    public void UploadQueue_AnnouncesUploadsAndCompletesADroppedPackage_TheServerGivesItBack()
+    {
+        Assert.Equal(Status.SignInSucess, m_host.SignIn("ann@example.com", "s3cret"));
+        var statuses = new List<Upload>();
+        long progress = 0;
+        m_host.Coordinator.UploadStatusChanged += (s, e) => { lock (statuses) statuses.Add(e.UploadStatus); };
+        m_host.Coordinator.UploadProgressChanged += (s, e) => progress = e.BytesUploaded;
+        string package = UploaderHost.Package("Site plan", 20000);
+        new EldaRel.UploaderService().Repository_SubmitPackageToUpload(package);
+
+        m_host.Run(new UploaderInterface(m_host.Coordinator));
+        UploaderHost.WaitFor(() => { lock (statuses) return statuses.Contains(Upload.Stored); });
+        string item = m_host.Coordinator.GetUploadItemList().Single(), name, fileUuid;
+        m_host.Coordinator.GetUploadItemDisplayName(item, out name);
+        m_host.Coordinator.GetUploadEventUuid(item, out fileUuid);
+        Assert.Equal("Site plan", name);
+        Assert.Equal(new[] { Upload.Pending, Upload.InProgress, Upload.InProgress, Upload.Completed, Upload.Completed, Upload.Stored }, statuses.ToArray());
+        Assert.True(progress >= new FileInfo(package).Length);
+
+        // The binary download of the generic web API requests gives the upload back. Its worker
+        // reads with continuations that would wait for the test's synchronization context.
+        var service = new EldaRel.UploaderService();
+        SynchronizationContext.SetSynchronizationContext(null);
+        service.Account_WebAPIBinaryRequest("<request type='GET'><uri><userUUID /><command>downloadJob</command></uri><fields><sessionToken /><custom key='jobId' value='" + fileUuid + "' /></fields></request>");
+        string result;
+        service.Account_WebAPIBinaryDownload(out result);
+        XElement download = XElement.Parse(result);
+        string downloaded = (string)download.Element("file");
+        Assert.EndsWith(".pkg", (string)download.Element("originalFileName"));
+        Assert.Equal(File.ReadAllBytes(package), File.ReadAllBytes(downloaded));
+        File.Delete(downloaded);
+    }
+
+    [Fact]
+    public void UploadQueue_CancelledUpload_IsCancelledOnTheServer()
+    {
+        Assert.Equal(Status.SignInSucess, m_host.SignIn("ann@example.com", "s3cret"));
+        var completions = new List<string>();
+        m_host.Coordinator.UploadStatusChanged += (s, e) =>
+        {
+            lock (completions) completions.Add(e.UploadStatus + " " + e.UploadCompletion);
+            if (e.UploadStatus == Upload.InProgress) m_host.Coordinator.RequestCancelForCurrentUpload();
+        };
+        new EldaRel.UploaderService().Repository_SubmitPackageToUpload(UploaderHost.Package("Big plan", 8000000));
+
+        m_host.Run(new UploaderInterface(m_host.Coordinator));
+        UploaderHost.WaitFor(() => { lock (completions) return completions.Contains("Cancelled NotCompleted"); });
+        // Success: the server took the cancel of the announced upload.
+        Assert.Contains("Cancelled Success", completions);
+        Assert.DoesNotContain("Completed Success", completions);
+        Assert.False(m_host.Coordinator.IsUploadCancelRequested());
+    }
+
+    [Fact]
+    public void UploadQueue_OverTheUsersQuota_FailsAtTheAnnounce()
+    {
+        Assert.Equal(Status.SignInSucess, m_host.SignIn("tom@example.com", "pw"));
+        new EldaRel.UploaderService().Repository_SubmitPackageToUpload(UploaderHost.Package("Too big", 5000));
+        m_host.Run(new UploaderInterface(m_host.Coordinator));
+        Upload status = Upload.Pending;
+        Completion completion = Completion.NotCompleted;
+        UploaderHost.WaitFor(() => m_host.Coordinator.GetUploadItemList().Length == 1
+            && m_host.Coordinator.GetUploadInfo(m_host.Coordinator.GetUploadItemList()[0], out status, out completion)
+            && status == Upload.Failed);
+        Assert.Equal(Completion.QuotaExceeded, completion);
+    }
+
+    [Fact]
+    public void UploadQueue_FileThatIsNoPackage_IsNotQueued()
+    {
+        Assert.Equal(Status.SignInSucess, m_host.SignIn("ann@example.com", "s3cret"));
+        string notAPackage = Path.Combine(Path.GetTempPath(), "notes.pkg");
+        File.WriteAllText(notAPackage, "plain text");
+        new EldaRel.UploaderService().Repository_SubmitPackageToUpload(notAPackage);
+        m_host.Run(new UploaderInterface(m_host.Coordinator));
+        string queue = Path.Combine(UploaderHost.Storage, "UploadQueue");
+        UploaderHost.WaitFor(() => Directory.Exists(queue) && Directory.GetFiles(queue).Length == 1);
+        Thread.Sleep(1500);
+        Assert.Empty(m_host.Coordinator.GetUploadItemList());
+        Assert.Contains("Announce Package could not be created", File.ReadAllText(ProxyLogs.LogPath()));
+    }
+
+    [Fact]
+    public void RemotePrint_OfAnUploadedJob_IsFollowedToCompletion()
+    {
+        Assert.Equal(Status.SignInSucess, m_host.SignIn("ann@example.com", "s3cret"));
+        var monitor = new RemotePrintMonitor(m_host.Coordinator);
+        m_host.Coordinator.SetRemotePrintMonitor(monitor);
+        var prints = new List<RemotePrintJobStatusChangedEventArgs>();
+        m_host.Coordinator.RemotePrintJobStatusChanged += (s, e) => { lock (prints) prints.Add(e); };
+        m_host.Run(monitor);
+
+        new EldaRel.UploaderService().Repository_PrintJob(UploaderHost.Package("Elevation", 20000), "p1", "<ticket><copies>2</copies></ticket>");
+        m_host.Run(new UploaderInterface(m_host.Coordinator));
+        UploaderHost.WaitFor(() => { lock (prints) return prints.Any(p => p.Status == RemotePrintJobStatus.Completed); }, 60);
+
+        Assert.Equal(RemotePrintJobStatus.Processing, prints[0].Status);
+        Assert.All(prints, p => Assert.Equal("Plotter", p.RemotePrinterName));
+        string item = m_host.Coordinator.GetUploadItemList().Single(), eventId;
+        m_host.Coordinator.GetRemotePrintEventUuid(item, out eventId);
+        Assert.Equal(eventId, prints.Last().EventId);
+
+        // The same event through the generic web API request of the print app.
+        string response;
+        new EldaRel.UploaderService().Account_WebAPIRequest("<request type='POST'><uri><userUUID /><command>events</command><eventId>" + eventId + "</eventId><command>info</command></uri><fields><sessionToken /></fields></request>", out response);
+        Assert.Equal("COMPLETED", (string)XElement.Parse(response).Element("event").Element("jobStatus"));
+    }
+
+    [Fact]
+    public void ContactList_OfTheSignedInUser()
+    {
+        string contacts;
+        WebApiCommander.TaskCompletion completion;
+        Assert.False(m_host.WebApi().GetContactList(out contacts, out completion));
+        Assert.Equal(Status.SignInSucess, m_host.SignIn("ann@example.com", "s3cret"));
+        Assert.True(m_host.WebApi().GetContactList(out contacts, out completion));
+        XElement response = XElement.Parse(contacts);
+        Assert.Equal("2", (string)response.Element("totalResults"));
+        Assert.Equal(new[] { "Bob", "Carla" }, response.Elements("entry").Select(e => (string)e.Element("displayName")));
+    }
+
+    [Fact]
+    public void SignIn_OverHttpsWhenTheServerSpeaksHttp_IsAnInternalError()
+    {
+        UploaderHost.SetSetting("http", 0);
+        m_host.Start();
+        Assert.Equal(Status.SignInInternalError, m_host.SignIn("ann@example.com", "s3cret"));
+    }
+
+    [Fact]
+    public void UserAgent_CarriesTheVersionAndAHashedAppIdThatStays()
+    {
+        string agent = HTTP.GetUserAgent();
+        Assert.Matches(@"^Designjet ePrintAndShare/\d+\.\d+\.\d+\.\d+ \( Windows NT \d+\.\d+; (x64; )?[^;]*; [A-Za-z0-9+/]{6}== \)$", agent);
+        Assert.Equal(agent, HTTP.GetUserAgent());
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrint"))
+            key.SetValue("Uuid", Guid.NewGuid().ToString());
+        Assert.NotEqual(agent, HTTP.GetUserAgent());
+    }
+
+    [Fact]
+    public void ConfigRegistry_KeepsGivenValues_CredentialsAndCookiesRoundTrip()
+    {
+        ConfigRegistry.InitDefaultValues();
+        Assert.Equal(m_host.ServiceUri, ConfigRegistry.GetServiceUri());
+        Assert.True(ConfigRegistry.GetSslDisabled());
+
+        string user, password, name, port;
+        Assert.True(ConfigRegistry.SetHttpProxyCredentials("proxy user", "pa:ss"));
+        Assert.True(ConfigRegistry.GetHttpProxyCredentials(out user, out password));
+        Assert.Equal("proxy user", user);
+        Assert.Equal("pa:ss", password);
+        ConfigRegistry.SetManualProxy("proxy.example", "3128");
+        Assert.True(ConfigRegistry.GetManualProxy(out name, out port));
+        Assert.Equal("proxy.example", name);
+        Assert.Equal("3128", port);
+        ConfigRegistry.SetManualProxy("", "");
+
+        string userId, token;
+        ConfigRegistry.StoreCurrentSession("a&b", "u1", "t1");
+        Assert.False(ConfigRegistry.GetCurrentSession(out user, out userId, out token));
+    }
+
+    [Fact]
+    public void CipValue_ComesFromTheSettingsFileWhenTheRegistryHasNone()
+    {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrintUploader"))
+            key.DeleteValue("CipValue", false);
+        string settings = ConfigRegistry.GetEpsSettingsFilePath();
+        Directory.CreateDirectory(Path.GetDirectoryName(settings));
+        File.WriteAllText(settings, "<Settings><EnableMetrics>true</EnableMetrics></Settings>");
+        try
+        {
+            Assert.True(ConfigRegistry.GetCipValue());
+            File.WriteAllText(settings, "<Settings><EnableMetrics>false</EnableMetrics></Settings>");
+            // Once read, the value is kept in the registry.
+            Assert.True(ConfigRegistry.GetCipValue());
+        }
+        finally { File.Delete(settings); }
+    }
+
+    [Fact]
+    public void ApplicationSettings_KeepTheDefaultUrlsOutOfTheFile()
+    {
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+        var settings = new ApplicationSettings(file, "http://updates.invalid/", "http://metrics.invalid/");
+        Assert.Equal(true, settings.CheckForUpdates);
+        settings.DoNotUpload = true;
+        Assert.DoesNotContain("updates.invalid", File.ReadAllText(file));
+
+        File.WriteAllText(file, File.ReadAllText(file).Replace("<UpdateInfoURL />", "<UpdateInfoURL>http://mine.invalid/</UpdateInfoURL>"));
+        var reread = new ApplicationSettings(file, "http://other.invalid/", "http://metrics2.invalid/");
+        Assert.Equal(true, reread.DoNotUpload);
+        Assert.Equal("http://mine.invalid/", reread.UpdateInfoURL);
+        Assert.Equal("http://metrics2.invalid/", reread.MetricsUploadURL);
+        EldaRel.UploaderService.ApplicationSettings = reread;
+        Assert.True(new EldaRel.UploaderService().GetDoNotUpload());
+    }
+
+    class Destination : Metrics.IMetricDestination
+    {
+        public readonly List<string> Received = new List<string>();
+
+        public bool Send(string fileName, Stream metric)
+        {
+            if (fileName == "refused.xml") return false;
+            lock (Received) Received.Add(fileName + ":" + new StreamReader(metric).ReadToEnd());
+            return true;
+        }
+    }
+
+    [Fact]
+    public void MetricsUploader_SendsTheMetricFilesWhileTheUserAllowsIt_DropsThemWhenNot()
+    {
+        string metrics = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MellaDor", "IXVEVO Designjet Service Driver", "metrics");
+        Directory.CreateDirectory(metrics);
+        File.WriteAllText(Path.Combine(metrics, "a.xml"), "<a/>");
+        File.WriteAllText(Path.Combine(metrics, "refused.xml"), "<r/>");
+        File.WriteAllText(Path.Combine(metrics, "b.txt"), "not a metric");
+        var destination = new Destination();
+        var uploader = new EldaRel.MetricsUploader(m_host.Coordinator, destination);
+        ((System.Timers.Timer)typeof(EldaRel.MetricsUploader).GetField("m_timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(uploader)).Interval = 100;
+        try
+        {
+            m_host.Coordinator.SetCipValue(true);
+            UploaderHost.WaitFor(() => !File.Exists(Path.Combine(metrics, "a.xml")));
+            Thread.Sleep(300);
+            lock (destination.Received) Assert.Equal("a.xml:<a/>", destination.Received.Distinct().Single());
+            Assert.True(File.Exists(Path.Combine(metrics, "refused.xml")));
+            Assert.True(File.Exists(Path.Combine(metrics, "b.txt")));
+
+            m_host.Coordinator.SetCipValue(false);
+            UploaderHost.WaitFor(() => !Directory.Exists(metrics));
+        }
+        finally { uploader.CancelMetricsUploader(); }
+    }
+
+    class Spooler : DorleRa.IWinSpoolInterop
+    {
+        public DorleRa.PrinterInfo2[] EnumPrinters()
+        {
+            return new[]
+            {
+                Printer("Direct", "HP Designjet T120", "USB001", 0),
+                Printer("Legacy new", "HP Designjet T1300 HPGL2", "IP_1", 0),
+                Printer("Legacy old", "HP Designjet T2300 HPGL2", "IP_2", 0),
+                Printer("Shared on monitor", "HP Designjet T520 24in", "DJ_1", 0x8),
+                Printer("Other", "Laser 9", "USB002", 0)
+            };
+        }
+
+        static DorleRa.PrinterInfo2 Printer(string name, string driver, string port, uint attributes)
+        {
+            return new DorleRa.PrinterInfo2 { pPrinterName = name, pDriverName = driver, pPortName = port, Attributes = attributes };
+        }
+
+        public DorleRa.PortInfo2[] GetInstalledPorts()
+        {
+            return new[] { new DorleRa.PortInfo2 { pPortName = "DJ_1", pMonitorName = "HP Designjet Port Monitor" } };
+        }
+
+        public DorleRa.DRIVER_INFO_6 GetPrinterDriver(string printerName)
+        {
+            // 61.123.2514.1 is newer than the legacy drivers' minimum, 61.123.2514.0 is not.
+            ulong version = (61UL << 48) | (123UL << 32) | (2514UL << 16);
+            return new DorleRa.DRIVER_INFO_6 { dwlDriverVersion = printerName == "Legacy new" ? version + 1 : version };
+        }
+    }
+
+    [Fact]
+    public void GalvarexPrinters_SplitsSupportedPrintersToConnectAndToDisconnect()
+    {
+        var printers = new DorleRa.GalvarexPrinters(new Spooler());
+        Assert.Equal(new[] { "Direct", "Legacy new" }, printers.EnumConnectingPrinters());
+        Assert.Equal(new[] { "Shared on monitor" }, printers.EnumDisconnectingPrinters());
+    }
+}
