@@ -81,6 +81,11 @@ sealed class UploaderHost : IDisposable
     /// </summary>
     public void Start()
     {
+        OutsideTestContext(StartUploader);
+    }
+
+    void StartUploader()
+    {
         Coordinator = new Coordinator();
         Coordinator.SetWebApi(new WebApiCommander());
         string userName, userId, token;
@@ -102,18 +107,23 @@ sealed class UploaderHost : IDisposable
             key.SetValue(name, value, RegistryValueKind.DWord);
     }
 
-    /// <summary>
-    /// Runs a worker outside the test's synchronization context, which would wait for the worker's
-    /// end before the test ends.
-    /// </summary>
     public T Run<T>(T worker) where T : InterfaceWorker
     {
         m_workers.Add(worker);
+        OutsideTestContext(worker.Run);
+        return worker;
+    }
+
+    /// <summary>
+    /// The uploader's background workers would make the test's synchronization context wait for
+    /// their end before the test ends.
+    /// </summary>
+    public static void OutsideTestContext(Action action)
+    {
         SynchronizationContext test = SynchronizationContext.Current;
         SynchronizationContext.SetSynchronizationContext(null);
-        worker.Run();
-        SynchronizationContext.SetSynchronizationContext(test);
-        return worker;
+        try { action(); }
+        finally { SynchronizationContext.SetSynchronizationContext(test); }
     }
 
     public Status SignIn(string user, string password, bool sessionExpires = false)
@@ -234,13 +244,14 @@ public class Part007Tests : IDisposable
         Assert.Equal(new[] { Upload.Pending, Upload.InProgress, Upload.InProgress, Upload.Completed, Upload.Completed, Upload.Stored }, statuses.ToArray());
         Assert.True(progress >= new FileInfo(package).Length);
 
-        // The binary download of the generic web API requests gives the upload back. Its worker
-        // reads with continuations that would wait for the test's synchronization context.
+        // The binary download of the generic web API requests gives the upload back.
         var service = new EldaRel.UploaderService();
-        SynchronizationContext.SetSynchronizationContext(null);
-        service.Account_WebAPIBinaryRequest("<request type='GET'><uri><userUUID /><command>downloadJob</command></uri><fields><sessionToken /><custom key='jobId' value='" + fileUuid + "' /></fields></request>");
-        string result;
-        service.Account_WebAPIBinaryDownload(out result);
+        string result = null;
+        UploaderHost.OutsideTestContext(() =>
+        {
+            service.Account_WebAPIBinaryRequest("<request type='GET'><uri><userUUID /><command>downloadJob</command></uri><fields><sessionToken /><custom key='jobId' value='" + fileUuid + "' /></fields></request>");
+            service.Account_WebAPIBinaryDownload(out result);
+        });
         XElement download = XElement.Parse(result);
         string downloaded = (string)download.Element("file");
         Assert.EndsWith(".pkg", (string)download.Element("originalFileName"));

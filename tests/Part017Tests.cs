@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using ObvaTo;
+using Xunit;
+
+public class Part017Tests : IDisposable
+{
+    readonly UploaderHost m_host = new UploaderHost();
+
+    public void Dispose() { m_host.Dispose(); }
+
+    [Fact]
+    public void TracesWindow_ShowsTheRequestsWhenTracesAreOn()
+    {
+        UploaderHost.SetSetting("traces", 1);
+        try { m_host.Start(); }
+        finally { UploaderHost.SetSetting("traces", 0); }
+        Form window = Application.OpenForms.Cast<Form>().Single(f => f.Name == "TracesWindow");
+        try
+        {
+            Assert.True(window.Visible);
+            m_host.SignIn("ann@example.com", "s3cret");
+            string traces = (string)window.Invoke((Func<string>)(() => window.Controls["textBoxTraces"].Text));
+            Assert.Contains("POST http://" + m_host.ServiceUri + "/heleni/login", traces);
+            Assert.Contains("password=******", traces);
+            Assert.DoesNotContain("s3cret", traces);
+            Assert.Contains("<entry key=\"userid\">u1</entry>", traces);
+        }
+        // Closing it only minimizes it, as for the user.
+        finally { window.Invoke((Action)window.Dispose); }
+    }
+
+    [Fact]
+    public void AnnounceUpload_WithoutASessionOrWithOneTheServerEnded_IsRefused()
+    {
+        // The server checks the session before it reads the announce package.
+        string announce = UploaderHost.Package("Plan", 100);
+        var commander = new WebApiCommander();
+        WebApiCommander.TaskCompletion completion;
+        Assert.False(commander.AnnounceUpload(announce, out completion));
+        Assert.Equal(WebApiCommander.TaskCompletion.ServiceNotAvailable, completion);
+
+        commander.RestoreSession("u1", "ended");
+        Assert.False(commander.AnnounceUpload(announce, out completion));
+        Assert.Equal(WebApiCommander.TaskCompletion.SessionExpired, completion);
+    }
+}
