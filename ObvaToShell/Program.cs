@@ -43,11 +43,11 @@ namespace ObvaToShell
                 if (Pending(ref status, ref command))
                 {
                     string[] param = new string[0];
-                    m_IPC.GetParams(ref param);
                     string answer = null;
                     bool done;
                     try
                     {
+                        m_IPC.GetParams(ref param);
                         done = Serve(command, param, ref answer);
                     }
                     catch (Exception e)
@@ -136,8 +136,9 @@ namespace ObvaToShell
                     return true;
 
                 case "Upload.Execute.Progress":
+                    // The bytes sent include the request's own parts beside the file: 100 is all.
                     long sent = m_Commander.GetUploadProgress();
-                    answer = (m_UploadSize == 0 ? 100 : sent * 100 / m_UploadSize).ToString(CultureInfo.InvariantCulture);
+                    answer = (m_UploadSize == 0 ? 100 : Math.Min(100, sent * 100 / m_UploadSize)).ToString(CultureInfo.InvariantCulture);
                     return true;
 
                 case "Upload.Execute.Result":

@@ -340,8 +340,9 @@ namespace ServiceRestApi
             // Cancel the http communication
             m_webApi.CancelFilePost();
 
-            // Wait until the upload progress is reset
-            while (m_webApi.UploadProgress != 0)
+            // Wait until the upload has stopped, cut short or, when the cancel came after the
+            // last bytes, done
+            while (m_uploadInProgress)
             {
                 System.Threading.Thread.Sleep(10);
             }

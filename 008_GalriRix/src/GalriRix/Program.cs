@@ -72,29 +72,25 @@ namespace GalriRix
         private static bool ProgramAlreadyRunning()
         {
             var proc = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
-            // Mono names every other managed process after the runtime; those that have loaded
-            // this program are copies of it too.
-            var copiesUnderMono = Array.FindAll(Process.GetProcessesByName("mono-sgen"), p => HasLoaded(p, Definitions.ThisProcessName + ".exe"));
+            // Mono names every other managed process after the runtime; those whose command line
+            // runs this program are copies of it too.
+            var copiesUnderMono = Array.FindAll(Process.GetProcessesByName("mono-sgen"), p => RunsThisProgram(p.Id));
             return (proc.Length + copiesUnderMono.Length > 1);
         }
 
-        private static bool HasLoaded(Process process, string moduleName)
+        private static bool RunsThisProgram(int processId)
         {
             try
             {
-                foreach (ProcessModule module in process.Modules)
-                {
-                    if (string.Equals(module.ModuleName, moduleName, StringComparison.OrdinalIgnoreCase))
-                    {
-                        return true;
-                    }
-                }
+                // The runtime's command line: its options, then the program's file and arguments.
+                string[] args = File.ReadAllText("/proc/" + processId + "/cmdline").Split('\0');
+                return Array.Exists(args, arg => arg.EndsWith(Definitions.ThisProcessName + ".exe", StringComparison.OrdinalIgnoreCase));
             }
             catch (Exception)
             {
-                // A process that has ended or belongs to another user is not a copy we can see.
+                // A process that has ended is no copy.
+                return false;
             }
-            return false;
         }
 
         private static void SystemEvents_SessionEnding(object sender, Microsoft.Win32.SessionEndingEventArgs e)

@@ -81,10 +81,16 @@ namespace SyveLor
 			if (l_Rk != null)
 			{
                  object value = l_Rk.GetValue(m_IPCStatusValue);
-                 // Closed before the cast: under Mono a key left open keeps the values this process
-                 // read, so a read that caught the other process's write half done would never
-                 // see a later write.
                  l_Rk.Close();
+                 // Under Mono each key is a file that the other process rewrites: a read that
+                 // catches it half written misses the value, so it is read again.
+                 for (int nRetries = 10; value == null && nRetries > 0; nRetries--)
+                 {
+                     System.Threading.Thread.Sleep(10);
+                     l_Rk = m_Rk.OpenSubKey(m_IPCKeyPath);
+                     value = l_Rk.GetValue(m_IPCStatusValue);
+                     l_Rk.Close();
+                 }
                  // The unboxing cast throws if the Status value is missing or is not a DWord.
                  status = (int) value;
                  bResult = true;
