@@ -80,9 +80,19 @@ namespace SyveLor
 			RegistryKey l_Rk = m_Rk.OpenSubKey(m_IPCKeyPath);
 			if (l_Rk != null)
 			{
-                 // The unboxing cast throws if the Status value is missing or is not a DWord.
-                 status = (int) l_Rk.GetValue(m_IPCStatusValue);
+                 object value = l_Rk.GetValue(m_IPCStatusValue);
                  l_Rk.Close();
+                 // Under Mono each key is a file that the other process rewrites: a read that
+                 // catches it half written misses the value, so it is read again.
+                 for (int nRetries = 10; value == null && nRetries > 0; nRetries--)
+                 {
+                     System.Threading.Thread.Sleep(10);
+                     l_Rk = m_Rk.OpenSubKey(m_IPCKeyPath);
+                     value = l_Rk.GetValue(m_IPCStatusValue);
+                     l_Rk.Close();
+                 }
+                 // The unboxing cast throws if the Status value is missing or is not a DWord.
+                 status = (int) value;
                  bResult = true;
 			}
 			return bResult;
