@@ -244,8 +244,9 @@ public class Part002Tests
             // Cancelling drops what is queued behind the running task.
             depleted.Reset();
             rendered.Clear();
+            string big = Pdf(40);
             for (int i = 10; i < 20; i++)
-                appData.SendRenderJob(Pdf(40), i);
+                appData.SendRenderJob(big, i);
             appData.CancelPendingTasks();
             Assert.True(depleted.WaitOne(20000));
             Assert.True(rendered.Count < 10);

@@ -56,7 +56,7 @@ sealed class UploaderHost : IDisposable
 
     public UploaderHost(bool http = true)
     {
-        if (Directory.Exists(Storage)) Directory.Delete(Storage, true);
+        DeleteStorage();
         string cloud = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(cloud);
         File.WriteAllText(Path.Combine(cloud, "users.xml"), Users);
@@ -76,6 +76,18 @@ sealed class UploaderHost : IDisposable
     }
 
     /// <summary>
+    /// The workers of the last test may still be ending, and writing there.
+    /// </summary>
+    public static void DeleteStorage()
+    {
+        for (int attempt = 0; Directory.Exists(Storage); attempt++)
+        {
+            try { Directory.Delete(Storage, true); }
+            catch (IOException) when (attempt < 20) { Thread.Sleep(250); }
+        }
+    }
+
+    /// <summary>
     /// A start of the uploader: a new coordinator and web API, the session of the last start
     /// restored from the registry, the account worker running.
     /// </summary>
@@ -86,6 +98,7 @@ sealed class UploaderHost : IDisposable
 
     void StartUploader()
     {
+        StopWorkers();
         Coordinator = new Coordinator();
         Coordinator.SetWebApi(new WebApiCommander());
         string userName, userId, token;
@@ -170,9 +183,19 @@ sealed class UploaderHost : IDisposable
         return file;
     }
 
-    public void Dispose()
+    /// <summary>
+    /// The uploader of the last start ends: its workers end their current pass.
+    /// </summary>
+    void StopWorkers()
     {
         foreach (InterfaceWorker worker in m_workers) worker.Stop();
+        foreach (InterfaceWorker worker in m_workers) WaitFor(() => !worker.Running);
+        m_workers.Clear();
+    }
+
+    public void Dispose()
+    {
+        StopWorkers();
         m_server.Stop();
         Environment.CurrentDirectory = m_directory;
     }

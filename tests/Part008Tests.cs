@@ -24,7 +24,7 @@ using Upload = CyriZo::SyveLor.Coordinator.UploadStatus;
 sealed class CyriZoRun : IDisposable
 {
     public static readonly string Folder = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(CyriZoRun).Assembly.Location), "../../../../008_GalriRix/bin/Debug/net48"));
-    public static readonly string Storage = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "HPrintJobsStorage");
+    public static readonly string Storage = UploaderHost.Storage;
     public readonly CloudServer.Server Server;
     public readonly StringWriter ServerLog = new StringWriter();
     public Coordinator Coordinator = new Coordinator();
@@ -38,7 +38,7 @@ sealed class CyriZoRun : IDisposable
 
     public CyriZoRun()
     {
-        if (Directory.Exists(Storage)) Directory.Delete(Storage, true);
+        UploaderHost.DeleteStorage();
         Registry.CurrentUser.DeleteSubKeyTree(@"Software\Fabrikam", false);
         string cloud = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(cloud);
@@ -314,6 +314,7 @@ public class Part008Tests
     [Fact]
     public void PackageViewer_ListsPendingAndUploaded_DeletesTheCurrentOrAll()
     {
+        UploaderHost.DeleteStorage();
         Directory.CreateDirectory(Path.Combine(CyriZoRun.Storage, "Uploaded"));
         foreach (string name in new[] { "one", "two", "three" })
         {

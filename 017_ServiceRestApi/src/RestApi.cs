@@ -340,9 +340,9 @@ namespace ServiceRestApi
             // Cancel the http communication
             m_webApi.CancelFilePost();
 
-            // Wait until the upload has stopped, cut short or, when the cancel came after the
-            // last bytes, done
-            while (m_uploadInProgress)
+            // Wait until the upload progress is reset, or the upload is over when the cancel came
+            // after its last bytes
+            while (m_webApi.UploadProgress != 0 && m_uploadInProgress)
             {
                 System.Threading.Thread.Sleep(10);
             }
