@@ -230,13 +230,14 @@ public class Part002Tests
             appData.onQueueDepletedEventHandler += () => depleted.Set();
 
             // A missing file is a render error; an unknown printer a printing error.
+            // The queue may run dry between the two, so the test waits for the jobs themselves.
             appData.SendRenderJob(Path.Combine(Path.GetTempPath(), "none.pdf"), 1);
             appData.SendRenderJob(Pdf(1), 2);
-            Assert.True(depleted.WaitOne(20000));
-            depleted.Reset();
+            UploaderHost.WaitFor(() => rendered.Count == 1 && events.Count == 1);
             appData.SendPrintJob(rendered[0], "Nobody", false, rendered[0].PageList, null, RollSelectionW.UnspecifiedRoll, false);
-            Assert.True(depleted.WaitOne(20000));
+            UploaderHost.WaitFor(() => events.Count == 3);
             Assert.Equal(new[] { "error 1 False", "error 2 True", "printed False" }, events);
+            Thread.Sleep(500);
 
             // A job the engine did not render cannot be printed.
             Assert.False(appData.SendPrintJob(null, "Plotter", false, new List<PageWrapper>(), null, RollSelectionW.UnspecifiedRoll, false));

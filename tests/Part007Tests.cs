@@ -226,7 +226,9 @@ public class Part007Tests : IDisposable
 
         new EldaRel.UploaderService().Account_SignOut();
         UploaderHost.WaitFor(() => m_host.Coordinator.GetUserSessionStatus() == Status.SignOutSucess && !m_host.Coordinator.IsUserLogged());
-        Assert.False(ConfigRegistry.GetCurrentSession(out user, out userId, out token));
+        // The kept session is deleted last.
+        string keptUser, keptId, keptToken;
+        UploaderHost.WaitFor(() => !ConfigRegistry.GetCurrentSession(out keptUser, out keptId, out keptToken));
         var stale = new WebApiCommander(new ServiceRestApi.RestApi(m_host.ServiceUri, new ServiceRestApi.WebApi("", false, "", null), true));
         stale.RestoreSession(userId, token);
         Assert.False(stale.GetContactList(out contacts, out completion));

@@ -61,7 +61,7 @@ public class Part012Tests
         string text = null;
         EventHandler dismiss = (s, e) =>
         {
-            foreach (Form f in Application.OpenForms)
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm"))
             {
                 text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
                 f.Close();

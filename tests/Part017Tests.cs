@@ -16,6 +16,7 @@ public class Part017Tests : IDisposable
         UploaderHost.SetSetting("traces", 1);
         try { m_host.Start(); }
         finally { UploaderHost.SetSetting("traces", 0); }
+        UploaderHost.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Name == "TracesWindow"));
         Form window = Application.OpenForms.Cast<Form>().Single(f => f.Name == "TracesWindow");
         try
         {
