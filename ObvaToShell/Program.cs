@@ -28,6 +28,8 @@ namespace ObvaToShell
         // The web-API client gives the uploaded file's id only when it completes the upload, so
         // Upload.Execute.Result completes it and Upload.Complete answers with that outcome.
         static bool m_Completed;
+        // The signed-in session, kept when SetUri or SetProxy replaces the web-API client.
+        static string m_UserId, m_SessionId;
 
         static void Main()
         {
@@ -99,12 +101,12 @@ namespace ObvaToShell
                 case "SetUri":
                     // The server the uploader names becomes the web-API client's server.
                     ConfigRegistry.SetDefaultServiceUri(param[0]);
-                    m_Commander = new WebApiCommander();
+                    Renew();
                     return true;
 
                 case "SetProxy":
                     // The client reads the proxy settings when it is made.
-                    m_Commander = new WebApiCommander();
+                    Renew();
                     return true;
 
                 case "SetCertificate":
@@ -114,6 +116,11 @@ namespace ObvaToShell
                 case "Autenticate":
                     string sessionToken, userId;
                     success = m_Commander.Autenticate(param[0], param[1], false, out sessionToken, out userId, out completion);
+                    if (success)
+                    {
+                        m_UserId = userId;
+                        m_SessionId = sessionToken;
+                    }
                     answer = Map("status", success ? "1" : "0", "sessionid", sessionToken, "userid", userId);
                     return success || IsRefusal(completion);
 
@@ -166,6 +173,15 @@ namespace ObvaToShell
                     return success;
             }
             return false;
+        }
+
+        static void Renew()
+        {
+            m_Commander = new WebApiCommander();
+            if (m_UserId != null)
+            {
+                m_Commander.RestoreSession(m_UserId, m_SessionId);
+            }
         }
 
         /// <summary>

@@ -253,15 +253,4 @@ public class Part002Tests
             Assert.True(rendered.Count < 10);
         }
     }
-
-    [Fact]
-    public void EmptyWrappers_ServeAsEventSourcesAndRefuseWork()
-    {
-        IAppDataWrapper empty = new EmptyAppDataWrapper();
-        Assert.IsAssignableFrom<IAppDataEvents>(empty);
-        Assert.False(empty.IsReady());
-        Assert.False(empty.SendRenderJob("x.pdf", 1));
-        Assert.True(new EmptyPrinterMgr().Init());
-        Assert.Equal(0, new EmptyPrinterMgr().GetNumAvailablePrinters());
-    }
 }

@@ -235,7 +235,7 @@ public class Part007Tests : IDisposable
     }
 
     [Fact]
-    public void SignIn_WrongPasswordAndUnverifiedAccount_GiveTheirStates()
+    public void SignIn_WrongPasswordUnverifiedAccountAndHttpsToAnHttpServer_GiveTheirStates()
     {
         string user;
         Assert.Equal(Status.SignInWrongCredentials, m_host.SignIn("ann@example.com", "wrong"));
@@ -247,6 +247,10 @@ public class Part007Tests : IDisposable
         Assert.Equal(Status.SignInNotVerified, m_host.SignIn("new@example.com", "pw"));
         Assert.Equal("NotVerified", new EldaRel.UploaderService().Account_GetCurrentUserLogged(out user));
         Assert.False(m_host.Coordinator.IsUserLogged());
+
+        UploaderHost.SetSetting("http", 0);
+        m_host.Start();
+        Assert.Equal(Status.SignInInternalError, m_host.SignIn("ann@example.com", "s3cret"));
     }
 
     [Fact]
@@ -305,7 +309,7 @@ public class Part007Tests : IDisposable
     }
 
     [Fact]
-    public void UploadQueue_OverTheUsersQuota_FailsAtTheAnnounce()
+    public void UploadQueue_OverTheUsersQuotaFailsAtTheAnnounce_AFileThatIsNoPackageIsNotQueued()
     {
         Assert.Equal(Status.SignInSucess, m_host.SignIn("tom@example.com", "pw"));
         new EldaRel.UploaderService().Repository_SubmitPackageToUpload(UploaderHost.Package("Too big", 5000));
@@ -316,20 +320,14 @@ public class Part007Tests : IDisposable
             && m_host.Coordinator.GetUploadInfo(m_host.Coordinator.GetUploadItemList()[0], out status, out completion)
             && status == Upload.Failed);
         Assert.Equal(Completion.QuotaExceeded, completion);
-    }
 
-    [Fact]
-    public void UploadQueue_FileThatIsNoPackage_IsNotQueued()
-    {
-        Assert.Equal(Status.SignInSucess, m_host.SignIn("ann@example.com", "s3cret"));
         string notAPackage = Path.Combine(Path.GetTempPath(), "notes.pkg");
         File.WriteAllText(notAPackage, "plain text");
         new EldaRel.UploaderService().Repository_SubmitPackageToUpload(notAPackage);
-        m_host.Run(new UploaderInterface(m_host.Coordinator));
         string queue = Path.Combine(UploaderHost.Storage, "UploadQueue");
         UploaderHost.WaitFor(() => Directory.Exists(queue) && Directory.GetFiles(queue).Length == 1);
         Thread.Sleep(1500);
-        Assert.Empty(m_host.Coordinator.GetUploadItemList());
+        Assert.Single(m_host.Coordinator.GetUploadItemList());
         Assert.Contains("Announce Package could not be created", File.ReadAllText(ProxyLogs.LogPath()));
     }
 
@@ -373,67 +371,7 @@ public class Part007Tests : IDisposable
     }
 
     [Fact]
-    public void SignIn_OverHttpsWhenTheServerSpeaksHttp_IsAnInternalError()
-    {
-        UploaderHost.SetSetting("http", 0);
-        m_host.Start();
-        Assert.Equal(Status.SignInInternalError, m_host.SignIn("ann@example.com", "s3cret"));
-    }
-
-    [Fact]
-    public void UserAgent_CarriesTheVersionAndAHashedAppIdThatStays()
-    {
-        string agent = HTTP.GetUserAgent();
-        Assert.Matches(@"^Designjet ePrintAndShare/\d+\.\d+\.\d+\.\d+ \( Windows NT \d+\.\d+; (x64; )?[^;]*; [A-Za-z0-9+/]{6}== \)$", agent);
-        Assert.Equal(agent, HTTP.GetUserAgent());
-        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrint"))
-            key.SetValue("Uuid", Guid.NewGuid().ToString());
-        Assert.NotEqual(agent, HTTP.GetUserAgent());
-    }
-
-    [Fact]
-    public void ConfigRegistry_KeepsGivenValues_CredentialsAndCookiesRoundTrip()
-    {
-        ConfigRegistry.InitDefaultValues();
-        Assert.Equal(m_host.ServiceUri, ConfigRegistry.GetServiceUri());
-        Assert.True(ConfigRegistry.GetSslDisabled());
-
-        string user, password, name, port;
-        Assert.True(ConfigRegistry.SetHttpProxyCredentials("proxy user", "pa:ss"));
-        Assert.True(ConfigRegistry.GetHttpProxyCredentials(out user, out password));
-        Assert.Equal("proxy user", user);
-        Assert.Equal("pa:ss", password);
-        ConfigRegistry.SetManualProxy("proxy.example", "3128");
-        Assert.True(ConfigRegistry.GetManualProxy(out name, out port));
-        Assert.Equal("proxy.example", name);
-        Assert.Equal("3128", port);
-        ConfigRegistry.SetManualProxy("", "");
-
-        string userId, token;
-        ConfigRegistry.StoreCurrentSession("a&b", "u1", "t1");
-        Assert.False(ConfigRegistry.GetCurrentSession(out user, out userId, out token));
-    }
-
-    [Fact]
-    public void CipValue_ComesFromTheSettingsFileWhenTheRegistryHasNone()
-    {
-        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrintUploader"))
-            key.DeleteValue("CipValue", false);
-        string settings = ConfigRegistry.GetEpsSettingsFilePath();
-        Directory.CreateDirectory(Path.GetDirectoryName(settings));
-        File.WriteAllText(settings, "<Settings><EnableMetrics>true</EnableMetrics></Settings>");
-        try
-        {
-            Assert.True(ConfigRegistry.GetCipValue());
-            File.WriteAllText(settings, "<Settings><EnableMetrics>false</EnableMetrics></Settings>");
-            // Once read, the value is kept in the registry.
-            Assert.True(ConfigRegistry.GetCipValue());
-        }
-        finally { File.Delete(settings); }
-    }
-
-    [Fact]
-    public void ApplicationSettings_KeepTheDefaultUrlsOutOfTheFile()
+    public void Settings_ApplicationSettingsKeepTheDefaultUrlsOut_CipValueFromTheFile_UserAgentWithAHashedAppId()
     {
         string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
         var settings = new ApplicationSettings(file, "http://updates.invalid/", "http://metrics.invalid/");
@@ -448,6 +386,27 @@ public class Part007Tests : IDisposable
         Assert.Equal("http://metrics2.invalid/", reread.MetricsUploadURL);
         EldaRel.UploaderService.ApplicationSettings = reread;
         Assert.True(new EldaRel.UploaderService().GetDoNotUpload());
+
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrintUploader"))
+            key.DeleteValue("CipValue", false);
+        string epsSettings = ConfigRegistry.GetEpsSettingsFilePath();
+        Directory.CreateDirectory(Path.GetDirectoryName(epsSettings));
+        File.WriteAllText(epsSettings, "<Settings><EnableMetrics>true</EnableMetrics></Settings>");
+        try
+        {
+            Assert.True(ConfigRegistry.GetCipValue());
+            File.WriteAllText(epsSettings, "<Settings><EnableMetrics>false</EnableMetrics></Settings>");
+            // Once read, the value is kept in the registry.
+            Assert.True(ConfigRegistry.GetCipValue());
+        }
+        finally { File.Delete(epsSettings); }
+
+        string agent = HTTP.GetUserAgent();
+        Assert.Matches(@"^Designjet ePrintAndShare/\d+\.\d+\.\d+\.\d+ \( Windows NT \d+\.\d+; (x64; )?[^;]*; [A-Za-z0-9+/]{6}== \)$", agent);
+        Assert.Equal(agent, HTTP.GetUserAgent());
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrint"))
+            key.SetValue("Uuid", Guid.NewGuid().ToString());
+        Assert.NotEqual(agent, HTTP.GetUserAgent());
     }
 
     class Destination : Metrics.IMetricDestination

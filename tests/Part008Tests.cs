@@ -357,6 +357,11 @@ public class Part008Tests
 
             string contacts = Path.Combine(CyriZoRun.Storage, @"Contacts/contacts.xml");
             File.Delete(contacts);
+            // A network change makes the uploader hand the helper the proxy settings again.
+            CyriZo::WebAPIClient.WebAPICommander webApi = null;
+            Assert.True(run.Coordinator.GetWebAPI(ref webApi));
+            Assert.True(webApi.SetProxy());
+            run.Coordinator.ReleaseWebAPI();
             Thread.Sleep(16000);
             run.Peer("AccountIPC", "QueryForContacts", out status);
             Assert.Equal(1, status);

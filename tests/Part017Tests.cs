@@ -33,17 +33,18 @@ public class Part017Tests : IDisposable
     }
 
     [Fact]
-    public void AnnounceUpload_WithoutASessionOrWithOneTheServerEnded_IsRefused()
+    public void CancelUpload_AfterTheUploadEndedByItself_LeavesTheNextUploadGoing()
     {
-        // The server checks the session before it reads the announce package.
-        string announce = UploaderHost.Package("Plan", 100);
         var commander = new WebApiCommander();
+        string session, user;
         WebApiCommander.TaskCompletion completion;
-        Assert.False(commander.AnnounceUpload(announce, out completion));
-        Assert.Equal(WebApiCommander.TaskCompletion.ServiceNotAvailable, completion);
+        Assert.True(commander.Autenticate("ann@example.com", "s3cret", false, out session, out user, out completion));
+        Assert.True(commander.AnnounceUpload(UploaderHost.Package("Plan", 100), out completion));
+        commander.StartUpload(UploaderHost.Package("Plan", 100), false);
+        Assert.True(commander.UploadSucessfull());
+        commander.CancelUpload(out completion);
 
-        commander.RestoreSession("u1", "ended");
-        Assert.False(commander.AnnounceUpload(announce, out completion));
-        Assert.Equal(WebApiCommander.TaskCompletion.SessionExpired, completion);
+        // The next package in the queue is announced in full.
+        Assert.True(commander.AnnounceUpload(UploaderHost.Package("Next", 100), out completion), completion.ToString());
     }
 }

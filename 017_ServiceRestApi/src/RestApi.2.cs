@@ -38,6 +38,7 @@ namespace ServiceRestApi
         XmlDocument SimplePost(string url, Dictionary<string, string> header, Dictionary<string, bool> displayParamValue);
         XmlDocument FilePost(string url, Dictionary<string, string> header, string fileParam, string fileName);
         void CancelFilePost();
+        void ClearCancelFilePost();
         long UploadProgress { get; set; }
         XmlDocument XmlGet(string url);
         void BinaryGet(string url, ref string outputFile, ref string downloadedFile);
@@ -238,6 +239,11 @@ namespace ServiceRestApi
         public void CancelFilePost()
         {
             m_cancelUploadRequested = true;
+        }
+
+        public void ClearCancelFilePost()
+        {
+            m_cancelUploadRequested = false;
         }
 
         public long UploadProgress

@@ -346,6 +346,12 @@ namespace ServiceRestApi
             {
                 System.Threading.Thread.Sleep(10);
             }
+            // An upload that ended by itself kept its progress and never saw the request: it must
+            // not abort the next post.
+            if (m_webApi.UploadProgress != 0)
+            {
+                m_webApi.ClearCancelFilePost();
+            }
 
             // Build up post fields
             Dictionary<string, string> postFields = new Dictionary<string, string>();

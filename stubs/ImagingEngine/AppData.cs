@@ -210,7 +210,8 @@ namespace HPIP
         /// <summary>
         /// The job type (the wrapper's JobType numbering) from the file's first bytes, and its
         /// pages: a PDF's pages with the first MediaBox as their size, a TIFF's frames or a JPEG
-        /// with their size from pixels and dpi, one page of unknown size for HP-GL/2.
+        /// with their size from pixels and dpi, one page of unknown size for HP-GL/2 (also behind
+        /// UEL and PJL).
         /// </summary>
         static int Analyse(string fileName, byte[] bytes, IJob.Data job)
         {
@@ -243,7 +244,9 @@ namespace HPIP
                 }
                 return bytes[0] == 0xFF ? 7 : 6;
             }
-            if (head.TrimStart().StartsWith("IN") || head.StartsWith("\x1b%-1B") || head.StartsWith("\x1b" + "E"))
+            // HP-GL/2 as plotter drivers wrap it: UEL, then PJL that enters the language.
+            bool pjlHpgl = head.StartsWith("\x1b%-12345X") && Regex.IsMatch(Encoding.ASCII.GetString(bytes, 0, Math.Min(bytes.Length, 4096)), @"@PJL\s+ENTER\s+LANGUAGE\s*=\s*HPGL2", RegexOptions.IgnoreCase);
+            if (head.TrimStart().StartsWith("IN") || head.StartsWith("\x1b%-1B") || head.StartsWith("\x1b" + "E") || pjlHpgl)
             {
                 job.pages.Add(new PageInfo { dpiX = 600, dpiY = 600 });
                 return 1;

@@ -355,6 +355,8 @@ namespace GalriRix
                 // Stop the timer before Close so no further tick polls the coordinator after the
                 // workers have been stopped.
                 timerWatch.Stop();
+                // Hide the tray icon first: left visible, its finalizer runs after the display is gone.
+                DaldeMexUploadTrayIcon.Visible = false;
                 // Close() reports CloseReason.UserClosing, so the form closes only if
                 // m_bShuttingDown is true. Otherwise FormClosing cancels it and just hides the
                 // window.
