@@ -1,4 +1,3 @@
-using CaltaDor;
 using SolvoDex.Controllers;
 
 namespace SolvoDex.Model

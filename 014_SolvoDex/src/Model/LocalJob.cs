@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Diagnostics;
-using HeleniEvent;
+using static SolvoDex.Model.HeleniEvent;
+using ColorSpaceType = SolvoDex.Utils.CordobaPrintTicket.ColorSpaceType;
+using RenderModeType = SolvoDex.Utils.CordobaPrintTicket.RenderModeType;
 
 using AppDataWrapperNS;
 
@@ -328,7 +330,7 @@ namespace SolvoDex.Model
 		protected WrapperJob m_wrapperJob;		// hold the analyzed job for future print requests initiated via the client GUI
 
 		public LocalJob(string jobDisplayName, string jobFilePath, string thumbnailPath,
-										bool bDeleteAfterPrinting, string invokingApplication, TALREVIALink talrevia, IProxy proxy)
+										bool bDeleteAfterPrinting, string invokingApplication, HPIPLink talrevia, IProxy proxy)
 												: base(jobDisplayName, jobFilePath, thumbnailPath,
 												bDeleteAfterPrinting, invokingApplication, talrevia, proxy)
 		{

@@ -28,11 +28,11 @@ namespace SolvoDex.Model
 		}
 
 		/// <summary>
-		/// Any PaperLengthUnits value other than MM is treated as inches.
+		/// Any WPaperLengthUnits value other than MM is treated as inches.
 		/// </summary>
-		public void Value(double value, PaperLengthUnits unit)
+		public void Value(double value, AppDataWrapperNS.WPaperLengthUnits unit)
 		{
-			var magUnit = unit == PaperLengthUnits.MM ? Unit.Standard.MM : Unit.Standard.INCH;
+			var magUnit = unit == AppDataWrapperNS.WPaperLengthUnits.MM ? Unit.Standard.MM : Unit.Standard.INCH;
 			MM = Unit.Convert(value, magUnit, Unit.Standard.MM);
 			Inch = Unit.Convert(value, magUnit, Unit.Standard.INCH);
 		}

@@ -10,7 +10,7 @@ namespace SolvoDex.Model
 		public PaperMargins margins;
 
 		/// <summary>
-		/// Both extents go through the PaperSize conversion, so DOT9600 values end up in
+		/// Both extents go through the PaperSize conversion, so PT9600 values end up in
 		/// millimetres.
 		/// </summary>
 		public MediaSource(AppDataWrapperNS.WMediaSource wms)

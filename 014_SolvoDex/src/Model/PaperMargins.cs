@@ -2,7 +2,7 @@ namespace SolvoDex.Model
 {
 	public class PaperMargins
 	{
-		private PaperLengthUnits units;
+		private AppDataWrapperNS.WPaperLengthUnits units;
 		private double left;
 		private double top;
 		private double right;

@@ -23,7 +23,7 @@ namespace SolvoDex.Model
 		}
 
 		/// <summary>
-		/// Units other than MM, INCH and DOT9600 leave factor 1 and the unit MM.
+		/// Units other than MM, INCH and PT9600 leave factor 1 and the unit MM.
 		/// </summary>
 		public PaperSize(WPaperSize wps)
 		{
@@ -40,9 +40,9 @@ namespace SolvoDex.Model
 					units = Unit.Standard.INCH;
 					factor = 1;
 					break;
-				case WPaperLengthUnits.DOT9600:
+				case WPaperLengthUnits.PT9600:
 					units = Unit.Standard.MM;
-					// DOT9600 is turned into millimetres: 25.4 / 9600 per dot, so 9600 dots give
+					// PT9600 is turned into millimetres: 25.4 / 9600 per dot, so 9600 dots give
 					// 25.4 mm.
 					factor = 0.0026458333333333334;
 					break;

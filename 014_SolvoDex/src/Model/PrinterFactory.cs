@@ -1,7 +1,6 @@
 using System.Windows;
 using SolvoDex.Utils;
 using AppDataWrapperNS;
-using HPrint.PrinterSpecificSupport;
 
 namespace SolvoDex.Model
 {

@@ -5,6 +5,10 @@ namespace SolvoDex.Model
 	/// </summary>
 	public class PrinterMargins
 	{
+		public PrinterMargins()
+		{
+		}
+
 		/// <summary>
 		/// Arguments come in the order top, bottom, left, right, which is not the order of left,
 		/// top, right, bottom.

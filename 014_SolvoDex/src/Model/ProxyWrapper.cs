@@ -1,5 +1,6 @@
 using System;
 using System.ServiceModel;
+using EldaRel;
 using System.ServiceModel.Channels;
 using System.Diagnostics;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 
-using HPC2C;
 using SolvoDex.Utils;
-using HPSNMP_CS_Wrapper;
 
 namespace SolvoDex.Model
 {

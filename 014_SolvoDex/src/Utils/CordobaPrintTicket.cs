@@ -1,4 +1,3 @@
-using CaltaDor;
 using System;
 using System.Globalization;
 using System.Xml.Linq;

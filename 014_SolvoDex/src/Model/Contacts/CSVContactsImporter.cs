@@ -216,7 +216,7 @@ namespace SolvoDex.Model.Contacts
                 string firstName = FirstNameRow < data[i].Length ? data[i][FirstNameRow] : string.Empty;
                 string lastName = LastNameRow < data[i].Length ? data[i][LastNameRow] : string.Empty;
                 string email = EmailRow < data[i].Length ? data[i][EmailRow] : string.Empty;
-                if (EMailValidator.isEmail(email) == true)
+                if (ViewModel.ValidationUtils.isEmail(email) == true)
                 {
                     // Imported contacts get id "0" and an empty second field.
                     HeleniContactWrapper contact = new HeleniContactWrapper("0", string.Empty, email, firstName, lastName);
