@@ -31,8 +31,17 @@ namespace SolvoDex.Model
             lock (m_uploaderServiceResetLock)
             {
                 // Channel creation does not connect; a missing service shows up on the first call.
-                var pipeFactory = new ChannelFactory<IUploaderService>(new NetNamedPipeBinding(), new EndpointAddress("net.pipe://localhost/DesignjetUploadManager"));
-                m_pipeProxy = pipeFactory.CreateChannel();
+                // Where the runtime has no named-pipe channel (Mono), there is no channel either,
+                // and the calls fail the same way.
+                try
+                {
+                    var pipeFactory = new ChannelFactory<IUploaderService>(new NetNamedPipeBinding(), new EndpointAddress("net.pipe://localhost/DesignjetUploadManager"));
+                    m_pipeProxy = pipeFactory.CreateChannel();
+                }
+                catch (InvalidOperationException e)
+                {
+                    Trace.WriteLine("No channel to the uploader: " + e.Message);
+                }
             }
         }
 

@@ -75,7 +75,7 @@ namespace SolvoDex.Model
                 for (int i = 0; i < m_jobs.Count && !m_cancelled; i++)
                 {
                     LocalJob job = (LocalJob)m_jobs[i].Job;
-                    List<PageWrapper> pages = m_jobs[i].PageList.Select(page => page.PageWrapper).ToList();
+                    List<PageWrapper> pages = m_jobs[i].PageList.Select(PageToPrint).ToList();
                     job.State.Print();
                     if (m_appData.SendPrintJob(job.WrapperJob, m_printer.FriendlyName, job.JobSettings.Collate, pages, m_paperOptions,
                                                RollSelection(job.JobSettings.MediaSource), false)
@@ -107,6 +107,18 @@ namespace SolvoDex.Model
         public void Cancel()
         {
             m_cancelled = true;
+        }
+
+        /// <summary>
+        /// The engine prints a page with the settings its page carries: the page's own go there.
+        /// </summary>
+        private static PageWrapper PageToPrint(Page page)
+        {
+            page.PageWrapper.Copies = page.PageSettings.Copies;
+            page.PageWrapper.Quality = page.PageSettings.PrintQuality.Quality;
+            page.PageWrapper.RGBColorMode = page.PageSettings.RGBColorMode.ColorMode;
+            page.PageWrapper.AddCropmarks = page.PageSettings.AddCropmarks;
+            return page.PageWrapper;
         }
 
         private void OnEndPrinting(WrapperJob job, bool isOk)
