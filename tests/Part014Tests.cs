@@ -130,9 +130,11 @@ public class Part014Tests
         Assert.Same(job, model.packageRepository.Packages[0].FindJob(job.JobID));
 
         // A file the engine cannot read stays in analysis.
+        var failed = new ManualResetEvent(false);
+        model.m_hpip.m_pAppData.onJobErrorEventHandler += (j, ok) => failed.Set();
         string missing = Path.Combine(NewFolder(), "gone.pdf");
         Job broken = model.packageRepository.Packages[0].JobRepository.AddNewFile(new InputFile(missing, "gone.pdf", false, InputFile.ScaleMode.AsSpecifiedByFile), "test");
-        Thread.Sleep(500);
+        Assert.True(failed.WaitOne(10000));
         Assert.IsType<JobStateAnalyzing>(broken.State);
         Assert.Empty(broken.JobPages);
     }
