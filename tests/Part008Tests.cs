@@ -169,11 +169,15 @@ sealed class CyriZoRun : IDisposable
             return (string)key.GetValue("Return");
     }
 
+    /// <summary>
+    /// This run's helper, known by its sandbox (HOME): the machine is shared with other runs.
+    /// </summary>
     public static Process Helper()
     {
+        string home = "HOME=" + Environment.GetEnvironmentVariable("HOME") + "\0";
         return Process.GetProcessesByName("mono-sgen").FirstOrDefault(p =>
         {
-            try { return p.Modules.Cast<ProcessModule>().Any(m => m.ModuleName == "ObvaToShell.exe"); }
+            try { return p.Modules.Cast<ProcessModule>().Any(m => m.ModuleName == "ObvaToShell.exe") && File.ReadAllText("/proc/" + p.Id + "/environ").Contains(home); }
             catch (Exception) { return false; }
         });
     }
