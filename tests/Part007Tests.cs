@@ -43,6 +43,8 @@ sealed class UploaderHost : IDisposable
     readonly List<InterfaceWorker> m_workers = new List<InterfaceWorker>();
     public ICoordinator Coordinator;
     public readonly string ServiceUri;
+    public readonly string Cloud = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+    public HPePrintNShareProxyUI.UploaderCore Program;
 
     // xunit runs the tests in an application domain of their own, which has no entry assembly; the
     // user agent reads the version of the program around it. Run once, the stand-in server's exe
@@ -57,14 +59,10 @@ sealed class UploaderHost : IDisposable
     public UploaderHost(bool http = true)
     {
         DeleteStorage();
-        string cloud = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(cloud);
-        File.WriteAllText(Path.Combine(cloud, "users.xml"), Users);
-        var free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        ServiceUri = "127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
-        m_server = new CloudServer.Server(Path.Combine(cloud, "users.xml"), Path.Combine(cloud, "uploads"));
+        Directory.CreateDirectory(Cloud);
+        File.WriteAllText(Path.Combine(Cloud, "users.xml"), Users);
+        ServiceUri = "127.0.0.1:" + FreePort();
+        m_server = new CloudServer.Server(Path.Combine(Cloud, "users.xml"), Path.Combine(Cloud, "uploads"));
         m_server.Start("http://" + ServiceUri + "/");
 
         ConfigRegistry.InitDefaultValues();
@@ -73,6 +71,33 @@ sealed class UploaderHost : IDisposable
         SetSetting("traces", 0);
         ConfigRegistry.DeleteCurrentSession();
         Start();
+    }
+
+    public static int FreePort()
+    {
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        return port;
+    }
+
+    /// <summary>
+    /// A start of the uploader program's core in place of this host's workers, its service at
+    /// an http address of this machine.
+    /// </summary>
+    public void StartProgram(ViewModel.IWindowController controller)
+    {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrintUploader"))
+            key.SetValue("UploaderServiceAddress", "http://127.0.0.1:" + FreePort() + "/DesignjetUploadManager");
+        OutsideTestContext(() =>
+        {
+            StopWorkers();
+            if (Program != null) Program.Stop();
+            Program = new HPePrintNShareProxyUI.UploaderCore();
+            Program.Start(controller);
+            Coordinator = Program.Coordinator;
+        });
     }
 
     /// <summary>
@@ -196,6 +221,7 @@ sealed class UploaderHost : IDisposable
     public void Dispose()
     {
         StopWorkers();
+        if (Program != null) Program.Stop();
         m_server.Stop();
         Environment.CurrentDirectory = m_directory;
     }
@@ -450,81 +476,86 @@ public class Part007Tests : IDisposable
         Assert.True(new EldaRel.UploaderService().GetDoNotUpload());
     }
 
-    class Destination : Metrics.IMetricDestination
+    [Fact]
+    public void Program_ServesTheUploaderServiceToAWcfClient_AndRestoresTheKeptSessionAtTheNextStart()
     {
-        public readonly List<string> Received = new List<string>();
+        m_host.StartProgram(new Controller());
+        var prints = new List<RemotePrintJobStatus>();
+        m_host.Coordinator.RemotePrintJobStatusChanged += (s, e) => { lock (prints) prints.Add(e.Status); };
+        Func<IUploaderService> connect = () => new System.ServiceModel.ChannelFactory<IUploaderService>(
+            ConfigRegistry.GetUploaderServiceBinding(), ConfigRegistry.GetUploaderServiceAddress()).CreateChannel();
+        IUploaderService client = connect();
+        string user = null;
+        client.Account_SignIn("ann@example.com", "wrong");
+        UploaderHost.WaitFor(() => client.Account_GetCurrentUserLogged(out user) == "WrongCredentials");
+        client.Account_SessionSignIn("ann@example.com", "s3cret", false);
+        UploaderHost.WaitFor(() => client.Account_GetCurrentUserLogged(out user) == "Logged");
+        Assert.Equal("ann@example.com", user);
 
-        public bool Send(string fileName, Stream metric)
+        string package = UploaderHost.Package("Site plan", 20000);
+        client.Repository_SubmitPackageToUpload(package);
+        string fileUuid = null;
+        UploaderHost.WaitFor(() => m_host.Coordinator.GetUploadItemList().Length == 1
+            && m_host.Coordinator.GetUploadEventUuid(m_host.Coordinator.GetUploadItemList()[0], out fileUuid) && !string.IsNullOrEmpty(fileUuid));
+        string download = null;
+        UploaderHost.WaitFor(() =>
         {
-            if (fileName == "refused.xml") return false;
-            lock (Received) Received.Add(fileName + ":" + new StreamReader(metric).ReadToEnd());
-            return true;
-        }
+            client.Account_WebAPIBinaryRequest("<request type='GET'><uri><userUUID /><command>downloadJob</command></uri><fields><sessionToken /><custom key='jobId' value='" + fileUuid + "' /></fields></request>");
+            client.Account_WebAPIBinaryDownload(out download);
+            return download.Length > 0;
+        });
+        Assert.Equal(File.ReadAllBytes(package), File.ReadAllBytes((string)XElement.Parse(download).Element("file")));
+
+        client.Repository_PrintJob(UploaderHost.Package("Elevation", 20000), "p1", "<ticket><copies>1</copies></ticket>");
+        UploaderHost.WaitFor(() => { lock (prints) return prints.Contains(RemotePrintJobStatus.Completed); }, 60);
+        string contacts;
+        client.Account_WebAPIRequest("<request type='GET'><uri><userUUID /><command>contacts</command><command>@all</command></uri><fields /></request>", out contacts);
+        Assert.Equal("2", (string)XElement.Parse(contacts).Element("totalResults"));
+
+        // The next start signs in with the session kept at the sign-in.
+        m_host.StartProgram(new Controller());
+        client = connect();
+        UploaderHost.WaitFor(() => client.Account_GetCurrentUserLogged(out user) == "Logged");
+        client.Account_SignOut();
+        UploaderHost.WaitFor(() => client.Account_GetCurrentUserLogged(out user) == "SignedOut");
     }
 
     [Fact]
-    public void MetricsUploader_SendsTheMetricFilesWhileTheUserAllowsIt_DropsThemWhenNot()
+    public void Program_HandsThePrinterChangesToTheManager_PostsMetricsOnlyWhileAllowed()
     {
+        string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+        Directory.CreateDirectory(Path.Combine(home, ".config/Win32"));
+        File.WriteAllLines(Path.Combine(home, ".config/Win32/winspool.txt"), new[]
+        {
+            "printer\tDirect\tHP Designjet T120\tUSB001\t0\t1.0.0.0",
+            "printer\tLegacy new\tHP Designjet T1300 HPGL2\tIP_1\t0\t61.123.2514.1",
+            "printer\tLegacy old\tHP Designjet T2300 HPGL2\tIP_2\t0\t61.123.2514.0",
+            "printer\tShared on monitor\tHP Designjet T520 24in\tDJ_1\t8\t1.0.0.0",
+            "printer\tOther\tLaser 9\tUSB002\t0\t1.0.0.0",
+            "port\tDJ_1\tHP Designjet Port Monitor",
+            "port\tUSB001\tLocal Port"
+        });
+        string managed = Path.Combine(home, ".config/HPePSPrinterManager/printers.txt");
+        Directory.CreateDirectory(Path.GetDirectoryName(managed));
+        File.WriteAllLines(managed, new[] { "Shared on monitor" });
         string metrics = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MellaDor", "IXVEVO Designjet Service Driver", "metrics");
         Directory.CreateDirectory(metrics);
         File.WriteAllText(Path.Combine(metrics, "a.xml"), "<a/>");
-        File.WriteAllText(Path.Combine(metrics, "refused.xml"), "<r/>");
         File.WriteAllText(Path.Combine(metrics, "b.txt"), "not a metric");
-        var destination = new Destination();
-        var uploader = new EldaRel.MetricsUploader(m_host.Coordinator, destination);
-        ((System.Timers.Timer)typeof(EldaRel.MetricsUploader).GetField("m_timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(uploader)).Interval = 100;
-        try
-        {
-            m_host.Coordinator.SetCipValue(true);
-            UploaderHost.WaitFor(() => !File.Exists(Path.Combine(metrics, "a.xml")));
-            Thread.Sleep(300);
-            lock (destination.Received) Assert.Equal("a.xml:<a/>", destination.Received.Distinct().Single());
-            Assert.True(File.Exists(Path.Combine(metrics, "refused.xml")));
-            Assert.True(File.Exists(Path.Combine(metrics, "b.txt")));
 
-            m_host.Coordinator.SetCipValue(false);
-            UploaderHost.WaitFor(() => !Directory.Exists(metrics));
-        }
-        finally { uploader.CancelMetricsUploader(); }
-    }
+        m_host.StartProgram(new Controller());
+        UploaderHost.WaitFor(() => File.ReadAllText(managed) == "Direct\nLegacy new\n");
 
-    class Spooler : DorleRa.IWinSpoolInterop
-    {
-        public DorleRa.PrinterInfo2[] EnumPrinters()
-        {
-            return new[]
-            {
-                Printer("Direct", "HP Designjet T120", "USB001", 0),
-                Printer("Legacy new", "HP Designjet T1300 HPGL2", "IP_1", 0),
-                Printer("Legacy old", "HP Designjet T2300 HPGL2", "IP_2", 0),
-                Printer("Shared on monitor", "HP Designjet T520 24in", "DJ_1", 0x8),
-                Printer("Other", "Laser 9", "USB002", 0)
-            };
-        }
+        ((System.Timers.Timer)typeof(EldaRel.MetricsUploader).GetField("m_timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_host.Program.MetricsUploader)).Interval = 1000;
+        string received = Path.Combine(m_host.Cloud, "uploads", "metrics");
+        m_host.Coordinator.SetCipValue(true);
+        UploaderHost.WaitFor(() => !File.Exists(Path.Combine(metrics, "a.xml")));
+        Assert.Equal("<a/>", File.ReadAllText(Path.Combine(received, "a.xml")));
+        Assert.True(File.Exists(Path.Combine(metrics, "b.txt")));
 
-        static DorleRa.PrinterInfo2 Printer(string name, string driver, string port, uint attributes)
-        {
-            return new DorleRa.PrinterInfo2 { pPrinterName = name, pDriverName = driver, pPortName = port, Attributes = attributes };
-        }
-
-        public DorleRa.PortInfo2[] GetInstalledPorts()
-        {
-            return new[] { new DorleRa.PortInfo2 { pPortName = "DJ_1", pMonitorName = "HP Designjet Port Monitor" } };
-        }
-
-        public DorleRa.DRIVER_INFO_6 GetPrinterDriver(string printerName)
-        {
-            // 61.123.2514.1 is newer than the legacy drivers' minimum, 61.123.2514.0 is not.
-            ulong version = (61UL << 48) | (123UL << 32) | (2514UL << 16);
-            return new DorleRa.DRIVER_INFO_6 { dwlDriverVersion = printerName == "Legacy new" ? version + 1 : version };
-        }
-    }
-
-    [Fact]
-    public void GalvarexPrinters_SplitsSupportedPrintersToConnectAndToDisconnect()
-    {
-        var printers = new DorleRa.GalvarexPrinters(new Spooler());
-        Assert.Equal(new[] { "Direct", "Legacy new" }, printers.EnumConnectingPrinters());
-        Assert.Equal(new[] { "Shared on monitor" }, printers.EnumDisconnectingPrinters());
+        m_host.Coordinator.SetCipValue(false);
+        File.WriteAllText(Path.Combine(metrics, "c.xml"), "<c/>");
+        UploaderHost.WaitFor(() => !Directory.Exists(metrics));
+        Assert.Equal(new[] { "a.xml" }, Directory.GetFiles(received).Select(Path.GetFileName));
     }
 }

@@ -317,16 +317,4 @@ namespace ViewModel
             get { return null; }
         }
     }
-
-    /// <summary>
-    /// Supplies the service address read from the configuration registry on every access, not
-    /// cached.
-    /// </summary>
-    public class ServiceUri: IServiceUri
-    {
-        string IServiceUri.ServiceUri
-        {
-            get { return ConfigRegistry.GetServiceUri(); }
-        }
-    }
 }

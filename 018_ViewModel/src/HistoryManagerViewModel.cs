@@ -10,6 +10,7 @@ using System.Windows.Input;
 using EldaRel;
 using SyveLor;
 using TorleTec.Utils;
+using UploadProgressChangedEventArgs = SyveLor.UploadProgressChangedEventArgs;
 
 namespace ViewModel
 {
@@ -208,7 +209,7 @@ namespace ViewModel
             // only when a NewUploadAdded event for them arrives.
             uploads = new ObservableCollection<IUploadViewModel>();
             uploaderStatus = SyveLor.Coordinator.UploaderStatus.Idle;
-            userSessionStatus = SyveLor.Coordinator.UserSessionStatus.NotRegistered;
+            userSessionStatus = SyveLor.Coordinator.UserSessionStatus.NotSigned;
             isSignInOutError = false;
             isSigningIn = false;
             isSignInNotVerified = false;
@@ -259,19 +260,19 @@ namespace ViewModel
               item.RemotePrinterName = e.RemotePrinterName;
               switch (e.Status)
               {
-                 case RemotePrintJobStatus.InProgress:
-                    item.PrintStatus = Coordinator.PrintStatus.Inprogress;
+                 case RemotePrintJobStatus.Processing:
+                    item.PrintStatus = Coordinator.PrintStatus.SendingToPrinter;
                     break;
-                 case RemotePrintJobStatus.Printed:
-                    item.PrintStatus = Coordinator.PrintStatus.Completed;
+                 case RemotePrintJobStatus.Completed:
+                    item.PrintStatus = Coordinator.PrintStatus.SentToPrinter;
                     break;
-                 case RemotePrintJobStatus.NotDelivered:
-                    item.PrintStatus = Coordinator.PrintStatus.Failed;
+                 case RemotePrintJobStatus.Failed:
+                    item.PrintStatus = Coordinator.PrintStatus.FailedToPrint;
                     break;
-                 // Any status not listed above maps to Unkown, so new remote statuses still clear
+                 // Any status not listed above maps to None, so new remote statuses still clear
                  // an earlier value.
                  default:
-                    item.PrintStatus = Coordinator.PrintStatus.Unkown;
+                    item.PrintStatus = Coordinator.PrintStatus.None;
                     break;
               }
            }
@@ -303,24 +304,23 @@ namespace ViewModel
             UserSessionStatus = e.UserSessionStatus;
             switch (UserSessionStatus)
             {
-                case SyveLor.Coordinator.UserSessionStatus.SigningIn:
+                case SyveLor.Coordinator.UserSessionStatus.SignInProgress:
                     IsSigningIn = true;
                     IsSignInNotVerified = false;
                     IsSignInOutError = false;
                     break;
-                // SigningInFromProxy is treated as an error here, together with the time-out and
-                // rejected states, not as an in-progress sign-in.
-                case SyveLor.Coordinator.UserSessionStatus.InvalidCredentials:
-                case SyveLor.Coordinator.UserSessionStatus.NotRegistered:
-                case SyveLor.Coordinator.UserSessionStatus.SignInOutError:
-                case SyveLor.Coordinator.UserSessionStatus.SigningInFromProxy:
-                case SyveLor.Coordinator.UserSessionStatus.SigningInFromProxyTimeOut:
-                case SyveLor.Coordinator.UserSessionStatus.SigningOutTimeOut:
+                // The time-out and rejected states are treated as errors.
+                case SyveLor.Coordinator.UserSessionStatus.SignInWrongCredentials:
+                case SyveLor.Coordinator.UserSessionStatus.NotSigned:
+                case SyveLor.Coordinator.UserSessionStatus.SignInInternalError:
+                case SyveLor.Coordinator.UserSessionStatus.SignOutInternalError:
+                case SyveLor.Coordinator.UserSessionStatus.SignInTimeOut:
+                case SyveLor.Coordinator.UserSessionStatus.SignOutTimeOut:
                     IsSignInOutError = true;
                     IsSignInNotVerified = false;
                     IsSigningIn = false;
                     break;
-                case SyveLor.Coordinator.UserSessionStatus.Unverified:
+                case SyveLor.Coordinator.UserSessionStatus.SignInNotVerified:
                     IsSignInNotVerified = true;
                     IsSignInOutError = false;
                     IsSigningIn = false;                    
@@ -383,7 +383,7 @@ namespace ViewModel
                {
                switch (item.UploadStatus)
                {
-                    case SyveLor.Coordinator.UploadStatus.CompletedSucessfully:
+                    case SyveLor.Coordinator.UploadStatus.Completed:
                         controller.ShowBalloonDialog(BalloonStatus.UploadCompleted, item);
                         break;
                     case SyveLor.Coordinator.UploadStatus.Failed:
@@ -600,7 +600,7 @@ namespace ViewModel
             // The credentials are stored before the sign-in request so the coordinator has them
             // when it acts on SignInRequested.
             coordinator.SetUserInfo(loginInformation.UserName, loginInformation.Password, loginInformation.SessionExpires);
-            coordinator.SetUserSessionStatus(SyveLor.Coordinator.UserSessionStatus.SignInRequested);
+            coordinator.SetUserSessionStatus(SyveLor.Coordinator.UserSessionStatus.RequestedSignIn);
         }
 
         /// <summary>
@@ -636,7 +636,7 @@ namespace ViewModel
         /// </summary>
         private void SignOut()
         {
-            coordinator.SetUserSessionStatus(SyveLor.Coordinator.UserSessionStatus.SignOutRequested);
+            coordinator.SetUserSessionStatus(SyveLor.Coordinator.UserSessionStatus.RequestedSignOut);
         }
 
         /// <summary>
@@ -686,8 +686,8 @@ namespace ViewModel
             {
                 // Only queued or running uploads are cancelled. Completed and failed entries are
                 // left in place.
-                if (upload.UploadStatus == Coordinator.UploadStatus.Queued ||                
-                    upload.UploadStatus == Coordinator.UploadStatus.Running)
+                if (upload.UploadStatus == Coordinator.UploadStatus.Pending ||                
+                    upload.UploadStatus == Coordinator.UploadStatus.InProgress)
                 {
                     if (upload.CancelUploadCommand.CanExecute(null))
                     {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 
 using TorleTec.Utils;
-using SyveLor.Coordinator;
+using static SyveLor.Coordinator;
 
 namespace ViewModel
 {

@@ -1,7 +1,7 @@
 using System;
 
 using TorleTec.Utils;
-using SyveLor.Coordinator;
+using static SyveLor.Coordinator;
 
 namespace ViewModel
 {

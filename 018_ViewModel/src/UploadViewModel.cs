@@ -3,7 +3,7 @@ using System.Diagnostics;
 using SyveLor;
 using TorleTec.Utils;
 using System.Windows;
-using SyveLor.Coordinator;
+using static SyveLor.Coordinator;
 
 namespace ViewModel
 {
@@ -53,9 +53,9 @@ namespace ViewModel
             this.date = DateTime.Now;
             this.bytesUploaded = 0;
             this.fileSize = 0;
-            // A new row starts as PrintingRemotely, one of the states CanCancelUpload accepts, so
-            // cancel is enabled until a status is assigned.
-            this.uploadStatus = UploadStatus.PrintingRemotely;
+            // A new row starts as Pending, as the coordinator's new items do, one of the states
+            // CanCancelUpload accepts, so cancel is enabled until a status is assigned.
+            this.uploadStatus = UploadStatus.Pending;
         }
 
         #endregion
@@ -75,22 +75,19 @@ namespace ViewModel
         }
 
         /// <summary>
-        /// Statuses not listed here, including UploadFailedActive and UploadCompletedInactive if
-        /// they exist, fall through and leave cancel disabled.
+        /// Statuses not listed here, such as Failed and Stored, fall through and leave cancel disabled.
         /// </summary>
         private bool CanCancelUpload()
         {
             bool canCancel = false;
             switch (this.UploadStatus)
             {
-                case UploadStatus.Uploading:
-                case UploadStatus.PrintingRemotely:
-                case UploadStatus.UploadPending:
+                case UploadStatus.InProgress:
+                case UploadStatus.Pending:
                     canCancel = true;
                     break;
-                case UploadStatus.UploadRemovedActive:
-                case UploadStatus.UploadRemovedInactive:
-                case UploadStatus.UploadCompletedActive:
+                case UploadStatus.Cancelled:
+                case UploadStatus.Completed:
                     break;
             }
 
@@ -104,7 +101,7 @@ namespace ViewModel
         /// </summary>
         private void CancelUpload()
         {
-            if (this.UploadStatus == UploadStatus.Uploading)
+            if (this.UploadStatus == UploadStatus.InProgress)
             {
                 coordinator.RequestCancelForCurrentUpload();
             }
@@ -130,8 +127,8 @@ namespace ViewModel
         /// </summary>
         private bool CanRetryUpload()
         {
-            return this.UploadStatus == UploadStatus.UploadFailedActive ||
-                this.IsRemotePrint && this.UploadStatus == UploadStatus.UploadCompletedActive;
+            return this.UploadStatus == UploadStatus.Failed ||
+                this.IsRemotePrint && this.UploadStatus == UploadStatus.Completed;
         }
 
         /// <summary>
@@ -140,7 +137,7 @@ namespace ViewModel
         /// </summary>
         private void RetryUpload()
         {
-            if (this.IsRemotePrint && this.UploadStatus == UploadStatus.UploadCompletedActive)
+            if (this.IsRemotePrint && this.UploadStatus == UploadStatus.Completed)
             {
                 // retry printing remotely
                 coordinator.PrintUploadedJobRemotely(this.UploadId);
@@ -149,9 +146,9 @@ namespace ViewModel
             {
                 // retry upload
                 coordinator.SetUploadProgress(this.uploadId, 0);
-                // Progress is reset to zero before the item goes back to UploadPending, so it does
+                // Progress is reset to zero before the item goes back to Pending, so it does
                 // not show the bytes sent by the failed attempt.
-                coordinator.SetUploadInfo(this.uploadId, UploadStatus.UploadPending, UploadCompletion.Pending);  
+                coordinator.SetUploadInfo(this.uploadId, UploadStatus.Pending, UploadCompletion.NotCompleted);  
             }          
         }
 
@@ -171,7 +168,7 @@ namespace ViewModel
         {
             // Any row except one currently transferring can be removed; an active transfer has to
             // be cancelled first.
-            return this.UploadStatus != UploadStatus.Uploading;
+            return this.UploadStatus != UploadStatus.InProgress;
         }
 
         private void RemoveUpload()
@@ -347,10 +344,10 @@ namespace ViewModel
         {
             switch (value)
             {
-                case PrintStatus.PrintJobCompleted:
+                case PrintStatus.SentToPrinter:
                     controller.ShowBalloonDialog(BalloonStatus.SentToPrint, this);
                     break;
-                case PrintStatus.PrintError:
+                case PrintStatus.FailedToPrint:
                     controller.ShowBalloonDialog(BalloonStatus.FailedToPrint, this);
                     break;
             }

@@ -1,8 +1,9 @@
 // Stand-in for the print cloud's web API, the REST service under /heleni that ServiceRestApi
 // (017) calls for the uploaders: an HTTP/1.1 server on 127.0.0.1 that signs in the users of a
 // users file and keeps their sessions, announced and uploaded packages, contacts and remote
-// print events. It answers as the service does: HTTP 200 with an XML <map> of
-// <entry key="..."> values, "status" 1 or 0 and a "code".
+// print events; it takes metric files (POST /heleni/metrics) and requests to send an account's
+// activation mail again (POST /heleni/public/resendactivation). It answers as the service does:
+// HTTP 200 with an XML <map> of <entry key="..."> values, "status" 1 or 0 and a "code".
 //
 // Users file:
 //   <users>
@@ -148,6 +149,14 @@ namespace CloudServer
             {
                 return Login(fields);
             }
+            if (call == "POST 1 metrics")
+            {
+                return Metric(fileName, file);
+            }
+            if (call == "POST 2 resendactivation" && path[0] == "public")
+            {
+                return ResendActivation(Field(fields, "username"));
+            }
             string userId = path[0];
             string token = Field(fields, "sessionToken");
             if (call == "GET 3 @all" && path[1] == "contacts")
@@ -200,6 +209,36 @@ namespace CloudServer
             string token = Guid.NewGuid().ToString("N");
             m_sessions[token] = (string)user.Attribute("id");
             return Ok("sessionid", token, "userid", m_sessions[token]);
+        }
+
+        /// <summary>
+        /// Keeps a metric file that a client posts in the "metrics" folder of the storage folder.
+        /// </summary>
+        private XElement Metric(string fileName, byte[] file)
+        {
+            if (file == null)
+            {
+                return Fail("BadPackage");
+            }
+            string folder = Path.Combine(m_storageFolder, "metrics");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, Path.GetFileName(fileName.Replace('\\', '/'))), file);
+            return Ok();
+        }
+
+        /// <summary>
+        /// Sends an account that is not verified yet its activation mail again: the mail is
+        /// recorded as a line in activation-mails.txt of the storage folder.
+        /// </summary>
+        private XElement ResendActivation(string userName)
+        {
+            XElement user = m_users.Elements("user").FirstOrDefault(u => (string)u.Attribute("name") == userName);
+            if (user == null || (string)user.Attribute("verified") != "false")
+            {
+                return Fail("NotAuthorized");
+            }
+            File.AppendAllText(Path.Combine(m_storageFolder, "activation-mails.txt"), userName + "\n");
+            return Ok();
         }
 
         private XElement Logout(string userId, string token)

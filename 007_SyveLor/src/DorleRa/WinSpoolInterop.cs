@@ -45,7 +45,7 @@ namespace DorleRa
         if (EnumPrinters(PrinterEnumLocal, null, 2, pAddr, cbNeeded, ref cbNeeded, ref cReturned))
         {
           PrinterInfo2[] printers = new PrinterInfo2[cReturned];
-          int offset = pAddr.ToInt32();
+          long offset = pAddr.ToInt64();
           Type type = typeof(PrinterInfo2);
           int increment = Marshal.SizeOf(type);
           for (int i = 0; i < cReturned; i++)
@@ -83,7 +83,7 @@ namespace DorleRa
           for (int i = 0; i < numberOfPorts; i++)
           {
             data[i] = (PortInfo2)Marshal.PtrToStructure(ptr, typeof(PortInfo2));
-            ptr = (IntPtr)(ptr.ToInt32() + Marshal.SizeOf(typeof(PortInfo2)));
+            ptr = (IntPtr)(ptr.ToInt64() + Marshal.SizeOf(typeof(PortInfo2)));
           }
           Marshal.FreeHGlobal(pAddr);
           return data;

@@ -137,6 +137,36 @@ namespace EldaRel
             return serviceUri;
         }
 
+        /// <summary>
+        /// Returns the address of the uploader's service (UploaderService), where the uploader
+        /// serves it and its clients reach it
+        /// </summary>
+        /// <returns></returns>
+        public static string GetUploaderServiceAddress()
+        {
+            string address = "net.pipe://localhost/DesignjetUploadManager";
+            var regKey = Registry.CurrentUser.OpenSubKey(@"Software\\MellaDor\\HPrintUploader");
+            if (regKey != null)
+            {
+                address = (string) regKey.GetValue("UploaderServiceAddress") ?? address;
+                regKey.Close();
+            }
+            return address;
+        }
+        /// <summary>
+        /// Named pipes serve the default net.pipe address; an http:// address is served with
+        /// BasicHttpBinding
+        /// </summary>
+        /// <returns></returns>
+        public static System.ServiceModel.Channels.Binding GetUploaderServiceBinding()
+        {
+            if (GetUploaderServiceAddress().StartsWith("http://"))
+            {
+                return new System.ServiceModel.BasicHttpBinding();
+            }
+            return new System.ServiceModel.NetNamedPipeBinding();
+        }
+
         public static bool GetTracesEnabled()
         {
             var tracesEnabled = false;

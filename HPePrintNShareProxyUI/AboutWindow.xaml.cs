@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace HPePrintNShareProxyUI
+{
+    public partial class AboutWindow : Window
+    {
+        public AboutWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace HPePrintNShareProxyUI
+{
+    public partial class HistoryManagerWindow : Window
+    {
+        public HistoryManagerWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
