@@ -97,8 +97,8 @@ public class Part018Tests : IDisposable
         UploaderHost.WaitFor(() => m_historyManager.IsUserLogged);
         new UploaderService().Repository_SubmitPackageToUpload(UploaderHost.Package("Too big", 5000));
         IUploadViewModel upload = Listed("Too big");
-        UploaderHost.WaitFor(() => upload.UploadStatus == Upload.Failed);
-        Assert.True(m_controller.Called("ShowBalloonDialog UploadFailed Too big"));
+        UploaderHost.WaitFor(() => m_controller.Called("ShowBalloonDialog UploadFailed Too big"));
+        Assert.Equal(Upload.Failed, upload.UploadStatus);
         var statuses = new List<Upload>();
         ((System.ComponentModel.INotifyPropertyChanged)upload).PropertyChanged += (s, e) => { if (e.PropertyName == "UploadStatus") lock (statuses) statuses.Add(upload.UploadStatus); };
         Assert.True(upload.RetryUploadCommand.CanExecute(null));
