@@ -598,7 +598,7 @@ namespace ViewModel
         private void SignIn(LoginInformation loginInformation)
         {
             // The credentials are stored before the sign-in request so the coordinator has them
-            // when it acts on SignInRequested.
+            // when it acts on RequestedSignIn.
             coordinator.SetUserInfo(loginInformation.UserName, loginInformation.Password, loginInformation.SessionExpires);
             coordinator.SetUserSessionStatus(SyveLor.Coordinator.UserSessionStatus.RequestedSignIn);
         }
