@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Net;
 using Metrics;
 
 namespace SolvoDex.Model
@@ -35,31 +34,6 @@ namespace SolvoDex.Model
                 File.AppendAllText(Path.Combine(Folder, DateTime.Today.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + ".txt"),
                                    DateTime.Now.ToString("s", CultureInfo.InvariantCulture) + ";" + id + Environment.NewLine);
             }
-        }
-    }
-
-    /// <summary>
-    /// Sends a metrics file to the metrics address by HTTP POST.
-    /// </summary>
-    public class HttpMetricDestination : IMetricDestination
-    {
-        private readonly string m_url;
-
-        public HttpMetricDestination(string url)
-        {
-            m_url = url;
-        }
-
-        public bool Send(string fileName, Stream metric)
-        {
-            var content = new MemoryStream();
-            metric.CopyTo(content);
-            using (var client = new WebClient())
-            {
-                client.Headers[HttpRequestHeader.ContentType] = "text/plain";
-                client.UploadData(m_url + "?file=" + Uri.EscapeDataString(Path.GetFileName(fileName)), content.ToArray());
-            }
-            return true;
         }
     }
 }

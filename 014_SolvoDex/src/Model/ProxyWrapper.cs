@@ -35,7 +35,7 @@ namespace SolvoDex.Model
                 // and the calls fail the same way.
                 try
                 {
-                    var pipeFactory = new ChannelFactory<IUploaderService>(new NetNamedPipeBinding(), new EndpointAddress("net.pipe://localhost/DesignjetUploadManager"));
+                    var pipeFactory = new ChannelFactory<IUploaderService>(ConfigRegistry.GetUploaderServiceBinding(), new EndpointAddress(ConfigRegistry.GetUploaderServiceAddress()));
                     m_pipeProxy = pipeFactory.CreateChannel();
                 }
                 catch (InvalidOperationException e)

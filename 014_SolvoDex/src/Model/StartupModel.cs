@@ -99,7 +99,7 @@ namespace SolvoDex.Model
             MetricsUploader.MetricInfo[] metrics = files.Where(file => file.Exists)
                 .Select(file => new MetricsUploader.MetricInfo { FileName = file.FullName, CreationTime = file.CreationTime, Stream = file.OpenRead() })
                 .ToArray();
-            m_metricsUploader = new MetricsUploader(new HttpMetricDestination(appSettings.MetricsUploadURL), metrics);
+            m_metricsUploader = new MetricsUploader(new WebMetricDestination(appSettings.MetricsUploadURL, userAgent.UserAgent), metrics);
             m_metricsUploader.MetricSent += (sender, e) =>
             {
                 if (e.SentSuccesfully)
