@@ -151,12 +151,12 @@ public class Part014Tests
         Assert.Equal("SN-1", plotter.SerialNumber);
         Assert.True(plotter.CheckIsAlive());
         Assert.False(model.m_printerRepository.Printers[1].CheckIsAlive());
-        List<PaperSource> loaded = plotter.LoadedPaper;
+        List<PaperSource> loaded = plotter.PaperSourceList;
         Assert.Equal("36 inch roll", loaded[0].SizeName);
         Assert.False(loaded[0].IsWidthNotSupported);
         Assert.True(loaded[1].IsWidthNotSupported);
         Assert.False(loaded[1].Ready);
-        Assert.Equal("A4", Assert.Single(plotter.PaperSourceList).SizeName);
+        Assert.Equal("A4", Assert.Single(plotter.ManualFeedList).SizeName);
 
         var discoverer = new Discoverer(model.m_printerRepository);
         var worker = new BackgroundWorker { WorkerReportsProgress = true };

@@ -70,7 +70,7 @@ namespace GalbeLix
                 var caption = ConfigMgr.Instance.ReadString("/Config/Values/AppPrettyName");
                 var button = MessageBoxButton.OK;
                 var icon = MessageBoxImage.Error;
-                HPrintMessageBox.Show(Constants.getLiteralString("litDetailedPreviewNotAvailable"), caption, button, icon);
+                SolvoDexMessageBox.Show(Constants.getLiteralString("litDetailedPreviewNotAvailable"), caption, button, icon);
                 Close();
                 return;
             }

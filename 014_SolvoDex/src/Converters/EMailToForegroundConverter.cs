@@ -13,7 +13,7 @@ namespace SolvoDex.Converters
             String email = value as String;
             
             // A valid address is drawn black, and anything else, including null, is drawn gray.
-            if (EMailValidator.isEmail(email))
+            if (email != null && SolvoDex.ViewModel.ValidationUtils.isEmail(email))
 	        {
                  return new SolidColorBrush(Colors.Black);
 	        }

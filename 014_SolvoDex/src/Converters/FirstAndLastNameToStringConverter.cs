@@ -7,7 +7,6 @@ using System.Security.Principal;
 
 using SolvoDex.Model;
 using SolvoDex.ViewModel;
-using SolvoDex.View;
 
 using AppDataWrapperNS;
 

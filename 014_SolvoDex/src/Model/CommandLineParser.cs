@@ -3,7 +3,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Xml;
-using HPImagingDeploy;
 
 
 namespace SolvoDex.Model
@@ -11,7 +10,7 @@ namespace SolvoDex.Model
     public class CommandLineParser
     {
         #region constructors
-        public CommandLineParser(ApplicationController applicationController, IProxy proxy)
+        public CommandLineParser(IApplicationController applicationController, IProxy proxy)
         {
             m_applicationController = applicationController;
             m_proxy = proxy;
@@ -32,7 +31,7 @@ namespace SolvoDex.Model
             {
                 if (IsPackage(commandLine))
                 {
-                    incomingAction = new CommandLinePackage(commandLine);
+                    incomingAction = new CommandPackage(commandLine, null);
                 }
                 else if (IsCommandFromStreamer(commandLine))
                 {
@@ -195,7 +194,7 @@ namespace SolvoDex.Model
         }
         #endregion
 
-        private ApplicationController m_applicationController;
+        private IApplicationController m_applicationController;
         private readonly IProxy m_proxy;
     }
 }

@@ -9,23 +9,56 @@ namespace SolvoDex.Model
     /// </summary>
     public interface IPrinter
     {
-        string FriendlyName { get; }
+        string FriendlyName { get; set; }
         string ModelName { get; }
         string PrinterID { get; }
         string SerialNumber { get; }
-        string FWVersion { get; }
+        string FWVersion { get; set; }
         string PrinterURL { get; }
+        string ConnectionType { get; }
         bool IsSmallFormatPrinter { get; }
-
-        /// <summary>
-        /// The paper sources the printer's model knows.
-        /// </summary>
-        List<PaperSource> PaperSourceList { get; }
+        bool IsPaperOptionsPrinter { get; }
+        bool IsErasable { get; }
+        bool IsBidiWorking { get; }
+        bool IsFourthQualitySupported { get; }
+        bool SupportsGrayscaleCompositeMode { get; }
+        bool SupportsOutputBin { get; }
+        double PrinterMaxWidthMM { get; set; }
+        PaperRepository PaperRepository { get; }
 
         /// <summary>
         /// The rolls loaded now, as the printer reports them.
         /// </summary>
-        List<PaperSource> LoadedPaper { get; }
+        List<PaperSource> PaperSourceList { get; }
+
+        /// <summary>
+        /// The sheets the printer's model takes by manual feed, and the one loaded there (null
+        /// when none is).
+        /// </summary>
+        List<PaperSource> ManualFeedList { get; }
+        PaperSource LoadedPaper { get; }
+
+        /// <summary>
+        /// The trays of a printer with several; null for one without.
+        /// </summary>
+        List<PaperSource> MultiTrayList { get; }
+        PaperSource LoadedTray { get; }
+
+        /// <summary>
+        /// The media source the printer reports in use; Error when it reports none.
+        /// </summary>
+        EMediaSourceType CurrentMediaSourceTypeBidi { get; }
+
+        /// <summary>
+        /// The stacker's state, read from the printer once until invalidated.
+        /// </summary>
+        bool IsStackerStateReady { get; }
+        OutputBinState StackerState { get; }
+        void InvalidateOutputBinState();
+        void InvalidatePaperLists();
+
+        void Erase();
+        int GetResolutionForQuality(PrintQuality printQuality);
 
         bool CheckIsAlive();
         PrinterMargins GetPrinterMargins(bool isSheet);

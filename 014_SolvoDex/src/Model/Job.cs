@@ -61,6 +61,11 @@ namespace SolvoDex.Model
         public bool IsInitiallyChecked { get; protected set; }
         public bool IsJobBeingDownloaded { get; protected set; }
 
+        /// <summary>
+        /// A job not shown in the job tree.
+        /// </summary>
+        public bool IsVisible { get; set; } = true;
+
         public JobSettings JobSettings
         {
             get { return m_jobSettings; }

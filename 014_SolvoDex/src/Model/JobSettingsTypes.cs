@@ -79,6 +79,17 @@ namespace SolvoDex.Model
     }
 
     /// <summary>
+    /// The state of a printer's stacker (output bin); Unknown when the printer does not say.
+    /// </summary>
+    public enum OutputBinState
+    {
+        Unknown,
+        Full,
+        Open,
+        Ready
+    }
+
+    /// <summary>
     /// A print quality as the engine names it.
     /// </summary>
     public class PrintQuality

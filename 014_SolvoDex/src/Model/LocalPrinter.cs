@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -14,6 +15,10 @@ namespace SolvoDex.Model
         protected readonly Printer m_printer;
         protected readonly IPrinterManager m_printerMgr;
         private readonly PaperRepository m_paperRepository;
+        private string m_friendlyName;
+        private string m_fwVersion;
+        private double? m_maxWidthMM;
+        private OutputBinState? m_stackerState;
 
         public LocalPrinter(Printer printer, IPrinterManager printerMgr, PaperRepository paperRepository)
         {
@@ -25,28 +30,123 @@ namespace SolvoDex.Model
         public Printer Printer { get { return m_printer; } }
         public PaperRepository PaperRepository { get { return m_paperRepository; } }
 
-        public string FriendlyName { get { return m_printer.GetPrinterName(); } }
-        public string ModelName { get { return m_printer.GetModelName(); } }
-        public string PrinterID { get { return m_printer.GetPrinterID(); } }
-        public string SerialNumber { get { return m_printerMgr.GetPrinterSerialNumber(FriendlyName); } }
-        public string FWVersion { get { return m_printerMgr.GetPrinterFWVersion(FriendlyName); } }
-        public string PrinterURL { get { return m_printerMgr.GetPrinterURL(PrinterID); } }
-        public virtual bool IsSmallFormatPrinter { get { return false; } }
-
-        public virtual List<PaperSource> PaperSourceList
+        /// <summary>
+        /// The name the engine knows the printer by; a name given here is the one shown.
+        /// </summary>
+        public string FriendlyName
         {
-            get { return new PaperSourceRepository(ModelName).PaperList; }
+            get { return m_friendlyName ?? m_printer.GetPrinterName(); }
+            set { m_friendlyName = value; }
         }
 
-        public virtual List<PaperSource> LoadedPaper
+        public string ModelName { get { return m_printer.GetModelName(); } }
+        public string PrinterID { get { return m_printer.GetPrinterID(); } }
+        public string SerialNumber { get { return m_printerMgr.GetPrinterSerialNumber(m_printer.GetPrinterName()); } }
+
+        /// <summary>
+        /// A version set here (after a firmware update) is kept until the printer is read again.
+        /// </summary>
+        public string FWVersion
+        {
+            get { return m_fwVersion ?? m_printerMgr.GetPrinterFWVersion(m_printer.GetPrinterName()); }
+            set { m_fwVersion = value; }
+        }
+
+        public string PrinterURL { get { return m_printerMgr.GetPrinterURL(PrinterID); } }
+        public string ConnectionType { get { return m_printer.GetPrinterConnectionType(); } }
+        public virtual bool IsSmallFormatPrinter { get { return false; } }
+        public bool IsPaperOptionsPrinter { get { return m_printer.IsPaperOptionsPrinter(); } }
+        public bool IsErasable { get { return m_printer.IsErasable(); } }
+        public bool IsBidiWorking { get { return m_printer.IsBidiSupported(); } }
+        public bool IsFourthQualitySupported { get { return m_printer.IsFourthQualitySupported(); } }
+        public bool SupportsGrayscaleCompositeMode { get { return m_printer.GetGrayscaleCompositeModeSupport(); } }
+        public bool SupportsOutputBin { get { return m_printer.GetOutputBinSupport(); } }
+
+        public double PrinterMaxWidthMM
+        {
+            get { return m_maxWidthMM ?? m_printer.GetMaxWidth(); }
+            set { m_maxWidthMM = value; }
+        }
+
+        public virtual List<PaperSource> PaperSourceList
         {
             get
             {
                 var mediums = new List<MediumProperties>();
-                m_printerMgr.QueryMedium(FriendlyName, mediums);
+                m_printerMgr.QueryMedium(m_printer.GetPrinterName(), mediums);
                 return mediums.Select(medium => PaperSource.MakeBidiRoll(medium.PaperType, Unit.Standard.INCH, medium.WidthInch,
                     medium.MediaSourceNumber, medium.IsLoaded, medium.IsReady)).ToList();
             }
+        }
+
+        public List<PaperSource> ManualFeedList
+        {
+            get { return new PaperSourceRepository(ModelName).PaperList.Where(paper => paper.MediaSourceType == EMediaSourceType.Sheet).ToList(); }
+        }
+
+        /// <summary>
+        /// The manual-feed sheet as wide as a loaded sheet the printer reports.
+        /// </summary>
+        public PaperSource LoadedPaper
+        {
+            get
+            {
+                var mediums = new List<MediumProperties>();
+                m_printerMgr.QueryMediumSheets(m_printer.GetPrinterName(), mediums);
+                return ManualFeedList.FirstOrDefault(paper => mediums.Any(medium => medium.IsLoaded && Math.Abs(medium.WidthInch * 25.4 - paper.WidthMM) < 1));
+            }
+        }
+
+        public List<PaperSource> MultiTrayList { get { return null; } }
+        public PaperSource LoadedTray { get { return null; } }
+
+        public EMediaSourceType CurrentMediaSourceTypeBidi
+        {
+            get { return IsBidiWorking && PaperSourceList.Any(paper => paper.Loaded) ? EMediaSourceType.Roll : EMediaSourceType.Error; }
+        }
+
+        public bool IsStackerStateReady { get { return m_stackerState.HasValue; } }
+
+        public OutputBinState StackerState
+        {
+            get
+            {
+                if (!m_stackerState.HasValue)
+                {
+                    OutputBinStateW state;
+                    m_printerMgr.GetStackerState(m_printer.GetPrinterName(), out state);
+                    m_stackerState = state == OutputBinStateW.Full ? OutputBinState.Full
+                                   : state == OutputBinStateW.Open ? OutputBinState.Open
+                                   : state == OutputBinStateW.Ready ? OutputBinState.Ready : OutputBinState.Unknown;
+                }
+                return m_stackerState.Value;
+            }
+        }
+
+        public void InvalidateOutputBinState()
+        {
+            m_stackerState = null;
+        }
+
+        /// <summary>
+        /// The paper lists are read from the printer at each call: nothing is kept to drop.
+        /// </summary>
+        public void InvalidatePaperLists()
+        {
+        }
+
+        /// <summary>
+        /// Removes the printer from the user's printer list.
+        /// </summary>
+        public void Erase()
+        {
+            m_printerMgr.ErasePrinter(m_printer.GetPrinterName());
+            m_printerMgr.SaveListOfUserPrinters();
+        }
+
+        public int GetResolutionForQuality(PrintQuality printQuality)
+        {
+            return (int)m_printer.GetResolutionForQuality(printQuality.Quality);
         }
 
         public bool CheckIsAlive()
@@ -93,5 +193,13 @@ namespace SolvoDex.Model
         }
 
         public override bool IsSmallFormatPrinter { get { return true; } }
+
+        /// <summary>
+        /// The standard papers a sheet printer takes.
+        /// </summary>
+        public List<Paper> LaserjetPapers
+        {
+            get { return PaperRepository.StandardPapers.Where(paper => paper.IsValidForSheet).ToList(); }
+        }
     }
 }

@@ -136,6 +136,37 @@ namespace SolvoDex.Model
     }
 
     /// <summary>
+    /// Adds a contact to the signed-in user's contacts, or gives the contact of that e-mail
+    /// address its names: a POST to the user's contacts with the address and the names.
+    /// </summary>
+    public class SetContactAPIRequest : ProxyAPIRequest
+    {
+        private readonly string m_email;
+        private readonly string m_firstName;
+        private readonly string m_lastName;
+
+        public SetContactAPIRequest(IProxy proxy, string email, string firstName, string lastName)
+            : base(proxy)
+        {
+            m_email = email;
+            m_firstName = firstName;
+            m_lastName = lastName;
+        }
+
+        public override RequestResult Run()
+        {
+            var command = new RestApiCommand { Type = RestApiCommand.REQUEST_TYPE.POST, UseSessionToken = true };
+            command.UseUserIDToken();
+            command.Command = "contacts";
+            command.SetKeyValue("email", m_email);
+            command.SetKeyValue("firstName", m_firstName);
+            command.SetKeyValue("lastName", m_lastName);
+            XElement response;
+            return Send(command, out response);
+        }
+    }
+
+    /// <summary>
     /// The printers of the user's cloud account: each &lt;printer&gt; of the reply.
     /// </summary>
     public class GetPrinterListAPIRequest : ProxyAPIRequest

@@ -115,6 +115,22 @@ namespace SolvoDex.Model
             return result;
         }
 
+        /// <summary>
+        /// Adds a contact to the user's contacts on the cloud; true when that fails.
+        /// </summary>
+        public bool AddContactWithName(string email, string firstName, string lastName)
+        {
+            return new SetContactAPIRequest(m_proxy, email, firstName, lastName).Run() != ProxyAPIRequest.RequestResult.Success;
+        }
+
+        /// <summary>
+        /// Gives the user's contact of that address its names; true when that fails.
+        /// </summary>
+        public bool SetContactName(string email, string firstName, string lastName)
+        {
+            return new SetContactAPIRequest(m_proxy, email, firstName, lastName).Run() != ProxyAPIRequest.RequestResult.Success;
+        }
+
         private void UpdateConnection()
         {
             string user = string.Empty;

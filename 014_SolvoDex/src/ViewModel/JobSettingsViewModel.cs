@@ -1,6 +1,5 @@
 using System;
 using SolvoDex.Model;
-using SolvoDex.ViewModel.Impositions;
 using TorleTec.Utils;
 
 namespace SolvoDex.ViewModel

@@ -165,7 +165,7 @@ namespace SolvoDex.ViewModel
                 }
                 else if (m_job.JobSettings.RequestedDefaultPrintSize == PrintSize.EType.FIT_TO_ROLL_H)
                 {
-                    pageVM.PageSettings.PrintSize = pageVM.PageSettings.FitToRollSolvoDexSize;
+                    pageVM.PageSettings.PrintSize = pageVM.PageSettings.FitToRollHPrintSize;
                 }
                 else if (m_job.JobSettings.RequestedDefaultPrintSize == PrintSize.EType.FIT_TO_ROLL_V)
                 {

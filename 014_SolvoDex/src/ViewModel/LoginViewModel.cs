@@ -6,11 +6,10 @@ using System.Windows;
 using SolvoDex.Model;
 using SolvoDex.Services;
 using TorleTec.Utils;
-using Constants = SolvoDex.Utils.Constants;
+using Constants = SolvoDex.Constants;
 using ConfigMgr = SolvoDex.Utils.ConfigMgr;
 using SolvoDexMessageBox = SolvoDex.Utils.SolvoDexMessageBox;
 using System.ComponentModel;
-using SolvoDex.Model.UI;
 
 namespace SolvoDex.ViewModel
 {

@@ -1,4 +1,3 @@
-using SolvoDex.PrintTicket;
 
 namespace SolvoDex.ViewModel
 {

@@ -42,6 +42,7 @@ namespace SolvoDex.ViewModel
             m_dispatcher = Dispatcher.CurrentDispatcher;
 
             m_package = package;
+            m_packageTreeVM = packageTreeVM;
             m_mainWindowVM = packageTreeVM.m_mainWindowVM;
 
             // Subscribed before the initial jobs are wrapped, so a job added while the loop runs
@@ -60,10 +61,6 @@ namespace SolvoDex.ViewModel
             }
 
             this.DisplayName = this.Package.PackageName;
-            // m_packageTreeVM is assigned only after the loop, yet CreateJobViewModel dereferences
-            // it, so the constructor depends on package.Jobs yielding no visible job at this
-            // point.
-            m_packageTreeVM = packageTreeVM;
         }
 
         /// <summary>

@@ -265,7 +265,7 @@ namespace SolvoDex.ViewModel
                 var message = ConfigMgr.Instance.ReadString("/Config/Values/AppPrettyName");
                 MessageBoxButton messageBoxButtons = MessageBoxButton.OK;
                 MessageBoxImage icon = MessageBoxImage.Warning;
-                HPrintMessageBox.Show(strMessage, message, messageBoxButtons, icon);
+                SolvoDexMessageBox.Show(strMessage, message, messageBoxButtons, icon);
             }
 
             return valid;

@@ -151,7 +151,7 @@ namespace SolvoDex.ViewModel
         /// </summary>
         public static void AddFitToRollPrintSizes(ObservableCollection<PrintSize> allPrintSizes)
         {
-            if (ConfigMgr.Instance.ReadBool("Config/Features/FitToRollHV/Supported"))
+            if (ConfigMgr.Instance.ReadBool("/Config/Features/FitToRollHV/Supported"))
             {
                 allPrintSizes.Add(new PrintSize(Constants.getLiteralString("litRollHorizontal"), Paper.PaperStandard.SETTINGS,
                     0, 0, PrintSize.EType.FIT_TO_ROLL_H));
@@ -175,7 +175,7 @@ namespace SolvoDex.ViewModel
                 && allPrintSizes[1].Type != PrintSize.EType.FIT_TO_ROLL_H
                 && allPrintSizes[1].Type != PrintSize.EType.FIT_TO_ROLL_V)
             {
-                if (ConfigMgr.Instance.ReadBool("Config/Features/FitToRollHV/Supported"))
+                if (ConfigMgr.Instance.ReadBool("/Config/Features/FitToRollHV/Supported"))
                 {
                     // Horizontal goes at 1 and vertical at 2, so both come straight after the
                     // first entry.

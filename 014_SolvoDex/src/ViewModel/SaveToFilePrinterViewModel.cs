@@ -1,7 +1,5 @@
 using System.Collections.ObjectModel;
 using SolvoDex.Model;
-using HPrintAPIService;
-using HPBidi_API_CS;
 using AppDataWrapperNS;
 
 namespace SolvoDex.ViewModel
