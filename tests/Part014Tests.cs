@@ -31,7 +31,7 @@ public class Part014Tests
   <paper model='T1300' type='SHEET' standard='ISO' size='A4' paperType='Bond' number='3' width='210' height='297' units='3' />
 </engine>";
 
-    static string NewFolder()
+    internal static string NewFolder()
     {
         string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
@@ -39,9 +39,10 @@ public class Part014Tests
     }
 
     /// <summary>
-    /// The model as the program starts it, in a data folder of its own.
+    /// The model as the program starts it, in a data folder of its own; the program's view models
+    /// join it before the engine and the printers start.
     /// </summary>
-    static StartupModel Start()
+    internal static StartupModel Start(Action<StartupModel> joinViewModels = null)
     {
         HPIP.Engine.Reset();
         Directory.CreateDirectory(HPIP.Engine.Folder);
@@ -49,12 +50,16 @@ public class Part014Tests
         var model = new StartupModel(NewFolder());
         model.CreateModel();
         model.CreateModelObjects();
+        if (joinViewModels != null)
+        {
+            joinViewModels(model);
+        }
         model.InitAnalyzers();
         model.InitPrinterMgr();
         return model;
     }
 
-    static string Pdf(string folder, int pages)
+    internal static string Pdf(string folder, int pages)
     {
         string file = Path.Combine(folder, "plan.pdf");
         File.WriteAllText(file, "%PDF-1.4\n1 0 obj << /Type /Pages /MediaBox [0 0 595 842] >> endobj\n"
@@ -227,7 +232,7 @@ public class Part014Tests
                      importer.GetContacts().Select(c => c.FirstName + " " + c.LastName + " " + c.Email));
     }
 
-    static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

@@ -19,6 +19,7 @@ namespace SolvoDex.Model
             FitToRollPrintSize = new PrintSize("", Paper.PaperStandard.CUSTOM, 0, 0, PrintSize.EType.FIT_TO_ROLL);
             FitToRollHPrintSize = new PrintSize("", Paper.PaperStandard.CUSTOM, 0, 0, PrintSize.EType.FIT_TO_ROLL_H);
             FitToRollVPrintSize = new PrintSize("", Paper.PaperStandard.CUSTOM, 0, 0, PrintSize.EType.FIT_TO_ROLL_V);
+            PrintSize = BasePrintSize;
         }
 
         public PrintSize FilePrintSize { get; set; }

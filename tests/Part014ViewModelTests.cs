@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
+using SolvoDex.Controllers;
+using SolvoDex.Model;
+using SolvoDex.ViewModel;
+using Xunit;
+
+/// <summary>
+/// The print app's view models (SolvoDexMVVM) as 011's App joins them to the model that
+/// StartupModel makes, on the imaging-engine stand-in (the printers of Part014Tests). The view
+/// models that touch no PresentationCore/PresentationFramework type run here; the job tree's
+/// model events reach it through the dispatcher, which the tests pump.
+/// </summary>
+public class Part014ViewModelTests
+{
+    /// <summary>
+    /// As in the program, work done on background workers comes back through the dispatcher.
+    /// </summary>
+    static MainWindowViewModel Start(out ApplicationController controller, out StartupModel model)
+    {
+        SynchronizationContext.SetSynchronizationContext(new DispatcherContext(Dispatcher.CurrentDispatcher));
+        MainWindowViewModel mainWindowVM = null;
+        ApplicationController applicationController = null;
+        model = Part014Tests.Start(m =>
+        {
+            mainWindowVM = new MainWindowViewModel(m.packageRepository, m.paperRepository, m.m_hpip, m.serverConnection, m.appSettings,
+                                                   m.m_printerRepository, m.saveCopy, m.metric, m.userAgent, null);
+            applicationController = new ApplicationController(m.packageRepository.Packages[0].JobRepository, m.m_hpip, m.serverConnection, mainWindowVM, null);
+            m.m_applicationController = applicationController;
+            mainWindowVM.SetApplicationController(applicationController);
+        });
+        controller = applicationController;
+        return mainWindowVM;
+    }
+
+    /// <summary>
+    /// Posts to the dispatcher, as WPF's DispatcherSynchronizationContext does (Mono's is not
+    /// implemented).
+    /// </summary>
+    class DispatcherContext : SynchronizationContext
+    {
+        readonly Dispatcher m_dispatcher;
+
+        public DispatcherContext(Dispatcher dispatcher)
+        {
+            m_dispatcher = dispatcher;
+        }
+
+        public override void Post(SendOrPostCallback callback, object state)
+        {
+            m_dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => callback(state)));
+        }
+
+        public override SynchronizationContext CreateCopy()
+        {
+            return this;
+        }
+    }
+
+    /// <summary>
+    /// Runs the dispatcher's queued work until the condition holds.
+    /// </summary>
+    static void PumpUntil(Func<bool> condition)
+    {
+        DateTime until = DateTime.Now.AddSeconds(15);
+        while (!condition())
+        {
+            Assert.True(DateTime.Now < until, "timed out");
+            var frame = new DispatcherFrame();
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+            Dispatcher.PushFrame(frame);
+            Thread.Sleep(20);
+        }
+    }
+
+    static InputFile Pdf(int pages)
+    {
+        string file = Part014Tests.Pdf(Part014Tests.NewFolder(), pages);
+        return new InputFile(file, Path.GetFileName(file), false, InputFile.ScaleMode.AsSpecifiedByFile);
+    }
+
+    [Fact]
+    public void JobTree_TwoFilesGiveJobsAndPagesWithThreeStateChecks()
+    {
+        ApplicationController controller;
+        StartupModel model;
+        MainWindowViewModel mainWindowVM = Start(out controller, out model);
+        Assert.True(controller.AddNewFile(Pdf(2)));
+        Assert.True(controller.AddNewFile(Pdf(1)));
+        Assert.False(controller.AddNewFile(new InputFile("/none/plan.pdf", "plan.pdf", false, InputFile.ScaleMode.AsSpecifiedByFile)));
+        PackageViewModel package = mainWindowVM.PackageTreeViewModel.Packages[0];
+        PumpUntil(() => package.Jobs.Count == 2 && package.Jobs.All(job => job.JobPages.All(page => page is CheckablePageViewModel)));
+        JobViewModel first = package.Jobs[0], second = package.Jobs[1];
+        Assert.Equal(new[] { 1, 2 }, first.JobPages.Select(page => page.PageNumber));
+        Assert.Single(second.JobPages);
+
+        package.AreAllJobsChecked = true;
+        Assert.True(first.JobPages.Concat(second.JobPages).All(page => page.IsChecked));
+        first.JobPages[1].IsChecked = false;
+        Assert.Null(first.IsChecked);
+        Assert.Null(package.AreAllJobsChecked);
+        first.JobPages[1].IsChecked = true;
+        Assert.True(first.IsChecked);
+        Assert.True(package.AreAllJobsChecked);
+
+        var selection = mainWindowVM.MultiSelectionSettings;
+        selection.SelectedItems.Add(first);
+        selection.SelectedItems.Add(first.JobPages[0]);
+        first.JobPages[0].IsSelected = true;
+        selection.SelectNextPageOrJobCommand.Execute(null);
+        Assert.True(first.JobPages[1].IsSelected);
+        Assert.False(first.JobPages[0].IsSelected);
+        selection.SelectNextPageOrJobCommand.Execute(null);
+        Assert.True(second.IsSelected);
+        selection.SelectPreviousPageOrJobCommand.Execute(null);
+        Assert.True(first.IsSelected);
+        Assert.False(selection.CanDeleteSelectedJobs());
+
+        mainWindowVM.DeleteAllJobs();
+        PumpUntil(() => package.Jobs.Count == 0);
+        Assert.Empty(model.packageRepository.Packages[0].Jobs);
+    }
+}
