@@ -123,4 +123,64 @@ public class Part014ViewModelTests
         PumpUntil(() => package.Jobs.Count == 0);
         Assert.Empty(model.packageRepository.Packages[0].Jobs);
     }
+
+    /// <summary>
+    /// The current printer once its paper list is read (and read again after its alive check).
+    /// </summary>
+    static PrinterViewModel PaperListRead(MainWindowViewModel mainWindowVM)
+    {
+        PrinterViewModel printer = mainWindowVM.CurrentPrinter;
+        PumpUntil(() => printer.PaperList != null && printer.CurrentPaper != null && !printer.RetrievingConfiguration);
+        return printer;
+    }
+
+    /// <summary>
+    /// Two files added and analysed, with all their pages checked.
+    /// </summary>
+    static PackageViewModel TwoJobs(MainWindowViewModel mainWindowVM, ApplicationController controller)
+    {
+        controller.AddNewFile(Pdf(2));
+        controller.AddNewFile(Pdf(1));
+        PackageViewModel package = mainWindowVM.PackageTreeViewModel.Packages[0];
+        PumpUntil(() => package.Jobs.Count == 2 && package.Jobs.All(job => job.JobPages.All(page => page is CheckablePageViewModel)));
+        package.AreAllJobsChecked = true;
+        return package;
+    }
+
+    [Fact]
+    public void Settings_AreAppliedToSeveralSelectedPagesAndJobs()
+    {
+        ApplicationController controller;
+        StartupModel model;
+        MainWindowViewModel mainWindowVM = Start(out controller, out model);
+        PrinterViewModel plotter = PaperListRead(mainWindowVM);
+        Assert.Equal("36 inch roll", plotter.CurrentPaper.SizeName);
+        PackageViewModel package = TwoJobs(mainWindowVM, controller);
+        PageViewModel[] pages = package.Jobs.SelectMany(job => job.JobPages).ToArray();
+        Assert.All(pages, page => Assert.Same(plotter.CurrentPaper, page.PageSettings.PaperSource));
+
+        var selection = mainWindowVM.MultiSelectionSettings;
+        selection.SelectedItems.Add(package.Jobs[0]);
+        selection.SelectedItems.Add(pages[0]);
+        selection.SelectedItems.Add(pages[1]);
+        selection.SelectedItems.Add(package.Jobs[1]);
+        selection.PrintSize = new PrintSize("", Paper.PaperStandard.SETTINGS, 0, 0, PrintSize.EType.FIT_TO_ROLL);
+        selection.Autorotation = false;
+        // Fitted to the 36 inch roll less its margins (5 mm each side), upright.
+        Assert.All(pages, page => Assert.Equal(904.4, page.PageSettings.PrintSize.SizeMM.Width, 1));
+        Assert.All(pages, page => Assert.True(page.PageSettings.PrintSize.SizeMM.Height > 1200));
+        // Rotated onto the roll, the page's long side runs across it.
+        selection.Autorotation = true;
+        Assert.All(pages, page => Assert.Equal(90, page.PageSettings.Rotation));
+        Assert.All(pages, page => Assert.Equal(904.4, page.PageSettings.PrintSize.SizeMM.Height, 1));
+
+        selection.Collate = true;
+        selection.IsReverseOrder = true;
+        Assert.All(package.Jobs, job => Assert.True(job.Job.JobSettings.Collate));
+        Assert.All(package.Jobs, job => Assert.True(job.Job.JobSettings.IsReverseOrderFromUI));
+        package.Jobs[0].JobSettings.OutputBinFromUI = SolvoDex.ViewModel.OutputBinType.Basket;
+        Assert.Equal(SolvoDex.Model.OutputBinType.Basket, package.Jobs[0].Job.JobSettings.OutputBinFromUI);
+        package.Jobs[1].Job.JobSettings.MediaSource = EMediaSourceType.Roll2;
+        Assert.Equal(MediaSourceType.Roll2, package.Jobs[1].JobSettings.MediaSource);
+    }
 }
