@@ -29,7 +29,7 @@ public class Part014Tests
     <margins sheet='false' left='5' top='5' right='5' bottom='5' units='3' />
     <source id='Sheet' roll='false' units='3' minWidth='100' minLength='100' maxWidth='300' maxLength='450' />
   </printer>
-  <printer name='Office' driver='Office PCL' model='Office' id='printerid:2' smallFormat='true' erasable='true' />
+  <printer name='Office' driver='Office PCL' model='Office' id='printerid:2' smallFormat='true' erasable='true' user='true' />
   <device name='DesignJet Z' address='127.0.0.9' host='dj-z.example' sn='SN-9' fw='FW-9' id='printerid:9' connection='3' />
   <paper model='' type='ROLL' standard='ANSI' size='36 inch roll' number='0' width='914.4' units='3' />
   <paper model='T1300' type='SHEET' standard='ISO' size='A4' paperType='Bond' number='3' width='210' height='297' units='3' />

@@ -183,4 +183,47 @@ public class Part014ViewModelTests
         package.Jobs[1].Job.JobSettings.MediaSource = EMediaSourceType.Roll2;
         Assert.Equal(MediaSourceType.Roll2, package.Jobs[1].JobSettings.MediaSource);
     }
+
+    [Fact]
+    public void Printers_ListPaperSourcesStackerEraseConfigurationAndCustomSizes()
+    {
+        ApplicationController controller;
+        StartupModel model;
+        MainWindowViewModel mainWindowVM = Start(out controller, out model);
+        Assert.IsType<PrinterViewModel>(mainWindowVM.PrinterList[0]);
+        Assert.IsType<PrinterSmallFormatViewModel>(mainWindowVM.PrinterList[1]);
+        Assert.IsType<SaveToFilePrinterViewModel>(mainWindowVM.PrinterList[2]);
+        PrinterViewModel plotter = PaperListRead(mainWindowVM);
+        // The loaded rolls (the photo roll is loaded but not ready, and too wide), Automatic with
+        // the roll in use, and manual feed with its sheets, the A4 loaded.
+        Assert.Equal(new[] { "36 inch roll", "25 inch roll", "36 inch roll", "" }, plotter.PaperList.Select(paper => paper.SizeName));
+        Assert.True(plotter.PaperList[1].IsOutOfPaper && plotter.PaperList[1].IsWidthNotSupported);
+        Assert.Equal(EMediaSourceType.ManualFeed, plotter.PaperList[3].MediaSourceType);
+        Assert.Equal("A4", Assert.Single(plotter.ManualFeedList).SizeName);
+        Assert.Equal("A4", plotter.LoadedPaper.SizeName);
+        Assert.Contains("ISO A4", mainWindowVM.PrinterList[1].PaperList.Select(paper => paper.SizeName));
+        Assert.False(plotter.IsStackerReady);
+        PumpUntil(() => !plotter.RetrievingStackerState);
+        Assert.True(plotter.IsStackerFull);
+
+        var configuration = new CurrentPrinterConfigurationViewModel(plotter.Printer, mainWindowVM);
+        Assert.Equal("A4", Assert.Single(configuration.SheetPaperSources).SizeName);
+        Assert.Empty(configuration.RollPaperSources);
+
+        Assert.False(mainWindowVM.DeletePrinterCommand.CanExecute(plotter));
+        mainWindowVM.DeletePrinterCommand.Execute(mainWindowVM.PrinterList[1]);
+        Assert.DoesNotContain("Office", mainWindowVM.PrinterList.Select(printer => printer.FriendlyName));
+        Assert.DoesNotContain("Office", File.ReadAllText(HPIP.Engine.FileName));
+
+        var sizes = new PrintSizesViewModel(model.paperRepository, mainWindowVM.PrintSizes);
+        model.paperRepository.SaveCustomPaper(new Paper("Poster", Paper.PaperStandard.CUSTOM, 254, 508));
+        Assert.Equal("Poster", sizes.CurrentPrintSize.Name);
+        Assert.Equal(254, sizes.DetailsPrintSizeX, 3);
+        sizes.CurrentUnit = sizes.Units[1];
+        Assert.Equal(10, sizes.DetailsPrintSizeX, 3);
+        Assert.Equal(20, sizes.DetailsPrintSizeY, 3);
+        sizes.DeleteCustomPrintSizeCommand.Execute(null);
+        Assert.Empty(model.paperRepository.CustomPapers);
+        Assert.DoesNotContain("Poster", sizes.PrintSizes.Select(size => size.Name));
+    }
 }
