@@ -226,4 +226,55 @@ public class Part014ViewModelTests
         Assert.Empty(model.paperRepository.CustomPapers);
         Assert.DoesNotContain("Poster", sizes.PrintSizes.Select(size => size.Name));
     }
+
+    /// <summary>
+    /// Runs a search of the discovery wizard and waits for its result.
+    /// </summary>
+    static void Search(DiscoveryViewModel discovery, bool byAddress, bool byHost)
+    {
+        discovery.IPAddressSearch = byAddress;
+        discovery.HostSearch = byHost;
+        discovery.GeneralSearch = !byAddress && !byHost;
+        discovery.CurrentDiscoveredPrinter = null;
+        bool completed = false;
+        System.ComponentModel.PropertyChangedEventHandler handler = (sender, e) => completed |= e.PropertyName == "DiscoveryCompleted" && discovery.DiscoveryCompleted;
+        discovery.PropertyChanged += handler;
+        discovery.StartDiscoveryCommand.Execute(null);
+        PumpUntil(() => completed && (!discovery.PrintersFound || discovery.CurrentDiscoveredPrinter != null));
+        discovery.PropertyChanged -= handler;
+    }
+
+    [Fact]
+    public void Discovery_SearchesByAddressHostAndAllThenAddsThePrinterUnderTheNameGiven()
+    {
+        ApplicationController controller;
+        StartupModel model;
+        MainWindowViewModel mainWindowVM = Start(out controller, out model);
+        mainWindowVM.ShowPrintersWizardTrigger += (sender, e) =>
+        {
+            DiscoveryViewModel discovery = e.DiscoveryVM;
+            discovery.IPAddress = " 127.0.0.8 ";
+            Search(discovery, true, false);
+            Assert.False(discovery.PrintersFound);
+            Assert.Empty(discovery.DiscoveredPrinters);
+            discovery.IPAddress = "127.0.0.9";
+            Search(discovery, true, false);
+            Assert.Equal("127.0.0.9", discovery.CurrentDiscoveredPrinter.IPAddress);
+            discovery.Hostname = "dj-z.example";
+            Search(discovery, false, true);
+            Assert.Equal("SN-9", discovery.CurrentDiscoveredPrinter.Printer.SerialNumber);
+            Search(discovery, false, false);
+            Assert.Equal("DesignJet Z", Assert.Single(discovery.DiscoveredPrinters).FriendlyName);
+
+            discovery.CurrentDiscoveredPrinter.FriendlyName = "Plotter";
+            Assert.True(discovery.PrinterFriendlyNameExists());
+            discovery.CurrentDiscoveredPrinter.FriendlyName = "Site plotter";
+            Assert.False(discovery.PrinterFriendlyNameExists());
+            discovery.AddPrintersCommand.Execute(null);
+            Assert.Single(discovery.SmallFormatPrintersAdded);
+        };
+        mainWindowVM.AddPrinterCommand.Execute(null);
+        PrinterViewModel added = mainWindowVM.PrinterList.Single(printer => printer.FriendlyName == "Site plotter");
+        Assert.Equal("SN-9", added.SerialNumber);
+    }
 }
