@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Threading;
 using SolvoDex.Controllers;
 using SolvoDex.Model;
+using SolvoDex.Services;
 using SolvoDex.ViewModel;
 using Xunit;
 
@@ -276,5 +277,70 @@ public class Part014ViewModelTests
         mainWindowVM.AddPrinterCommand.Execute(null);
         PrinterViewModel added = mainWindowVM.PrinterList.Single(printer => printer.FriendlyName == "Site plotter");
         Assert.Equal("SN-9", added.SerialNumber);
+    }
+
+    /// <summary>
+    /// The uploader program's service, which the print app reaches through its IProxy channel,
+    /// called in this process.
+    /// </summary>
+    class UploaderChannel : EldaRel.UploaderService, IProxy
+    {
+    }
+
+    /// <summary>
+    /// The windows the login view model asks for, as the program shows them.
+    /// </summary>
+    class Windows : IWindowController
+    {
+        public bool ActivationSent, ActivationFailed;
+        public event EventHandler PreviewCancelled;
+        public void ShowZoomAndPanWindow(PageViewModel selectedPage) { }
+        public void ShowLoginDialog(LoginViewModel loginViewModel) { }
+        public void ShowHelpWindow() { }
+        public void ShowWarningListWindow(System.Collections.Generic.List<string> literalIds) { }
+        public void ShowEmailActivationSucess() { ActivationSent = true; }
+        public void ShowEmailActivationFailed() { ActivationFailed = true; }
+    }
+
+    [Fact]
+    public void Login_SignsInThroughTheServerConnectionShowingWrongPasswordAndUnverifiedAccount()
+    {
+        using (new UploaderHost())
+        {
+            SynchronizationContext.SetSynchronizationContext(new DispatcherContext(Dispatcher.CurrentDispatcher));
+            var connection = new ServerConnection(new UploaderChannel());
+            var windows = new Windows();
+            var login = new LoginViewModel(connection, Part014Tests.Start().userAgent, windows);
+            bool closed = false;
+            login.CanCloseLoginDialog += (sender, e) => closed = true;
+
+            login.Username = "ann@example.com";
+            login.Password = "wrong";
+            login.LoginCommand.Execute(null);
+            Assert.True(login.FailedLogin);
+            Assert.False(login.IsLogged);
+            Assert.Equal("", login.Password);
+
+            login.Username = "new@example.com";
+            login.Password = "pw";
+            Assert.True(login.LoginCommand.CanExecute(null));
+            login.LoginCommand.Execute(null);
+            Assert.True(login.UserNotVerified);
+            Assert.False(login.FailedLogin);
+
+            // The request goes to the cloud over https; the stand-in serves http and has no such
+            // call: the mail is not sent, and the user is told.
+            login.ResendActivationEmail.Execute(null);
+            PumpUntil(() => windows.ActivationSent || windows.ActivationFailed);
+            Assert.True(windows.ActivationFailed);
+
+            login.Username = "ann@example.com";
+            login.Password = "s3cret";
+            login.LoginCommand.Execute(null);
+            Assert.True(closed);
+            Assert.True(login.IsLogged);
+            Assert.False(login.UserNotVerified || login.FailedLogin || login.ConnectionError);
+            new EldaRel.UploaderService().Account_SignOut();
+        }
     }
 }
