@@ -343,4 +343,25 @@ public class Part014ViewModelTests
             new EldaRel.UploaderService().Account_SignOut();
         }
     }
+
+    [Fact]
+    public void Print_QueuesTheCheckedPagesOnTheCurrentPrinter()
+    {
+        ApplicationController controller;
+        StartupModel model;
+        MainWindowViewModel mainWindowVM = Start(out controller, out model);
+        Assert.False(mainWindowVM.PrintCommand.CanExecute(null));
+        PaperListRead(mainWindowVM);
+        PackageViewModel package = TwoJobs(mainWindowVM, controller);
+        package.Jobs[0].JobPages[1].IsChecked = false;
+        package.Jobs[1].IsChecked = false;
+        Assert.True(mainWindowVM.PrintCommand.CanExecute(null));
+        mainWindowVM.PrintCommand.Execute(null);
+
+        string spool = Path.Combine(HPIP.Engine.Folder, "spool", "Plotter");
+        string printed = Path.Combine(spool, package.Jobs[0].Job.JobID + "_plan.pdf");
+        PumpUntil(() => File.Exists(printed + ".ticket"));
+        Assert.Equal(2, File.ReadAllLines(printed + ".ticket").Length);
+        Assert.Single(Directory.GetFiles(spool, "*.pdf"));
+    }
 }
