@@ -3,10 +3,15 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Threading;
+using System.Windows.Input;
 using SolvoDex.Controllers;
 using SolvoDex.Model;
+using SolvoDex.Model.Contacts.ContactsUtils;
+using SolvoDex.Model.FirmwareUpgrade;
 using SolvoDex.Services;
 using SolvoDex.ViewModel;
+using SolvoDex.ViewModel.Contacts;
+using SolvoDex.ViewModel.Firmware;
 using Xunit;
 
 /// <summary>
@@ -363,5 +368,137 @@ public class Part014ViewModelTests
         PumpUntil(() => File.Exists(printed + ".ticket"));
         Assert.Equal(2, File.ReadAllLines(printed + ".ticket").Length);
         Assert.Single(Directory.GetFiles(spool, "*.pdf"));
+    }
+
+    /// <summary>
+    /// The firmware wizard's steps, as its controller (the program's) is asked for them.
+    /// </summary>
+    class FirmwareSteps : IFirmwareUpgradeController
+    {
+        public string Step;
+        ICommand Go(string step) { return new TorleTec.Utils.RelayCommand(param => Step = step); }
+        public ICommand DownloadFirmwareCommand { get { return Go("download"); } }
+        public ICommand CancelDownloadCommand { get { return Go("cancel download"); } }
+        public ICommand NoConnectionCommand { get { return Go("no connection"); } }
+        public ICommand CancelNoConnectionCommand { get { return Go("cancel no connection"); } }
+        public ICommand UploadFirmwareCommand { get { return Go("upload"); } }
+        public ICommand CancelUploadCommand { get { return Go("cancel upload"); } }
+        public ICommand EndCommand { get { return Go("end"); } }
+        public bool Error { get; set; }
+        public bool FirmwareUpgradeProcessCompletedSuccesfully { get; set; }
+        public ControllerState State { get { return ControllerState.DownloadingFirmware; } }
+    }
+
+    class Internet : IInternetChecker
+    {
+        public bool IsConnectedToInternet { get; set; }
+    }
+
+    /// <summary>
+    /// The download view model hands on to the no-connection step without the internet, shows an
+    /// error for a file whose hash does not check, and moves on to the upload once it does. (The
+    /// upload view model ends by asking WPF's CommandManager to requery, which is not here: it is
+    /// followed through the code.)
+    /// </summary>
+    [Fact]
+    public void FirmwareDownload_DrivesTheWizardThroughTheFirmwareModel()
+    {
+        SynchronizationContext.SetSynchronizationContext(new DispatcherContext(Dispatcher.CurrentDispatcher));
+        byte[] firmware = Enumerable.Range(0, 200000).Select(i => (byte)(i * 7)).ToArray();
+        string md5 = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(firmware)).Replace("-", "");
+        var http = new System.Net.HttpListener();
+        string url = "http://127.0.0.1:" + Part014Tests.FreePort() + "/";
+        http.Prefixes.Add(url);
+        http.Start();
+        http.BeginGetContext(Serve, new object[] { http, firmware });
+        var internet = new Internet();
+        Func<string, FirmwareSteps> download = hash =>
+        {
+            var steps = new FirmwareSteps();
+            var viewModel = new FirmwareDownloadViewModel(new FirmwareDownload(new MemoryStream(), new RealWebRequest(new Uri(url + "fw.plt"), "test"), hash), internet);
+            viewModel.Controller = steps;
+            viewModel.DownloadCommand.Execute(null);
+            PumpUntil(() => !viewModel.IsDownloading);
+            return steps;
+        };
+        Assert.Equal("no connection", download(md5).Step);
+        internet.IsConnectedToInternet = true;
+        FirmwareSteps wrong = download("00000000000000000000000000000000");
+        Assert.True(wrong.Error);
+        Assert.Null(wrong.Step);
+        FirmwareSteps right = download(md5);
+        http.Stop();
+        Assert.False(right.Error);
+        Assert.Equal("upload", right.Step);
+    }
+
+    static void Serve(IAsyncResult request)
+    {
+        var state = (object[])request.AsyncState;
+        var http = (System.Net.HttpListener)state[0];
+        var firmware = (byte[])state[1];
+        try
+        {
+            System.Net.HttpListenerContext context = http.EndGetContext(request);
+            http.BeginGetContext(Serve, state);
+            context.Response.ContentLength64 = firmware.Length;
+            context.Response.OutputStream.Write(firmware, 0, firmware.Length);
+            context.Response.Close();
+        }
+        catch (Exception e) when (e is System.Net.HttpListenerException || e is ObjectDisposedException)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The contacts of a CSV file imported through the server connection: each is sent to the
+    /// cloud, which (the stand-in keeps contacts but takes none) refuses them: the import shows
+    /// its error once all are done. A conflict keeps the contact held when asked.
+    /// </summary>
+    [Fact]
+    public void ContactsImport_SendsEachContactOfTheFileAndShowsTheOutcome()
+    {
+        using (var host = new UploaderHost())
+        {
+            SynchronizationContext.SetSynchronizationContext(new DispatcherContext(Dispatcher.CurrentDispatcher));
+            var connection = new ServerConnection(new UploaderChannel());
+            Assert.Equal(ServerConnection.LoginResult.OK, connection.Login("ann@example.com", "s3cret", false));
+            var importer = new SolvoDex.Model.Contacts.CSVContactsImporter
+            {
+                Reader = new StringReader("First,Last,Email\nDan,Lee,dan@example.com\nBob,Roe,bob@example.com\n"),
+                HasHeader = true, FirstNameRow = 0, LastNameRow = 1, EmailRow = 2
+            };
+            Assert.True(importer.Parse());
+            var actions = importer.GetContacts().Select(contact => new ContactImportAction
+            {
+                Action = contact.Email == "bob@example.com" ? ContactImportAction.ActionEnum.Update : ContactImportAction.ActionEnum.Add,
+                Contact = contact
+            }).ToList();
+            var manager = new ContactsManager { Server = connection };
+            var importing = new ImportingContactsViewModel(manager, actions);
+            importing.ImportCommand.Execute(null);
+            PumpUntil(() => !importing.IsImporting);
+            Assert.Equal("2/2", importing.CompletionString);
+            Assert.Equal(100, importing.ImportingProgress);
+            Assert.True(importing.ShowError);
+
+            var held = new AppDataWrapperNS.HeleniContactWrapper("1", "Bob", "bob@example.com", "Bob", "");
+            var conflict = new ContactConflictViewModel(new ContactConflict { Importing = actions[1].Contact, Original = held });
+            conflict.UseOriginal = true;
+            Assert.Same(held, conflict.Original);
+            Assert.True(conflict.UseOriginal);
+            connection.GetHeleniProxy().Account_SignOut();
+        }
+    }
+
+    class ContactsManager : IContactsManagerController
+    {
+        public ICommand StartCommand { get; set; }
+        public ICommand ParseCSVCommand { get; set; }
+        public ICommand ReSelectCSVFileCommand { get; set; }
+        public ICommand DetectConflictsCommand { get; set; }
+        public ICommand ImportCommand { get; set; }
+        public ICommand EndCommand { get; set; }
+        public ServerConnection Server { get; set; }
     }
 }
