@@ -501,4 +501,72 @@ public class Part014ViewModelTests
         public ICommand EndCommand { get; set; }
         public ServerConnection Server { get; set; }
     }
+
+    class Shutdown : IShutdownService
+    {
+        public int Count;
+        void IShutdownService.Shutdown() { Count++; }
+    }
+
+    [Fact]
+    public void CommandLine_TicketPackageFileAndEventLinksAreRunAgainstTheJobs()
+    {
+        ApplicationController controller;
+        StartupModel model;
+        MainWindowViewModel mainWindowVM = Start(out controller, out model);
+        int broughtToFront = 0, notified = 0;
+        mainWindowVM.BringWindowToFront += (sender, e) => broughtToFront++;
+        mainWindowVM.NotifyUser += (sender, e) => notified++;
+        var parser = new CommandLineParser(controller, model.serverConnection.GetHeleniProxy());
+        JobRepository jobs = model.packageRepository.Packages[0].JobRepository;
+
+        // The AutoCAD plug-in's ticket: its file becomes a job, and the window comes to the front.
+        string folder = Part014Tests.NewFolder();
+        string pdf = Part014Tests.Pdf(folder, 1);
+        string ticket = Path.Combine(folder, "hpip2input.tmp");
+        Assert.True(new SolvoDex.HPIPUtility().GenerateHPIPTicket(folder, new System.Collections.Generic.List<string> { pdf }, "Plotter", false, ticket));
+        CommandApplicationBase command = parser.Parse(ticket);
+        Assert.IsType<PreviewCommand>(command);
+        Assert.Equal("AutoCAD", command.InvokingApplication);
+        Assert.Equal("Plotter", CommandLineParser.GetTargetInstanceName(ticket));
+        controller.ProcessCommandLine(command);
+        Assert.Equal(pdf, Assert.Single(jobs.Jobs).Path);
+        Assert.Equal(1, broughtToFront);
+
+        // The newer ticket, named by a file:// link, asks for a new printer: the user is told.
+        string ticketV = Path.Combine(folder, "ask.tmp");
+        File.WriteAllText(ticketV, "<Command action='AskForNewPrinter'><files><file>" + pdf + "</file><display>Site</display></files>"
+                                   + "<invoker><Outlook /></invoker></Command>");
+        command = parser.Parse(new Uri(ticketV).AbsoluteUri);
+        Assert.IsType<AskForNewPrinterCommand>(command);
+        controller.ProcessCommandLine(command);
+        Assert.Equal("Site", jobs.Jobs[1].JobName);
+        Assert.Equal(1, notified);
+        File.WriteAllText(ticketV, File.ReadAllText(ticketV).Replace("AskForNewPrinter", "Upload"));
+        Assert.IsType<UploadCommand>(parser.Parse(ticketV));
+
+        // A print package: its jobs are taken out of it.
+        var packaged = new System.Collections.Generic.List<HeleniEvent.JobToUpload> { new HeleniEvent.JobToUpload { JobName = "Ground floor", Path = pdf } };
+        string package = PackageUtils.CreatePrintPackage(packaged, "Site plan", "Plotter", "ann", PackageUtils.CreateMetadataFileName("Site plan", "<Job />"));
+        controller.ProcessCommandLine(parser.Parse(package));
+        Assert.Equal("Ground floor", jobs.Jobs[2].JobName);
+
+        // An event link of the cloud: the program is started from the web; with no uploader
+        // answering, the event's files cannot be listed and no job is added.
+        Assert.Equal("ServiceDriver_ePSLibrary", CommandLineParser.GetTargetInstanceName("hpeps://event/print/ev1"));
+        command = parser.Parse("hpeps://server/event/print/ev1");
+        Assert.IsType<CommandEpsProtocol>(command);
+        controller.ProcessCommandLine(command);
+        Assert.True(mainWindowVM.IsAppStartedFromWeb);
+        Assert.Equal(3, jobs.Jobs.Count);
+        Assert.IsType<NullAppCommand>(parser.Parse("plan.doc"));
+
+        var shutdown = new Shutdown();
+        var application = new ApplicationController(jobs, model.m_hpip, model.serverConnection, mainWindowVM, shutdown);
+        int closeRequests = 0;
+        application.RequestClose += (sender, e) => closeRequests++;
+        application.Shutdown();
+        Assert.Equal(1, closeRequests);
+        Assert.Equal(1, shutdown.Count);
+    }
 }
