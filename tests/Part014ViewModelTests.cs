@@ -98,7 +98,7 @@ public class Part014ViewModelTests
         Assert.True(controller.AddNewFile(Pdf(1)));
         Assert.False(controller.AddNewFile(new InputFile("/none/plan.pdf", "plan.pdf", false, InputFile.ScaleMode.AsSpecifiedByFile)));
         PackageViewModel package = mainWindowVM.PackageTreeViewModel.Packages[0];
-        PumpUntil(() => package.Jobs.Count == 2 && package.Jobs.All(job => job.JobPages.All(page => page is CheckablePageViewModel)));
+        PumpUntil(() => package.Jobs.Count == 2 && package.Jobs.All(job => job.Job.State is JobStateReady && job.JobPages.All(page => page is CheckablePageViewModel)));
         JobViewModel first = package.Jobs[0], second = package.Jobs[1];
         Assert.Equal(new[] { 1, 2 }, first.JobPages.Select(page => page.PageNumber));
         Assert.Single(second.JobPages);
@@ -148,7 +148,7 @@ public class Part014ViewModelTests
         controller.AddNewFile(Pdf(2));
         controller.AddNewFile(Pdf(1));
         PackageViewModel package = mainWindowVM.PackageTreeViewModel.Packages[0];
-        PumpUntil(() => package.Jobs.Count == 2 && package.Jobs.All(job => job.JobPages.All(page => page is CheckablePageViewModel)));
+        PumpUntil(() => package.Jobs.Count == 2 && package.Jobs.All(job => job.Job.State is JobStateReady && job.JobPages.All(page => page is CheckablePageViewModel)));
         package.AreAllJobsChecked = true;
         return package;
     }
