@@ -360,10 +360,14 @@ public class Part014ViewModelTests
         PackageViewModel package = TwoJobs(mainWindowVM, controller);
         package.Jobs[0].JobPages[1].IsChecked = false;
         package.Jobs[1].IsChecked = false;
+        string spool = Path.Combine(HPIP.Engine.Folder, "spool", "Plotter");
+        if (Directory.Exists(spool))
+        {
+            Directory.Delete(spool, true);
+        }
         Assert.True(mainWindowVM.PrintCommand.CanExecute(null));
         mainWindowVM.PrintCommand.Execute(null);
 
-        string spool = Path.Combine(HPIP.Engine.Folder, "spool", "Plotter");
         string printed = Path.Combine(spool, package.Jobs[0].Job.JobID + "_plan.pdf");
         PumpUntil(() => File.Exists(printed + ".ticket"));
         Assert.Equal(2, File.ReadAllLines(printed + ".ticket").Length);
