@@ -535,6 +535,7 @@ public class Part014ViewModelTests
         Assert.Equal("Plotter", CommandLineParser.GetTargetInstanceName(ticket));
         controller.ProcessCommandLine(command);
         Assert.Equal(pdf, Assert.Single(jobs.Jobs).Path);
+        Assert.Equal("AutoCAD", jobs.Jobs[0].InvokingApplication);
         Assert.Equal(1, broughtToFront);
 
         // The newer ticket, named by a file:// link, asks for a new printer: the user is told.

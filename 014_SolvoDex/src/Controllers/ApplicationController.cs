@@ -34,12 +34,12 @@ namespace SolvoDex.Controllers
         }
 
         /// <summary>
-        /// Adds a file as a job, which the engine then analyses; false for a file that is not
-        /// there.
+        /// Adds a file as a job, which the engine then analyses (a file of the cloud is fetched
+        /// first); false for a local file that is not there.
         /// </summary>
         public bool AddNewFile(InputFile file)
         {
-            if (!(file is RemoteInputFile) && !file.FileExists)
+            if (!file.FileExists)
             {
                 return false;
             }
@@ -49,7 +49,7 @@ namespace SolvoDex.Controllers
         /// <summary>
         /// Runs a command of the command line: a command that needs the user signed in first asks
         /// for the sign-in, then its files are added as jobs, and the window comes to the front
-        /// when the command wants the user.
+        /// when the command wants the user. The jobs it adds carry the application that invoked it.
         /// </summary>
         public void ProcessCommandLine(CommandApplicationBase command)
         {
@@ -63,6 +63,7 @@ namespace SolvoDex.Controllers
                 m_mainWindowVM.LoginDialogFromRemoteCommand.Execute(null);
             }
             command.Process();
+            m_invokingApplication = null;
             if (command.RequiresUserAttention() || command.NotifyUser())
             {
                 m_mainWindowVM.RequestUserAttention(command.NotifyUser());

@@ -770,7 +770,6 @@ namespace SolvoDex.ViewModel
                 }
                 folder = browser.SelectedPath;
             }
-            m_metric.ButtonClick("Print");
             var data = new JobManager.PrintingJobData(m_hpip.m_pAppData, m_currentPrinter.Printer, m_currentPrinter.PaperOptions,
                 m_serverConnection.GetHeleniProxy(), m_packageRepository.Packages[0].PackageName, m_serverConnection.Username,
                 false, m_currentPrinter.IsRemotePrinter, m_currentPrinter.IsSaveToFilePrinter, folder);
