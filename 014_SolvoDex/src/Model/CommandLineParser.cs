@@ -10,7 +10,7 @@ namespace SolvoDex.Model
     public class CommandLineParser
     {
         #region constructors
-        public CommandLineParser(IApplicationController applicationController, IProxy proxy)
+        public CommandLineParser(ApplicationController applicationController, IProxy proxy)
         {
             m_applicationController = applicationController;
             m_proxy = proxy;
@@ -194,7 +194,7 @@ namespace SolvoDex.Model
         }
         #endregion
 
-        private IApplicationController m_applicationController;
+        private ApplicationController m_applicationController;
         private readonly IProxy m_proxy;
     }
 }

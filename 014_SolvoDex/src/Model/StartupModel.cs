@@ -25,7 +25,7 @@ namespace SolvoDex.Model
         public PrinterRepository m_printerRepository;
         public LocalCopy saveCopy;
         public IUserAgent userAgent;
-        public IApplicationController m_applicationController;
+        public ApplicationController m_applicationController;
 
         private IMetricUploader m_metricsUploader;
 
