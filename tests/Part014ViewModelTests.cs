@@ -282,6 +282,7 @@ public class Part014ViewModelTests
         mainWindowVM.AddPrinterCommand.Execute(null);
         PrinterViewModel added = mainWindowVM.PrinterList.Single(printer => printer.FriendlyName == "Site plotter");
         Assert.Equal("SN-9", added.SerialNumber);
+        Assert.Equal("DesignJet Z", added.ModelName);
     }
 
     /// <summary>

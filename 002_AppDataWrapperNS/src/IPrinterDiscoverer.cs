@@ -24,7 +24,7 @@ namespace AppDataWrapperNS
              Index = index;
          }
 
-         public string FriendlyName { get; private set; }
+         public string FriendlyName { get; set; }
          public string Model { get; private set; }
          public string Address { get; private set; }
          public string HostName { get; private set; }

@@ -4,8 +4,7 @@ using TorleTec.Utils;
 namespace SolvoDex.ViewModel
 {
     /// <summary>
-    /// A printer the discovery found, with the friendly name the user gives it before it is added
-    /// (the printer is then the one found under that name).
+    /// A printer the discovery found, with the friendly name the user gives it before it is added.
     /// </summary>
     public class DiscoveredPrinterViewModel : ViewModelBase
     {
@@ -21,8 +20,7 @@ namespace SolvoDex.ViewModel
             get { return Printer.FriendlyName; }
             set
             {
-                Printer = new DriverlessPrinter(value, Printer.Address, Printer.HostName, Printer.SerialNumber, Printer.FWVersion,
-                                                Printer.IsUPDPCL6Printer, Printer.PrinterID, Printer.ConnectionType, Printer.Index);
+                Printer.FriendlyName = value;
                 OnPropertyChanged("FriendlyName");
             }
         }
