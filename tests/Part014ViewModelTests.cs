@@ -23,7 +23,8 @@ using Xunit;
 public class Part014ViewModelTests
 {
     /// <summary>
-    /// As in the program, work done on background workers comes back through the dispatcher.
+    /// The model with the main window's view model and the application controller, joined as
+    /// 011's App joins them; as in the program, background workers end on the dispatcher.
     /// </summary>
     static MainWindowViewModel Start(out ApplicationController controller, out StartupModel model)
     {
@@ -125,6 +126,10 @@ public class Part014ViewModelTests
         Assert.True(first.IsSelected);
         Assert.False(selection.CanDeleteSelectedJobs());
 
+        // Deleting the selected jobs (after the user confirms) removes each from the tree.
+        mainWindowVM.PackageTreeViewModel.RemoveJob(second);
+        PumpUntil(() => package.Jobs.Count == 1);
+        Assert.Same(first, package.Jobs.Single());
         mainWindowVM.DeleteAllJobs();
         PumpUntil(() => package.Jobs.Count == 0);
         Assert.Empty(model.packageRepository.Packages[0].Jobs);
