@@ -31,6 +31,7 @@ public class Part014ViewModelTests
         SynchronizationContext.SetSynchronizationContext(new DispatcherContext(Dispatcher.CurrentDispatcher));
         MainWindowViewModel mainWindowVM = null;
         ApplicationController applicationController = null;
+        bool aliveChecked = false;
         model = Part014Tests.Start(m =>
         {
             mainWindowVM = new MainWindowViewModel(m.packageRepository, m.paperRepository, m.m_hpip, m.serverConnection, m.appSettings,
@@ -38,7 +39,10 @@ public class Part014ViewModelTests
             applicationController = new ApplicationController(m.packageRepository.Packages[0].JobRepository, m.m_hpip, m.serverConnection, mainWindowVM, null);
             m.m_applicationController = applicationController;
             mainWindowVM.SetApplicationController(applicationController);
+            mainWindowVM.CloseCheckIsAlivePrinterProgressTrigger += (sender, e) => aliveChecked = true;
         });
+        // The printer chosen at the start is asked whether it answers, as the window shows.
+        PumpUntil(() => aliveChecked);
         controller = applicationController;
         return mainWindowVM;
     }
@@ -136,7 +140,7 @@ public class Part014ViewModelTests
     }
 
     /// <summary>
-    /// The current printer once its paper list is read (and read again after its alive check).
+    /// The current printer once its paper list is read.
     /// </summary>
     static PrinterViewModel PaperListRead(MainWindowViewModel mainWindowVM)
     {
