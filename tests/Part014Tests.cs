@@ -21,17 +21,21 @@ using Xunit;
 public class Part014Tests
 {
     const string EngineXml = @"<engine>
-  <printer name='Plotter' driver='DJ T1300 PS' model='T1300' id='printerid:1' sn='SN-1' fw='FW-1' url='http://127.0.0.1/plotter' alive='true'>
+  <printer name='Plotter' driver='DJ T1300 PS' model='T1300' id='printerid:1' sn='SN-1' fw='FW-1' url='http://127.0.0.1/plotter' alive='true'
+           maxWidth='914.4' outputBin='true' stacker='4'>
     <medium number='1' type='Bond' width='36' loaded='true' ready='true' />
     <medium number='2' type='Photo' width='25' loaded='true' ready='false' />
+    <medium number='4' type='Bond' width='8.27' loaded='true' sheet='true' />
+    <margins sheet='false' left='5' top='5' right='5' bottom='5' units='3' />
+    <source id='Sheet' roll='false' units='3' minWidth='100' minLength='100' maxWidth='300' maxLength='450' />
   </printer>
-  <printer name='Office' driver='Office PCL' model='Office' id='printerid:2' smallFormat='true' />
+  <printer name='Office' driver='Office PCL' model='Office' id='printerid:2' smallFormat='true' erasable='true' user='true' />
   <device name='DesignJet Z' address='127.0.0.9' host='dj-z.example' sn='SN-9' fw='FW-9' id='printerid:9' connection='3' />
   <paper model='' type='ROLL' standard='ANSI' size='36 inch roll' number='0' width='914.4' units='3' />
   <paper model='T1300' type='SHEET' standard='ISO' size='A4' paperType='Bond' number='3' width='210' height='297' units='3' />
 </engine>";
 
-    static string NewFolder()
+    internal static string NewFolder()
     {
         string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
@@ -39,9 +43,10 @@ public class Part014Tests
     }
 
     /// <summary>
-    /// The model as the program starts it, in a data folder of its own.
+    /// The model as the program starts it, in a data folder of its own; the program's view models
+    /// join it before the engine and the printers start.
     /// </summary>
-    static StartupModel Start()
+    internal static StartupModel Start(Action<StartupModel> joinViewModels = null)
     {
         HPIP.Engine.Reset();
         Directory.CreateDirectory(HPIP.Engine.Folder);
@@ -49,12 +54,16 @@ public class Part014Tests
         var model = new StartupModel(NewFolder());
         model.CreateModel();
         model.CreateModelObjects();
+        if (joinViewModels != null)
+        {
+            joinViewModels(model);
+        }
         model.InitAnalyzers();
         model.InitPrinterMgr();
         return model;
     }
 
-    static string Pdf(string folder, int pages)
+    internal static string Pdf(string folder, int pages)
     {
         string file = Path.Combine(folder, "plan.pdf");
         File.WriteAllText(file, "%PDF-1.4\n1 0 obj << /Type /Pages /MediaBox [0 0 595 842] >> endobj\n"
@@ -151,12 +160,12 @@ public class Part014Tests
         Assert.Equal("SN-1", plotter.SerialNumber);
         Assert.True(plotter.CheckIsAlive());
         Assert.False(model.m_printerRepository.Printers[1].CheckIsAlive());
-        List<PaperSource> loaded = plotter.LoadedPaper;
+        List<PaperSource> loaded = plotter.PaperSourceList;
         Assert.Equal("36 inch roll", loaded[0].SizeName);
         Assert.False(loaded[0].IsWidthNotSupported);
         Assert.True(loaded[1].IsWidthNotSupported);
         Assert.False(loaded[1].Ready);
-        Assert.Equal("A4", Assert.Single(plotter.PaperSourceList).SizeName);
+        Assert.Equal("A4", Assert.Single(plotter.ManualFeedList).SizeName);
 
         var discoverer = new Discoverer(model.m_printerRepository);
         var worker = new BackgroundWorker { WorkerReportsProgress = true };
@@ -227,7 +236,7 @@ public class Part014Tests
                      importer.GetContacts().Select(c => c.FirstName + " " + c.LastName + " " + c.Email));
     }
 
-    static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

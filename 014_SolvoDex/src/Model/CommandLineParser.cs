@@ -3,7 +3,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Xml;
-using HPImagingDeploy;
 
 
 namespace SolvoDex.Model
@@ -32,7 +31,7 @@ namespace SolvoDex.Model
             {
                 if (IsPackage(commandLine))
                 {
-                    incomingAction = new CommandLinePackage(commandLine);
+                    incomingAction = new CommandPackage(commandLine, null);
                 }
                 else if (IsCommandFromStreamer(commandLine))
                 {
