@@ -63,7 +63,7 @@ namespace GalbeLix
                         MessageBoxButton button = MessageBoxButton.OK;
                         MessageBoxImage buttonImage = MessageBoxImage.Asterisk;
 
-                        HPrintMessageBox.Show(msg, caption, button, buttonImage);
+                        SolvoDexMessageBox.Show(msg, caption, button, buttonImage);
 
                         return;
                     }

@@ -10,6 +10,7 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using System.Windows.Media;
 using Microsoft.VisualBasic.ApplicationServices;
+using DorleRa;
 
 namespace GalbeLix
 {
@@ -159,9 +160,9 @@ namespace GalbeLix
                     && (m_startupModel.appSettings.LastTimeCheckForUpdates + new TimeSpan(7,0,0,0)) < DateTime.Now ) )
                 {
                     List<JSONPrinterInfo> printerList = new List<JSONPrinterInfo>();
-                    IWinSpool winspool = new WinSpool();
-                    PRINTER_INFO_2[] arrayPrinters = winspool.GetInstalledPrinters();
-                    foreach (PRINTER_INFO_2 printer in arrayPrinters)
+                    IWinSpoolInterop winspool = new WinSpoolInterop();
+                    PrinterInfo2[] arrayPrinters = winspool.EnumPrinters();
+                    foreach (PrinterInfo2 printer in arrayPrinters)
                     {
                         DRIVER_INFO_6 driverInfo = winspool.GetPrinterDriver(printer.pPrinterName);
                         // Only drivers whose manufacturer name is exactly "HP" are reported, and

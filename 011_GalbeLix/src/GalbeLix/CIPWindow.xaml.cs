@@ -5,7 +5,6 @@ using System.Windows.Controls;
 
 using System.Net.NetworkInformation;
 
-using HPrint.Plugins;
 using TorleTec.Utils;
 using SolvoDex.ViewModel;
 

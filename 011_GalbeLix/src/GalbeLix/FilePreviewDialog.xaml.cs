@@ -14,7 +14,7 @@ namespace GalbeLix
     using SolvoDex.Model;
     using SolvoDex.Utils;
     using SolvoDex.ViewModel;
-    using Constants = HPrint.Constants;
+    using Constants = SolvoDex.Constants;
 
     /// <summary>
     /// Interaction logic for FilePreviewDialog.xaml

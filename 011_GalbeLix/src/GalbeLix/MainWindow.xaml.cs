@@ -14,7 +14,6 @@ using SolvoDex.Controllers;
 using SolvoDex.Model;
 using SolvoDex.Utils;
 using SolvoDex.ViewModel;
-using HPrint.Views;
 using TorleTec.Utils;
 using TorleTec.Controls.MultiSelectTreeView;
 using GalbeLix.FirmwareUpgrade;
@@ -332,7 +331,7 @@ namespace GalbeLix
                 //only allow 3 decimals after any decimal point
                 if ((tb.Text.Length > 0))
                 {
-                    if (mwVM.CurrentUnit.UnitStandard == Unit.Standard.inch)
+                    if (mwVM.CurrentUnit.UnitStandard == Unit.Standard.INCH)
                     {
                         // Checks the text already in the box, before the new character is added.
                         // Example: "1.2345" splits into 2 parts, so the "> 2" test is false and

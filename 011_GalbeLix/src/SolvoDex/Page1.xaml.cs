@@ -1,4 +1,3 @@
-using SolvoDex.Common;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;

@@ -10,11 +10,9 @@ using System.ComponentModel;
 
 using System.Net.NetworkInformation;
 
-using HPrint.Plugins;
 using TorleTec.Utils;
 using SolvoDex.ViewModel;
 
-using PrinterState = HPrint.Constants.PrinterState;
 
 namespace SolvoDex
 {

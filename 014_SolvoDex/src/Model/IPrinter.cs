@@ -16,6 +16,12 @@ namespace SolvoDex.Model
         string FWVersion { get; set; }
         string PrinterURL { get; }
         string ConnectionType { get; }
+
+        /// <summary>
+        /// A printer reached over the network without a driver of this computer (one that the
+        /// user added through discovery), rather than through a spooler queue.
+        /// </summary>
+        bool IsDriverless { get; }
         bool IsSmallFormatPrinter { get; }
         bool IsPaperOptionsPrinter { get; }
         bool IsErasable { get; }

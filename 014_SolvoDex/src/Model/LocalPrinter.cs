@@ -54,6 +54,8 @@ namespace SolvoDex.Model
 
         public string PrinterURL { get { return m_printerMgr.GetPrinterURL(PrinterID); } }
         public string ConnectionType { get { return m_printer.GetPrinterConnectionType(); } }
+        // Discovery adds its printers to the user's list, the only ones that may be erased.
+        public bool IsDriverless { get { return m_printer.IsErasable(); } }
         public virtual bool IsSmallFormatPrinter { get { return false; } }
         public bool IsPaperOptionsPrinter { get { return m_printer.IsPaperOptionsPrinter(); } }
         public bool IsErasable { get { return m_printer.IsErasable(); } }

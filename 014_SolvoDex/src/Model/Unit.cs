@@ -9,10 +9,16 @@ namespace SolvoDex.Model
         public enum Standard
         {
             MM,
-            INCH
+            INCH,
+            TenthMillimeters
         }
 
         public const double MMPerInch = 25.4;
+
+        /// <summary>
+        /// WPF draws in device-independent units of 1/96 inch.
+        /// </summary>
+        public const double WPFUnitsPerInch = 96.0;
 
         /// <summary>
         /// For the settings file, which stores the selected unit.
@@ -40,5 +46,17 @@ namespace SolvoDex.Model
             return from == Standard.MM ? value / MMPerInch : value * MMPerInch;
         }
 
+        public static double ConvertToWPFUnits(double value, Standard from)
+        {
+            switch (from)
+            {
+                case Standard.MM:
+                    return value / MMPerInch * WPFUnitsPerInch;
+                case Standard.TenthMillimeters:
+                    return value / (10 * MMPerInch) * WPFUnitsPerInch;
+                default:
+                    return value * WPFUnitsPerInch;
+            }
+        }
     }
 }

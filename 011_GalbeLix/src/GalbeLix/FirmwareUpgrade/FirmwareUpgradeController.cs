@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using SolvoDex.ViewModel;
 using TorleTec.Utils;
-using HPrint.FirmwareDownload;
 using SolvoDex.ViewModel.Firmware;
 using SolvoDex;
 
@@ -27,9 +26,9 @@ namespace GalbeLix.FirmwareUpgrade
             CancelPageConstructor cancelPageConstructor,
             PageConstructor noConnectionPageConstructor)
         {
-            // Idle is the only state from which DownloadFirmware opens the dialog, so a new
+            // NotStarted is the only state from which DownloadFirmware opens the dialog, so a new
             // controller must start here.
-            state = ControllerState.Idle;
+            state = ControllerState.NotStarted;
             error = false;
             this.navigationWindow = navigationWindow;
             // The window binds to this controller, so the command properties below are what its
@@ -248,9 +247,9 @@ namespace GalbeLix.FirmwareUpgrade
         /// </summary>
         private bool CanDownloadFirmware()
         {
-            if (State == ControllerState.Idle ||
-                State == ControllerState.CancellingDownloadFirmware ||
-                State == ControllerState.NoConnectionToDownloadFirmware)
+            if (State == ControllerState.NotStarted ||
+                State == ControllerState.CancelDownload ||
+                State == ControllerState.NoConnection)
             {
                 return true;
             }
@@ -271,13 +270,13 @@ namespace GalbeLix.FirmwareUpgrade
             this.State = ControllerState.DownloadingFirmware;
             this.FirmwareUpgradeProcessCompletedSuccesfully = false;
 
-            if (oldState == ControllerState.Idle)
+            if (oldState == ControllerState.NotStarted)
             {
                 // ShowDialog is modal, so this call does not return until the window closes; any
                 // code placed after it would run only then.
                 this.NavigationWindow.ShowDialog();
             }
-            else if (oldState == ControllerState.NoConnectionToDownloadFirmware)
+            else if (oldState == ControllerState.NoConnection)
             {
                 // On a retry the dialog is already open, so the download is restarted directly
                 // rather than showing the window again.
@@ -304,7 +303,7 @@ namespace GalbeLix.FirmwareUpgrade
             page.DataContext = this;
             this.Content = page;
 
-            State = ControllerState.CancellingDownloadFirmware;
+            State = ControllerState.CancelDownload;
         }
 
         /// <summary>
@@ -314,8 +313,8 @@ namespace GalbeLix.FirmwareUpgrade
         private bool CanNoConnection()
         {
             if (State == ControllerState.DownloadingFirmware
-                || State == ControllerState.CancellingNoConnectionToDownloadFirmware
-                || State == ControllerState.NoConnectionToDownloadFirmware)
+                || State == ControllerState.CancelNoConnection
+                || State == ControllerState.NoConnection)
             {
                 return true;
             }
@@ -329,12 +328,12 @@ namespace GalbeLix.FirmwareUpgrade
             page.DataContext = downloadViewModel;
             this.Content = page;
 
-            State = ControllerState.NoConnectionToDownloadFirmware;
+            State = ControllerState.NoConnection;
         }
 
         private bool CanCancelNoConnection()
         {
-            if (State == ControllerState.NoConnectionToDownloadFirmware)
+            if (State == ControllerState.NoConnection)
             {
                 return true;
             }
@@ -349,7 +348,7 @@ namespace GalbeLix.FirmwareUpgrade
             page.DataContext = this;
             this.Content = page;
 
-            State = ControllerState.CancellingNoConnectionToDownloadFirmware;
+            State = ControllerState.CancelNoConnection;
         }
 
         /// <summary>
@@ -359,7 +358,7 @@ namespace GalbeLix.FirmwareUpgrade
         private bool CanUploadFirmware()
         {
             if (State == ControllerState.DownloadingFirmware
-                || State == ControllerState.CancellingUpload)
+                || State == ControllerState.CancelUpload)
             {
                 return true;
             }
@@ -394,7 +393,7 @@ namespace GalbeLix.FirmwareUpgrade
             page.DataContext = this;
             this.Content = page;
 
-            State = ControllerState.CancellingUpload;
+            State = ControllerState.CancelUpload;
         }
 
         /// <summary>
@@ -403,9 +402,9 @@ namespace GalbeLix.FirmwareUpgrade
         /// </summary>
         private bool CanEnd()
         {
-            if (State == ControllerState.CancellingDownloadFirmware ||
-                State == ControllerState.CancellingUpload ||
-                State == ControllerState.CancellingNoConnectionToDownloadFirmware ||
+            if (State == ControllerState.CancelDownload ||
+                State == ControllerState.CancelUpload ||
+                State == ControllerState.CancelNoConnection ||
                 State == ControllerState.UploadingFirmware)
             {
                 return true;
@@ -418,14 +417,14 @@ namespace GalbeLix.FirmwareUpgrade
         {
             // The cancel is handed on to the matching view model only if that view model still
             // allows it, for example while its work is running.
-            if (State == ControllerState.CancellingDownloadFirmware)
+            if (State == ControllerState.CancelDownload)
             {
                 if (downloadViewModel.CancelDownloadCommand.CanExecute(null))
                 {
                     downloadViewModel.CancelDownloadCommand.Execute(null);
                 }
             }
-            else if (State == ControllerState.CancellingUpload)
+            else if (State == ControllerState.CancelUpload)
             {
                 if (uploadViewModel.CancelUploadCommand.CanExecute(null))
                 {
@@ -443,9 +442,9 @@ namespace GalbeLix.FirmwareUpgrade
             }
 
 
-            // Invalid matches no CanExecute check, so every command is disabled once the window
+            // End matches no CanExecute check, so every command is disabled once the window
             // closes.
-            State = ControllerState.Invalid;
+            State = ControllerState.End;
 
             this.NavigationWindow.Close();
         }

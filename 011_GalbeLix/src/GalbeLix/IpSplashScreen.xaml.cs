@@ -1,0 +1,17 @@
+using System.Windows;
+using SolvoDex.ViewModel;
+
+namespace GalbeLix
+{
+    /// <summary>
+    /// The splash screen shown while the application starts: its name and version.
+    /// </summary>
+    public partial class IpSplashScreen : Window
+    {
+        public IpSplashScreen()
+        {
+            InitializeComponent();
+            DataContext = new SplashScreenViewModel();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using SolvoDex.ViewModel;
+
+namespace GalbeLix
+{
+    /// <summary>
+    /// Adds a small-format printer found by the discovery wizard (it installs through its own
+    /// installer); the view model closes it when the add is done or cancelled.
+    /// </summary>
+    public partial class SmallFormatDiscoveryWindow : Window
+    {
+        public SmallFormatDiscoveryWindow(DiscoveryViewModel discoveryViewModel)
+        {
+            InitializeComponent();
+            discoveryViewModel.CloseAddSmallFormatPrinterTrigger += (sender, e) => Dispatcher.BeginInvoke(new System.Action(Close));
+        }
+    }
+}
