@@ -51,7 +51,7 @@ public class Part014ViewModelTests
     /// Posts to the dispatcher, as WPF's DispatcherSynchronizationContext does (Mono's is not
     /// implemented).
     /// </summary>
-    class DispatcherContext : SynchronizationContext
+    internal class DispatcherContext : SynchronizationContext
     {
         readonly Dispatcher m_dispatcher;
 
@@ -74,7 +74,7 @@ public class Part014ViewModelTests
     /// <summary>
     /// Runs the dispatcher's queued work until the condition holds.
     /// </summary>
-    static void PumpUntil(Func<bool> condition)
+    internal static void PumpUntil(Func<bool> condition)
     {
         DateTime until = DateTime.Now.AddSeconds(15);
         while (!condition())
@@ -445,7 +445,7 @@ public class Part014ViewModelTests
         Assert.Equal("upload", right.Step);
     }
 
-    static void Serve(IAsyncResult request)
+    internal static void Serve(IAsyncResult request)
     {
         var state = (object[])request.AsyncState;
         var http = (System.Net.HttpListener)state[0];

@@ -26,8 +26,8 @@ namespace GalbeLix
     }
 
     /// <summary>
-    /// Asks the update server of the configuration (/Config/Values/VersionInfoUrl) for the latest
-    /// version: it posts the program's name, version and language and the installed drivers as
+    /// Asks the update server of the settings (UpdateInfoURL; by default the configuration's
+    /// /Config/Values/VersionInfoUrl) for the latest version: it posts the program's name, version and language and the installed drivers as
     /// JSON, and reads back the latest version and the page that offers it ({"Version", "Uri"}).
     /// A newer version than this program's is an update.
     /// </summary>
@@ -44,7 +44,7 @@ namespace GalbeLix
         /// </summary>
         public JSONUpdateMgrResponse IsNewVersionAvailable(List<JSONPrinterInfo> printerList, ApplicationSettings appSettings, string userAgent)
         {
-            string verURL = ConfigMgr.Instance.ReadString("/Config/Values/VersionInfoUrl");
+            string verURL = appSettings.UpdateInfoURL;
             Version currentVersion = typeof(JSONUpdateMgr).Assembly.GetName().Version;
 
             string request = JsonConvert.SerializeObject(new

@@ -196,10 +196,11 @@ namespace GalbeLix
                     // line throws.
                     PaperSourceViewModel paper = paperListCB.SelectedItem as PaperSourceViewModel;
 
-                    // The "SPECIFY_PRINTER_CONFIGURATION" entry is the one that opens this dialog.
+                    // The placeholder roll of type None (specify the printer configuration) is the
+                    // entry that opens this dialog.
                     // Leaving it selected after a cancel would reopen the dialog on the next
                     // selection change, so the selection moves to the first entry or is cleared.
-                    if (paper.MediaSourceType.Equals("SPECIFY_PRINTER_CONFIGURATION"))
+                    if (paper.MediaSourceType == EMediaSourceType.None)
                     {
                         if (paperListCB.Items.Count > 1)
                             paperListCB.SelectedIndex = 0;
@@ -225,7 +226,7 @@ namespace GalbeLix
                 {
                     PaperSourceViewModel paper = paperListCB.SelectedItem as PaperSourceViewModel;
 
-                    if (paper.MediaSourceType.Equals("SPECIFY_PRINTER_CONFIGURATION"))
+                    if (paper.MediaSourceType == EMediaSourceType.None)
                     {
                         // The flag is cleared only on a normal return; an exception from the
                         // command leaves it set and blocks this handler from then on.
