@@ -167,4 +167,24 @@ public class Part011Tests
         Assert.True(closed.WaitOne(10000));
         Assert.Equal(firmware, received.ToArray());
     }
+
+    /// <summary>
+    /// The firmware of a printer that is not driverless goes through its queue (DriverSocket, on
+    /// the spooler's stand-in); a printer that the spooler does not have cannot be opened.
+    /// </summary>
+    [Fact]
+    public void FirmwareUpload_GoesThroughThePrintersQueue()
+    {
+        string config = Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".config", "Win32");
+        Directory.CreateDirectory(config);
+        File.WriteAllText(Path.Combine(config, "winspool.txt"), "printer\tPlotter\tHP DesignJet T1300 PS\tUSB001\t0\t1.0.0.0\n");
+        byte[] firmware = Enumerable.Range(0, 100000).Select(i => (byte)(i * 3)).ToArray();
+        bool? uploaded = null;
+        new FirmwareUpload(new MemoryStream(firmware), new DriverSocket("Plotter")).StartUploadAsync(ok => uploaded = ok, progress => { });
+        Part014ViewModelTests.PumpUntil(() => uploaded != null);
+
+        Assert.True(uploaded);
+        Assert.Equal(firmware, File.ReadAllBytes(Path.Combine(config, "spool", "Plotter")));
+        Assert.False(new DriverSocket("Elsewhere").Open());
+    }
 }

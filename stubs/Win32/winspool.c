@@ -1,6 +1,8 @@
-/* Stands in for winspool.drv's EnumPrinters, EnumPorts, OpenPrinter, GetPrinterDriver and
- * ClosePrinter (Windows API) under Mono: the printer detector of SyveLor (007) is mapped here by
- * a <dllmap> in SyveLor.dll.config. The spooler's printers and ports are read, at each call, from
+/* Stands in for winspool.drv's EnumPrinters, EnumPorts, OpenPrinter, GetPrinterDriver,
+ * StartDocPrinter, WritePrinter, EndDocPrinter and ClosePrinter (Windows API) under Mono: the
+ * printer detector of SyveLor (007) and the print app's DriverSocket (011) are mapped here by a
+ * <dllmap> in SyveLor.dll.config and GalbeLix.exe.config. A raw job that a program writes to a
+ * printer is kept, as the printer would get it, in $HOME/.config/Win32/spool/<printer name>. The spooler's printers and ports are read, at each call, from
  * $HOME/.config/Win32/winspool.txt, a line each, fields separated by tabs:
  *   printer <name> <driver> <port> <attributes> <driver version a.b.c.d>
  *   port <name> <monitor>
@@ -11,6 +13,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <sys/stat.h>
 
 #define ERROR_INSUFFICIENT_BUFFER 122
 #define MAX_ENTRIES 64
@@ -187,5 +190,40 @@ int GetPrinterDriver(intptr_t hPrinter, const char *pEnvironment, uint32_t level
 	info->cVersion = 3;
 	info->pName = put(&end, e->driver);
 	info->dwlDriverVersion = e->version;
+	return 1;
+}
+
+/* The job open on each printer handle. */
+static FILE *jobs[MAX_ENTRIES + 1];
+
+int StartDocPrinter(intptr_t hPrinter, uint32_t level, void *pDocInfo)
+{
+	ENTRY entries[MAX_ENTRIES];
+	char path[1400];
+	const char *home = getenv("HOME") ? getenv("HOME") : ".";
+	int count = read_entries("printer", entries);
+	if (hPrinter < 1 || hPrinter > count || jobs[hPrinter] != NULL)
+		return 0;
+	snprintf(path, sizeof path, "%s/.config/Win32/spool", home);
+	mkdir(path, 0755);
+	snprintf(path, sizeof path, "%s/.config/Win32/spool/%s", home, entries[hPrinter - 1].name);
+	jobs[hPrinter] = fopen(path, "wb");
+	return jobs[hPrinter] != NULL ? (int)hPrinter : 0;
+}
+
+int WritePrinter(intptr_t hPrinter, const void *pBuf, uint32_t cbBuf, uint32_t *pcWritten)
+{
+	if (hPrinter < 1 || hPrinter > MAX_ENTRIES || jobs[hPrinter] == NULL)
+		return 0;
+	*pcWritten = (uint32_t)fwrite(pBuf, 1, cbBuf, jobs[hPrinter]);
+	return *pcWritten == cbBuf;
+}
+
+int EndDocPrinter(intptr_t hPrinter)
+{
+	if (hPrinter < 1 || hPrinter > MAX_ENTRIES || jobs[hPrinter] == NULL)
+		return 0;
+	fclose(jobs[hPrinter]);
+	jobs[hPrinter] = NULL;
 	return 1;
 }

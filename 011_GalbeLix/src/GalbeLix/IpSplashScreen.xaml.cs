@@ -1,4 +1,5 @@
 using System.Windows;
+using SolvoDex.Utils;
 using SolvoDex.ViewModel;
 
 namespace GalbeLix
@@ -11,6 +12,7 @@ namespace GalbeLix
         public IpSplashScreen()
         {
             InitializeComponent();
+            tbName.Text = ConfigMgr.Instance.ReadString("/Config/Values/AppPrettyName");
             DataContext = new SplashScreenViewModel();
         }
     }
