@@ -13,7 +13,6 @@ using System.Net.NetworkInformation;
 using TorleTec.Utils;
 using SolvoDex.ViewModel;
 
-
 namespace SolvoDex
 {
     public partial class Page3 : Page
