@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using SolvoDex.ViewModel;
 
@@ -12,7 +13,9 @@ namespace GalbeLix
         public SmallFormatDiscoveryWindow(DiscoveryViewModel discoveryViewModel)
         {
             InitializeComponent();
-            discoveryViewModel.CloseAddSmallFormatPrinterTrigger += (sender, e) => Dispatcher.BeginInvoke(new System.Action(Close));
+            EventHandler<DiscoveryVMEventArgs> close = (sender, e) => Close();
+            discoveryViewModel.CloseAddSmallFormatPrinterTrigger += close;
+            Closed += (sender, e) => discoveryViewModel.CloseAddSmallFormatPrinterTrigger -= close;
         }
     }
 }
