@@ -17,6 +17,9 @@ namespace SolvoDex.Model
         private readonly HPIPLink m_hpip;
         private readonly IProxy m_proxy;
         private int m_lastJobID;
+        // The engine reports on its own threads; the jobs change on the thread that made the
+        // repository (the UI's), where the view models read them.
+        private readonly SynchronizationContext m_context = SynchronizationContext.Current;
 
         public event EventHandler<JobChangedEventArgs> JobAdded;
         public event EventHandler<JobChangedEventArgs> JobRemoved;
@@ -110,6 +113,18 @@ namespace SolvoDex.Model
         }
 
         private void OnEndRender(WrapperJob wrapperJob)
+        {
+            if (m_context != null)
+            {
+                m_context.Post(state => EndRender(wrapperJob), null);
+            }
+            else
+            {
+                EndRender(wrapperJob);
+            }
+        }
+
+        private void EndRender(WrapperJob wrapperJob)
         {
             Job job = FindJob(wrapperJob.JobID);
             if (job != null && job.State is JobStateAnalyzing)
