@@ -74,7 +74,7 @@ public class Part014Tests
     /// <summary>
     /// Adds a file to the package's jobs and waits for the engine's analysis.
     /// </summary>
-    static Job Analysed(StartupModel model, string file)
+    internal static Job Analysed(StartupModel model, string file)
     {
         var analysed = new ManualResetEvent(false);
         JobRepository jobs = model.packageRepository.Packages[0].JobRepository;

@@ -26,7 +26,7 @@ public class Part014ViewModelTests
     /// The model with the main window's view model and the application controller, joined as
     /// 011's App joins them; as in the program, background workers end on the dispatcher.
     /// </summary>
-    static MainWindowViewModel Start(out ApplicationController controller, out StartupModel model)
+    internal static MainWindowViewModel Start(out ApplicationController controller, out StartupModel model)
     {
         SynchronizationContext.SetSynchronizationContext(new DispatcherContext(Dispatcher.CurrentDispatcher));
         MainWindowViewModel mainWindowVM = null;
@@ -74,7 +74,7 @@ public class Part014ViewModelTests
     /// <summary>
     /// Runs the dispatcher's queued work until the condition holds.
     /// </summary>
-    static void PumpUntil(Func<bool> condition)
+    internal static void PumpUntil(Func<bool> condition)
     {
         DateTime until = DateTime.Now.AddSeconds(15);
         while (!condition())

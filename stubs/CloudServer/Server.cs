@@ -1,15 +1,17 @@
 // Stand-in for the print cloud's web API, the REST service under /heleni that ServiceRestApi
 // (017) calls for the uploaders: an HTTP/1.1 server on 127.0.0.1 that signs in the users of a
-// users file and keeps their sessions, announced and uploaded packages, contacts and remote
-// print events; it takes metric files (POST /heleni/metrics) and requests to send an account's
-// activation mail again (POST /heleni/public/resendactivation). It answers as the service does:
+// users file and keeps their sessions, announced and uploaded packages, contacts, cloud printers
+// and remote print events (an event lists the jobs of the package printed, whose files and page
+// previews, the thumbnails the package carries, are downloaded); it takes metric files (POST
+// /heleni/metrics) and requests to send an account's activation mail again (POST
+// /heleni/public/resendactivation). It answers as the service does:
 // HTTP 200 with an XML <map> of <entry key="..."> values, "status" 1 or 0 and a "code".
 //
 // Users file:
 //   <users>
 //     <user name="ann@example.com" password="..." id="u1" verified="true" quota="bytes">
 //       <contact name="Bob" email="bob@example.com" />
-//       <printer id="p1" name="Plotter" printSeconds="3" />
+//       <printer id="p1" name="Plotter" model="T7100" serialNumber="SN1" printSeconds="3" />
 //     </user>
 //   </users>
 // verified="false" refuses the sign-in as NotVerified; quota (optional) bounds the bytes of the
@@ -47,6 +49,7 @@ namespace CloudServer
             public string UserId;
             public string PrinterName;
             public string PrintTicket;
+            public string FileUuid;
             public DateTime Done;
         }
 
@@ -183,8 +186,12 @@ namespace CloudServer
                     return UploadStep(userId, path[1], path[2], fields, fileName, file);
                 case "GET 2 downloadJob":
                     return Download(userId, fields, response);
+                case "GET 2 previewJob":
+                    return Preview(userId, fields, response);
+                case "GET 2 printers":
+                    return Printers(userId);
             }
-            if (call == "POST 4 info" && path[1] == "events")
+            if ((call == "POST 4 info" && path[1] == "events") || (method == "GET" && path.Length == 3 && path[1] == "eventId"))
             {
                 return EventInfo(userId, path[2]);
             }
@@ -356,6 +363,7 @@ namespace CloudServer
                 UserId = userId,
                 PrinterName = (string)printer.Attribute("name"),
                 PrintTicket = Field(fields, "autodeskPayload"),
+                FileUuid = fileUuid,
                 Done = DateTime.Now.AddSeconds((double?)printer.Attribute("printSeconds") ?? 0)
             };
             return Ok("eventId", eventId);
@@ -369,31 +377,117 @@ namespace CloudServer
                 return Fail("NotFound");
             }
             XElement reply = Ok();
+            XElement[] jobs = Manifest(m_uploads.Values.First(u => u.FileUuid == printEvent.FileUuid)).Elements("job").ToArray();
             reply.Add(new XElement("event",
                 new XElement("eventId", eventId),
                 new XElement("jobStatus", DateTime.Now < printEvent.Done ? "PROCESSING" : "COMPLETED"),
-                new XElement("printerName", printEvent.PrinterName)));
+                new XElement("printerName", printEvent.PrinterName),
+                new XElement("printTicket", printEvent.PrintTicket),
+                jobs.Select((job, i) => new XElement("file",
+                    new XElement("id", printEvent.FileUuid + "-" + (i + 1)),
+                    new XElement("name", (string)job.Attribute("name")),
+                    new XElement("format", Path.GetExtension((string)job.Attribute("file")).TrimStart('.')),
+                    new XElement("status", "ADDED")))));
             return reply;
         }
 
         /// <summary>
-        /// Sends a completed upload back as a file attachment under the name it was uploaded
-        /// with.
+        /// The printers of the user's account, as the users file lists them.
         /// </summary>
-        private XElement Download(string userId, Dictionary<string, string> fields, HttpListenerResponse response)
+        private XElement Printers(string userId)
         {
-            Upload upload = m_uploads.Values.FirstOrDefault(u => u.UserId == userId && u.FileUuid == Field(fields, "jobId") && u.State == "completed");
-            if (upload == null)
+            XElement reply = Ok();
+            reply.Add(User(userId).Elements("printer").Select(printer => new XElement("printer",
+                new XElement("id", (string)printer.Attribute("id")),
+                new XElement("name", (string)printer.Attribute("name")),
+                new XElement("model", (string)printer.Attribute("model") ?? ""),
+                new XElement("serialNumber", (string)printer.Attribute("serialNumber") ?? ""))));
+            return reply;
+        }
+
+        private static XElement Manifest(Upload upload)
+        {
+            using (var zip = new ZipArchive(File.OpenRead(upload.StoredFile)))
+            using (Stream manifest = zip.GetEntry("package.xml").Open())
+            {
+                return XElement.Load(manifest);
+            }
+        }
+
+        /// <summary>
+        /// The preview of a page of a job of a completed upload (jobId "fileUUID-N", pageNumber):
+        /// the page's thumbnail that the package carries (&lt;page thumb=".."/&gt; of the job).
+        /// </summary>
+        private XElement Preview(string userId, Dictionary<string, string> fields, HttpListenerResponse response)
+        {
+            int page;
+            XElement job;
+            Upload upload = JobOfUpload(userId, Field(fields, "jobId"), out job);
+            XElement thumb = job == null || !int.TryParse(Field(fields, "pageNumber"), out page) ? null : job.Elements("page").ElementAtOrDefault(page - 1);
+            return SendEntry(upload, thumb == null ? null : (string)thumb.Attribute("thumb"), response);
+        }
+
+        /// <summary>
+        /// The completed upload that a job id names, "fileUUID-N" giving its Nth job.
+        /// </summary>
+        private Upload JobOfUpload(string userId, string jobId, out XElement job)
+        {
+            job = null;
+            string[] id = (jobId ?? "").Split('-');
+            Upload upload = m_uploads.Values.FirstOrDefault(u => u.UserId == userId && u.FileUuid == id[0] && u.State == "completed");
+            int index;
+            if (upload != null && id.Length == 2 && int.TryParse(id[1], out index))
+            {
+                job = Manifest(upload).Elements("job").ElementAtOrDefault(index - 1);
+            }
+            return upload;
+        }
+
+        /// <summary>
+        /// Sends an entry of an upload's package as a file attachment; none gives 404.
+        /// </summary>
+        private static XElement SendEntry(Upload upload, string entry, HttpListenerResponse response)
+        {
+            if (upload == null || entry == null)
             {
                 response.StatusCode = 404;
                 return null;
             }
-            byte[] content = File.ReadAllBytes(upload.StoredFile);
+            using (var zip = new ZipArchive(File.OpenRead(upload.StoredFile)))
+            using (var content = new MemoryStream())
+            {
+                zip.GetEntry(entry).Open().CopyTo(content);
+                return SendFile(Path.GetFileName(entry), content.ToArray(), response);
+            }
+        }
+
+        private static XElement SendFile(string fileName, byte[] content, HttpListenerResponse response)
+        {
             response.ContentType = "application/octet-stream";
-            response.AddHeader("Content-Disposition", "attachment; filename=\"" + HttpUtility.UrlEncode(upload.FileName) + "\"");
+            response.AddHeader("Content-Disposition", "attachment; filename=\"" + HttpUtility.UrlEncode(fileName) + "\"");
             response.ContentLength64 = content.Length;
             response.OutputStream.Write(content, 0, content.Length);
             return null;
+        }
+
+        /// <summary>
+        /// Sends a completed upload back as a file attachment under the name it was uploaded
+        /// with; a job id "fileUUID-N" sends the file of its Nth job.
+        /// </summary>
+        private XElement Download(string userId, Dictionary<string, string> fields, HttpListenerResponse response)
+        {
+            XElement job;
+            Upload upload = JobOfUpload(userId, Field(fields, "jobId"), out job);
+            if (job != null)
+            {
+                return SendEntry(upload, (string)job.Attribute("file"), response);
+            }
+            if (upload == null || upload.FileUuid != Field(fields, "jobId"))
+            {
+                response.StatusCode = 404;
+                return null;
+            }
+            return SendFile(upload.FileName, File.ReadAllBytes(upload.StoredFile), response);
         }
 
         private XElement User(string userId)

@@ -10,8 +10,9 @@ namespace SolvoDex.Model
 {
     /// <summary>
     /// Builds the print packages (.pkg) that the uploader sends: a zip archive whose package.xml
-    /// names the package and its jobs (the format of the packing library), with the jobs' files
-    /// and the print settings (metadata.xml).
+    /// names the package and its jobs (the format of the packing library), with the jobs' files,
+    /// their pages' thumbnails (&lt;page thumb=".."/&gt; of a job) and the print settings
+    /// (metadata.xml).
     /// </summary>
     public static class PackageUtils
     {
@@ -43,8 +44,16 @@ namespace SolvoDex.Model
                 {
                     string entry = (i + 1) + Path.GetExtension(jobs[i].Path);
                     zip.CreateEntryFromFile(jobs[i].Path, entry);
-                    manifest.Add(new XElement("job", new XAttribute("name", jobs[i].JobName), new XAttribute("author", authorName ?? ""),
-                                              new XAttribute("file", entry)));
+                    var job = new XElement("job", new XAttribute("name", jobs[i].JobName), new XAttribute("author", authorName ?? ""),
+                                           new XAttribute("file", entry));
+                    List<string> thumbs = jobs[i].GetPageList();
+                    for (int page = 0; page < thumbs.Count && File.Exists(thumbs[page]); page++)
+                    {
+                        string thumb = (i + 1) + "_" + (page + 1) + Path.GetExtension(thumbs[page]);
+                        zip.CreateEntryFromFile(thumbs[page], thumb);
+                        job.Add(new XElement("page", new XAttribute("thumb", thumb)));
+                    }
+                    manifest.Add(job);
                 }
                 zip.CreateEntryFromFile(metadataFileName, MetadataEntry);
                 using (Stream stream = zip.CreateEntry(ManifestEntry).Open())
