@@ -70,15 +70,31 @@ public class Part014CloudTests : IDisposable
         Assert.True(changes > signedIn);
     }
 
+    /// <summary>
+    /// Runs the print queue on the printer with the job's pages and waits for its end.
+    /// </summary>
+    void Print(Job job, IPrinter printer, bool isOnlineCopyNeeded, bool isRemotePrint)
+    {
+        var manager = new JobManager();
+        var done = new ManualResetEvent(false);
+        manager.JobCompleted += (sender, e) => done.Set();
+        var data = new JobManager.PrintingJobData(m_model.m_hpip.m_pAppData, printer, null, m_model.serverConnection.GetHeleniProxy(), "Site plan",
+                                                  m_model.serverConnection.Username, isOnlineCopyNeeded, isRemotePrint, false, null);
+        data.Add(new JobManager.JobsPagesData(job, job.JobPages));
+        manager.Queue(data);
+        manager.Run();
+        Assert.True(done.WaitOne(10000));
+    }
+
     [Fact]
-    public void Share_PackagesALocalJobWithItsPagesAndTheUploaderUploadsIt()
+    public void Share_APrintedJobsOnlineCopyIsPackagedWithItsPagesAndTheUploaderUploadsIt()
     {
         ServerConnection connection = SignedIn(Part014Tests.Start());
         string pdf = Part014Tests.Pdf(Part014Tests.NewFolder(), 2);
         Job job = Part014Tests.Analysed(m_model, pdf);
         bool stored = false;
         m_host.Coordinator.UploadStatusChanged += (sender, e) => stored |= e.UploadStatus == SyveLor.Coordinator.UploadStatus.Stored;
-        job.State.Upload("Site plan", "Plotter", connection.Username);
+        Print(job, m_model.m_printerRepository.Printers[0], true, false);
 
         UploaderHost.WaitFor(() => stored);
         string uploads = Path.Combine(m_host.Cloud, "uploads");
@@ -106,15 +122,7 @@ public class Part014CloudTests : IDisposable
         {
             if (e.Status == RemotePrintJobStatus.Completed) lock (completed) completed.Add(e.EventId);
         };
-        var manager = new JobManager();
-        var done = new ManualResetEvent(false);
-        manager.JobCompleted += (sender, e) => done.Set();
-        var data = new JobManager.PrintingJobData(m_model.m_hpip.m_pAppData, printer, null, m_model.serverConnection.GetHeleniProxy(), "",
-                                                  m_model.serverConnection.Username, false, true, false, null);
-        data.Add(new JobManager.JobsPagesData(job, job.JobPages));
-        manager.Queue(data);
-        manager.Run();
-        Assert.True(done.WaitOne(10000));
+        Print(job, printer, false, true);
         UploaderHost.WaitFor(() => { lock (completed) return completed.Count == 1; }, 60);
         return completed[0];
     }
@@ -154,6 +162,9 @@ public class Part014CloudTests : IDisposable
         ApplicationController controller;
         StartupModel model;
         MainWindowViewModel mainWindowVM = Part014ViewModelTests.Start(out controller, out model);
+        // Mono's WCF client, called from a thread whose synchronization context is the dispatcher's,
+        // at times waits for its reply until the call times out: the calls are made without it.
+        SynchronizationContext.SetSynchronizationContext(null);
         ServerConnection connection = SignedIn(model);
         string pdf = Part014Tests.Pdf(Part014Tests.NewFolder(), 2);
         Job printed = Part014Tests.Analysed(model, pdf);

@@ -444,14 +444,13 @@ namespace CloudServer
         }
 
         /// <summary>
-        /// Sends an entry of an upload's package as a file attachment; none gives 404.
+        /// Sends an entry of an upload's package as a file attachment.
         /// </summary>
         private static XElement SendEntry(Upload upload, string entry, HttpListenerResponse response)
         {
             if (upload == null || entry == null)
             {
-                response.StatusCode = 404;
-                return null;
+                return Fail("NotFound");
             }
             using (var zip = new ZipArchive(File.OpenRead(upload.StoredFile)))
             using (var content = new MemoryStream())
@@ -484,8 +483,7 @@ namespace CloudServer
             }
             if (upload == null || upload.FileUuid != Field(fields, "jobId"))
             {
-                response.StatusCode = 404;
-                return null;
+                return Fail("NotFound");
             }
             return SendFile(upload.FileName, File.ReadAllBytes(upload.StoredFile), response);
         }

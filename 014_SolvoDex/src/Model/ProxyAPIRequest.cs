@@ -70,8 +70,13 @@ namespace SolvoDex.Model
                 Trace.WriteLine("Web API request failed: " + e);
                 return RequestResult.Error;
             }
+            return IsRefusal(response) ? RequestResult.Error : RequestResult.Success;
+        }
+
+        internal static bool IsRefusal(XElement response)
+        {
             XElement status = response.Elements("entry").FirstOrDefault(entry => (string)entry.Attribute("key") == "status");
-            return response.Name == "map" && status != null && status.Value == "0" ? RequestResult.Error : RequestResult.Success;
+            return response.Name == "map" && status != null && status.Value == "0";
         }
     }
 
@@ -200,7 +205,8 @@ namespace SolvoDex.Model
 
     /// <summary>
     /// Downloads a file through the uploader: the request is started, its progress polled until
-    /// 100, then the reply names the file (&lt;binaryStream&gt;&lt;file&gt;PATH&lt;/file&gt;).
+    /// 100, then the reply names the file (&lt;binaryStream&gt;&lt;file&gt;PATH&lt;/file&gt;). A
+    /// refusal of the cloud comes as the file's content, a &lt;map&gt; whose "status" is 0.
     /// </summary>
     public class BinaryFileAPIRequest
     {
@@ -242,7 +248,7 @@ namespace SolvoDex.Model
                 string description;
                 m_proxy.Account_WebAPIBinaryDownload(out description);
                 XElement file = XElement.Parse(description).Element("file");
-                if (file != null && File.Exists(file.Value))
+                if (file != null && File.Exists(file.Value) && !IsRefusal(file.Value))
                 {
                     m_returnedFile = file.Value;
                 }
@@ -257,6 +263,18 @@ namespace SolvoDex.Model
                 FileDownloaded(this, new FileDownloadedEventArgs(ok));
             }
             return ok;
+        }
+
+        private static bool IsRefusal(string file)
+        {
+            try
+            {
+                return ProxyAPIRequest.IsRefusal(XElement.Load(file));
+            }
+            catch (System.Xml.XmlException)
+            {
+                return false;
+            }
         }
 
         public string GetPathToReturnedFile()
