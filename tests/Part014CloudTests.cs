@@ -15,7 +15,7 @@ using Xunit;
 /// <summary>
 /// The print app's cloud jobs: its model as StartupModel builds it, whose ServerConnection
 /// reaches the uploader program's core (its service at an http address of this machine) through
-/// ProxyWrapper, and the uploader the cloud stand-in.
+/// ProxyWrapper; the uploader reaches the cloud stand-in.
 /// </summary>
 public class Part014CloudTests : IDisposable
 {
@@ -173,6 +173,7 @@ public class Part014CloudTests : IDisposable
 
         CommandApplicationBase command = new CommandLineParser(controller, connection.GetHeleniProxy()).Parse("hpeps://server/event/print/" + eventId);
         controller.ProcessCommandLine(command);
+        Assert.True(mainWindowVM.IsAppStartedFromWeb);
         JobRepository jobs = model.packageRepository.Packages[0].JobRepository;
         Job fetched = jobs.Jobs.Last();
         Assert.IsType<RemoteJob>(fetched);

@@ -453,9 +453,10 @@ namespace CloudServer
                 return Fail("NotFound");
             }
             using (var zip = new ZipArchive(File.OpenRead(upload.StoredFile)))
+            using (Stream data = zip.GetEntry(entry).Open())
             using (var content = new MemoryStream())
             {
-                zip.GetEntry(entry).Open().CopyTo(content);
+                data.CopyTo(content);
                 return SendFile(Path.GetFileName(entry), content.ToArray(), response);
             }
         }
