@@ -26,7 +26,7 @@ public class Part014ViewModelTests
     /// The model with the main window's view model and the application controller, joined as
     /// 011's App joins them; as in the program, background workers end on the dispatcher.
     /// </summary>
-    static MainWindowViewModel Start(out ApplicationController controller, out StartupModel model)
+    internal static MainWindowViewModel Start(out ApplicationController controller, out StartupModel model)
     {
         SynchronizationContext.SetSynchronizationContext(new DispatcherContext(Dispatcher.CurrentDispatcher));
         MainWindowViewModel mainWindowVM = null;
