@@ -167,7 +167,9 @@ public class Part014CloudTests : IDisposable
         SynchronizationContext.SetSynchronizationContext(null);
         ServerConnection connection = SignedIn(model);
         string pdf = Part014Tests.Pdf(Part014Tests.NewFolder(), 2);
-        Job printed = Part014Tests.Analysed(model, pdf);
+        // The engine's end of analysis reaches the job through the dispatcher, as in the program.
+        Job printed = model.packageRepository.Packages[0].JobRepository.AddNewFile(new InputFile(pdf, Path.GetFileName(pdf), false, InputFile.ScaleMode.AsSpecifiedByFile), "test");
+        Part014ViewModelTests.PumpUntil(() => printed.State is JobStateReady);
         RemotePrinterDesc cloudPrinter = new RemotePrinterFinder(connection.GetHeleniProxy()).GetPrinterList()[0];
         string eventId = PrintOnCloud(printed, new RemotePrinter(cloudPrinter));
 

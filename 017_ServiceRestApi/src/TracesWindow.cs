@@ -91,7 +91,9 @@ namespace ServiceRestApi
 
 		public void DisplayTrace(String text)
 		{
-			if (this.textBoxTraces.InvokeRequired) {
+			// The window's own check: under Mono the text box answers false on another thread
+			// until its handle is made, and the text was then laid out on two threads at once.
+			if (this.InvokeRequired) {
 				SetTextCallback d = new SetTextCallback(DisplayTrace);
 				// Invoke blocks the caller until the UI thread has appended the text.
 				Invoke(d, new object[] { text });

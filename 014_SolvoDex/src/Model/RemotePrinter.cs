@@ -27,6 +27,7 @@ namespace SolvoDex.Model
         public string FWVersion { get; set; }
         public string PrinterURL { get { return string.Empty; } }
         public string ConnectionType { get { return string.Empty; } }
+        public bool IsDriverless { get { return false; } }
         public bool IsPaperOptionsPrinter { get { return false; } }
         public bool IsErasable { get { return false; } }
         public bool IsBidiWorking { get { return false; } }
