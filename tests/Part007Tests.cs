@@ -238,8 +238,9 @@ public class Part007Tests : IDisposable
     {
         Assert.Equal(Status.SignInSucess, m_host.SignIn("ann@example.com", "s3cret"));
         Assert.True(m_host.Coordinator.IsUserLogged());
-        string token, userId, user;
-        Assert.True(ConfigRegistry.GetCurrentSession(out user, out userId, out token));
+        string token = null, userId = null, user;
+        // The session is kept just after the success is told.
+        UploaderHost.WaitFor(() => ConfigRegistry.GetCurrentSession(out user, out userId, out token));
         Assert.Equal("u1", userId);
 
         // The next start signs in with the kept session alone.
