@@ -126,11 +126,17 @@ public class Part014Tests
     public void AddedFile_IsAnalysedIntoPagesWithTheirSettings()
     {
         StartupModel model = Start();
-        Job job = Analysed(model, Pdf(NewFolder(), 2));
+        string pdf = Pdf(NewFolder(), 2);
+        // The second page has a box of its own (A3 across); the first inherits the pages' A4.
+        File.WriteAllText(pdf, File.ReadAllText(pdf).Replace("/Type /Pages", "/Type /Pages /Kids [2 0 R 3 0 R]")
+            .Replace("2 0 obj << /Type /Page", "2 0 obj << /Type /Page /Parent 1 0 R").Replace("3 0 obj << /Type /Page", "3 0 obj << /Type /Page /MediaBox [0 0 1191 842]"));
+        Job job = Analysed(model, pdf);
         Assert.IsType<JobStateReady>(job.State);
         Assert.True(job.IsJobAnalyzed);
         Assert.Equal(Job.JobType.JobType_PDF, job.Type);
         Assert.Equal(2, job.JobPages.Count);
+        Assert.Equal(210, job.JobPages[0].Size.cx, 0);
+        Assert.Equal(420, job.JobPages[1].Size.cx, 0);
         Assert.Equal(1, job.JobPages[1].PageSettings.Copies);
         Assert.Equal(100, job.JobPages[1].PageSettings.Scale);
         Assert.Equal(210, job.JobPages[0].PageSettings.PaperWidth, 0);
@@ -191,6 +197,9 @@ public class Part014Tests
         {
             page.PageSettings.Copies = 2;
         }
+        // The second page turned and set to A2.
+        job.JobPages[1].PageSettings.Rotation = 90;
+        job.JobPages[1].PageSettings.PrintSize = new PrintSize("ISO A2", Paper.PaperStandard.ISO_A, 420, 594, PrintSize.EType.REAL);
         var manager = new JobManager();
         var done = new AutoResetEvent(false);
         manager.JobCompleted += (s, e) => done.Set();
@@ -205,6 +214,8 @@ public class Part014Tests
         string[] ticket = File.ReadAllLines(spooled + ".ticket");
         Assert.Equal(3, ticket.Length);
         Assert.Contains("copies=2", ticket[2]);
+        Assert.Contains("rotation=90", ticket[2]);
+        Assert.Contains("size=420x594", ticket[2]);
         Assert.IsType<JobStateReady>(job.State);
 
         string folder = NewFolder();

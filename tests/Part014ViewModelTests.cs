@@ -93,6 +93,16 @@ public class Part014ViewModelTests
         return new InputFile(file, Path.GetFileName(file), false, InputFile.ScaleMode.AsSpecifiedByFile);
     }
 
+    /// <summary>
+    /// The add-file dialog, with the files the user chose.
+    /// </summary>
+    class AddFileDialog : IAddFileDialogService
+    {
+        public string[] Files;
+        public bool? Show(bool bMultiSelect, string defaultFileName, string defaultExtension, string filter) { return true; }
+        public string[] GetFileNames() { return Files; }
+    }
+
     [Fact]
     public void JobTree_TwoFilesGiveJobsAndPagesWithThreeStateChecks()
     {
@@ -100,16 +110,28 @@ public class Part014ViewModelTests
         StartupModel model;
         MainWindowViewModel mainWindowVM = Start(out controller, out model);
         Assert.True(controller.AddNewFile(Pdf(2)));
-        Assert.True(controller.AddNewFile(Pdf(1)));
         Assert.False(controller.AddNewFile(new InputFile("/none/plan.pdf", "plan.pdf", false, InputFile.ScaleMode.AsSpecifiedByFile)));
+        // The second through the add-file dialog: the render progress is shown (a modal window,
+        // which runs the dispatcher) and closed from within it, on this thread.
+        int thread = Thread.CurrentThread.ManagedThreadId, closedOn = 0;
+        bool shown = false;
+        mainWindowVM.ShowProgressDialogTrigger += (sender, e) => { shown = true; PumpUntil(() => closedOn != 0); };
+        mainWindowVM.CloseProgressDialogTrigger += (sender, e) => closedOn = shown ? Thread.CurrentThread.ManagedThreadId : -1;
+        ServiceLocator.Instance.AddService<IAddFileDialogService>(new AddFileDialog { Files = new[] { Pdf(1).FileName } });
+        mainWindowVM.AddFileCommand.Execute(null);
+        Assert.Equal(thread, closedOn);
         PackageViewModel package = mainWindowVM.PackageTreeViewModel.Packages[0];
         PumpUntil(() => package.Jobs.Count == 2 && package.Jobs.All(job => job.Job.State is JobStateReady && job.JobPages.All(page => page is CheckablePageViewModel)));
         JobViewModel first = package.Jobs[0], second = package.Jobs[1];
         Assert.Equal(new[] { 1, 2 }, first.JobPages.Select(page => page.PageNumber));
         Assert.Single(second.JobPages);
 
-        package.AreAllJobsChecked = true;
+        // The pages come checked, as their jobs are.
         Assert.True(first.JobPages.Concat(second.JobPages).All(page => page.IsChecked));
+        Assert.True(package.AreAllJobsChecked);
+        package.AreAllJobsChecked = false;
+        Assert.False(first.JobPages.Concat(second.JobPages).Any(page => page.IsChecked));
+        package.AreAllJobsChecked = true;
         first.JobPages[1].IsChecked = false;
         Assert.Null(first.IsChecked);
         Assert.Null(package.AreAllJobsChecked);
@@ -150,7 +172,7 @@ public class Part014ViewModelTests
     }
 
     /// <summary>
-    /// Two files added and analysed, with all their pages checked.
+    /// Two files added and analysed; their pages come checked.
     /// </summary>
     static PackageViewModel TwoJobs(MainWindowViewModel mainWindowVM, ApplicationController controller)
     {
@@ -158,7 +180,6 @@ public class Part014ViewModelTests
         controller.AddNewFile(Pdf(1));
         PackageViewModel package = mainWindowVM.PackageTreeViewModel.Packages[0];
         PumpUntil(() => package.Jobs.Count == 2 && package.Jobs.All(job => job.Job.State is JobStateReady && job.JobPages.All(page => page is CheckablePageViewModel)));
-        package.AreAllJobsChecked = true;
         return package;
     }
 
@@ -240,6 +261,19 @@ public class Part014ViewModelTests
         sizes.DeleteCustomPrintSizeCommand.Execute(null);
         Assert.Empty(model.paperRepository.CustomPapers);
         Assert.DoesNotContain("Poster", sizes.PrintSizes.Select(size => size.Name));
+        // The print sizes: by the file, fitted to the plotter's roll (across, along), the sizes
+        // that fit it; with no roll (save to file) there is no fit to roll.
+        Assert.Equal(new[] { PrintSize.EType.BASE, PrintSize.EType.FIT_TO_ROLL_H, PrintSize.EType.FIT_TO_ROLL_V, PrintSize.EType.REAL },
+                     mainWindowVM.PrintSizes.Take(4).Select(size => size.Type).ToArray());
+        mainWindowVM.CurrentPrinter = mainWindowVM.PrinterList.Last();
+        Assert.Equal(PrintSize.EType.BASE, Assert.Single(mainWindowVM.PrintSizes, size => size.Standard == Paper.PaperStandard.SETTINGS).Type);
+        mainWindowVM.CurrentPrinter = plotter;
+        Assert.Equal(PrintSize.EType.FIT_TO_ROLL_H, mainWindowVM.PrintSizes[1].Type);
+        // The preferences: JIS sizes are listed once shown, and kept in the settings.
+        Assert.DoesNotContain("JIS B4", mainWindowVM.PrintSizes.Select(size => size.Name));
+        mainWindowVM.ShowJIS = true;
+        Assert.Contains("JIS B4", mainWindowVM.PrintSizes.Select(size => size.Name));
+        Assert.True(new ApplicationSettings(Path.Combine(model.hPrintAppDataDir, SolvoDex.Constants.SettingsFile), null).ShowJIS);
     }
 
     /// <summary>
@@ -292,6 +326,8 @@ public class Part014ViewModelTests
         PrinterViewModel added = mainWindowVM.PrinterList.Single(printer => printer.FriendlyName == "Site plotter");
         Assert.Equal("SN-9", added.SerialNumber);
         Assert.Equal("DesignJet Z", added.ModelName);
+        // Kept among the user's printers for the next start.
+        Assert.Contains("Site plotter", File.ReadAllText(HPIP.Engine.FileName));
     }
 
     /// <summary>
@@ -465,8 +501,8 @@ public class Part014ViewModelTests
 
     /// <summary>
     /// The contacts of a CSV file imported through the server connection: each is sent to the
-    /// cloud, which (the stand-in keeps contacts but takes none) refuses them: the import shows
-    /// its error once all are done. A conflict keeps the contact held when asked.
+    /// cloud, which adds the new one and renames the one it held. A conflict keeps the contact
+    /// held when asked.
     /// </summary>
     [Fact]
     public void ContactsImport_SendsEachContactOfTheFileAndShowsTheOutcome()
@@ -493,7 +529,10 @@ public class Part014ViewModelTests
             PumpUntil(() => !importing.IsImporting);
             Assert.Equal("2/2", importing.CompletionString);
             Assert.Equal(100, importing.ImportingProgress);
-            Assert.True(importing.ShowError);
+            Assert.False(importing.ShowError);
+            string contacts = new System.Net.WebClient().DownloadString("http://" + host.ServiceUri + "/heleni/u1/contacts/@all");
+            Assert.Contains("<displayName>Dan Lee</displayName><email>dan@example.com</email>", contacts);
+            Assert.Contains("<displayName>Bob Roe</displayName><email>bob@example.com</email>", contacts);
 
             var held = new AppDataWrapperNS.HeleniContactWrapper("1", "Bob", "bob@example.com", "Bob", "");
             var conflict = new ContactConflictViewModel(new ContactConflict { Importing = actions[1].Contact, Original = held });

@@ -162,6 +162,10 @@ namespace AppDataWrapperNS
                 ticket.rotation = page.Rotation;
                 ticket.roll = (int)page.RollSelection;
                 ticket.medium = page.MediumName;
+                ticket.width = page.GetWantedSize().cx;
+                ticket.height = page.GetWantedSize().cy;
+                PageCropBox crop = page.GetCropBox();
+                ticket.crop = new[] { crop.top, crop.left, crop.bottom, crop.right };
                 pages.Add(ticket);
             }
 

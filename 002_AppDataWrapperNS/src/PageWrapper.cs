@@ -314,6 +314,10 @@ namespace AppDataWrapperNS
                 {
                     return m_clipContentsByMargins;
                 }
+                set
+                {
+                    m_clipContentsByMargins = value;
+                }
             }
             public string ThumbPath
             {

@@ -1,10 +1,11 @@
 // Stand-in for the print cloud's web API, the REST service under /heleni that ServiceRestApi
 // (017) calls for the uploaders: an HTTP/1.1 server on 127.0.0.1 that signs in the users of a
-// users file and keeps their sessions, announced and uploaded packages, contacts, cloud printers
-// and remote print events (an event lists the jobs of the package printed, whose files and page
-// previews, the thumbnails the package carries, are downloaded); it takes metric files (POST
-// /heleni/metrics) and requests to send an account's activation mail again (POST
-// /heleni/public/resendactivation). It answers as the service does:
+// users file and keeps their sessions, announced and uploaded packages, contacts (added or
+// renamed by a POST to the user's contacts), cloud printers and remote print events (an event
+// lists the jobs of the package printed, whose files and page previews, the thumbnails the
+// package carries, are downloaded); it takes metric files (POST /heleni/metrics) and requests
+// to send an account's activation mail again (POST /heleni/public/resendactivation). It answers
+// as the service does:
 // HTTP 200 with an XML <map> of <entry key="..."> values, "status" 1 or 0 and a "code".
 //
 // Users file:
@@ -190,6 +191,8 @@ namespace CloudServer
                     return Preview(userId, fields, response);
                 case "GET 2 printers":
                     return Printers(userId);
+                case "POST 2 contacts":
+                    return SetContact(userId, Field(fields, "email"), (Field(fields, "firstName") + " " + Field(fields, "lastName")).Trim());
             }
             if ((call == "POST 4 info" && path[1] == "events") || (method == "GET" && path.Length == 3 && path[1] == "eventId"))
             {
@@ -278,6 +281,24 @@ namespace CloudServer
                     new XElement("id", i + 1),
                     new XElement("displayName", (string)contact.Attribute("name")),
                     new XElement("email", (string)contact.Attribute("email")))));
+        }
+
+        /// <summary>
+        /// Adds the contact of that e-mail address to the user's contacts, or gives it the name.
+        /// </summary>
+        private XElement SetContact(string userId, string email, string name)
+        {
+            if (string.IsNullOrEmpty(email))
+            {
+                return Fail("BadRequest");
+            }
+            XElement contact = User(userId).Elements("contact").FirstOrDefault(c => (string)c.Attribute("email") == email);
+            if (contact == null)
+            {
+                User(userId).Add(contact = new XElement("contact", new XAttribute("email", email)));
+            }
+            contact.SetAttributeValue("name", name);
+            return Ok();
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -58,6 +59,8 @@ namespace HPIP
         public uint index;
         public int copies, quality, colorMode, rotation, roll;
         public string medium;
+        public double width, height;        // the size wanted, mm; 0 prints at the page's own
+        public double[] crop;                 // top, left, bottom, right; all 0 is no crop
     }
 
     public unsafe struct IJob
@@ -209,9 +212,9 @@ namespace HPIP
 
         /// <summary>
         /// The job type (the wrapper's JobType numbering) from the file's first bytes, and its
-        /// pages: a PDF's pages with the first MediaBox as their size, a TIFF's frames or a JPEG
-        /// with their size from pixels and dpi, one page of unknown size for HP-GL/2 (also behind
-        /// UEL and PJL).
+        /// pages: a PDF's pages with their own MediaBox, or the one they inherit, as their size, a
+        /// TIFF's frames or a JPEG with their size from pixels and dpi, one page of unknown size for
+        /// HP-GL/2 (also behind UEL and PJL).
         /// </summary>
         static int Analyse(string fileName, byte[] bytes, IJob.Data job)
         {
@@ -219,11 +222,13 @@ namespace HPIP
             if (head.StartsWith("%PDF"))
             {
                 string text = Encoding.GetEncoding("ISO-8859-1").GetString(bytes);
-                Match box = Regex.Match(text, @"/MediaBox\s*\[\s*([-\d.]+)\s+([-\d.]+)\s+([-\d.]+)\s+([-\d.]+)\s*\]");
-                double w = box.Success ? (Parse(box.Groups[3].Value) - Parse(box.Groups[1].Value)) * 25.4 / 72 : 0;
-                double h = box.Success ? (Parse(box.Groups[4].Value) - Parse(box.Groups[2].Value)) * 25.4 / 72 : 0;
                 foreach (Match m in Regex.Matches(text, @"/Type\s*/Page(?![a-zA-Z])"))
+                {
+                    Match box = MediaBox(text, m.Index, 0);
+                    double w = box.Success ? (Parse(box.Groups[3].Value) - Parse(box.Groups[1].Value)) * 25.4 / 72 : 0;
+                    double h = box.Success ? (Parse(box.Groups[4].Value) - Parse(box.Groups[2].Value)) * 25.4 / 72 : 0;
                     job.pages.Add(new PageInfo { width = w, height = h, dpiX = 72, dpiY = 72 });
+                }
                 return 3;
             }
             if (head.StartsWith("II*") || head.StartsWith("MM\0*") || (bytes.Length > 1 && bytes[0] == 0xFF && bytes[1] == 0xD8))
@@ -252,6 +257,23 @@ namespace HPIP
                 return 1;
             }
             return 0;
+        }
+
+        /// <summary>
+        /// The MediaBox of the PDF object around the position, else the one its /Parent (the
+        /// pages above it) gives, else the file's first.
+        /// </summary>
+        static Match MediaBox(string text, int position, int depth)
+        {
+            const string Box = @"/MediaBox\s*\[\s*([-\d.]+)\s+([-\d.]+)\s+([-\d.]+)\s+([-\d.]+)\s*\]";
+            int start = text.LastIndexOf(" obj", position, StringComparison.Ordinal);
+            int end = text.IndexOf("endobj", position, StringComparison.Ordinal);
+            string obj = start < 0 || end < 0 ? "" : text.Substring(start, end - start);
+            Match box = Regex.Match(obj, Box), parent = Regex.Match(obj, @"/Parent\s+(\d+)\s+0\s+R");
+            Match parentObj = parent.Success ? Regex.Match(text, @"(?<![\d])" + parent.Groups[1].Value + @"\s+0\s+obj") : Match.Empty;
+            if (box.Success)
+                return box;
+            return parentObj.Success && depth < 32 ? MediaBox(text, parentObj.Index + parentObj.Length, depth + 1) : Regex.Match(text, Box);
         }
 
         static double Parse(string value)
@@ -295,7 +317,9 @@ namespace HPIP
             {
                 PageTicket p = pages[i];
                 ticket.AppendLine("page=" + (p.index + 1) + " copies=" + p.copies + " quality=" + p.quality + " color=" + p.colorMode
-                    + " rotation=" + p.rotation + " roll=" + p.roll + " medium=" + p.medium);
+                    + " rotation=" + p.rotation + " roll=" + p.roll + " medium=" + p.medium
+                    + string.Format(System.Globalization.CultureInfo.InvariantCulture, " size={0:0.#}x{1:0.#} crop={2}", p.width, p.height,
+                                    string.Join(",", (p.crop ?? new double[4]).Select(edge => edge.ToString(System.Globalization.CultureInfo.InvariantCulture)))));
                 queue.callbacks->Get<JobProgressCallback>(1)?.Invoke(pJob, (uint)(i + 1), count, Pending(queue));
             }
             File.Copy(pJob->getString("fullPath"), Path.Combine(folder, name), true);

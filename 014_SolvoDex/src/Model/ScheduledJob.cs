@@ -110,14 +110,27 @@ namespace SolvoDex.Model
         }
 
         /// <summary>
-        /// The engine prints a page with the settings its page carries: the page's own go there.
+        /// The engine prints a page with the settings its page carries: the page's own go there,
+        /// its print size as the wanted size (mm) and a page without a crop as the all-zero box.
         /// </summary>
         private static PageWrapper PageToPrint(Page page)
         {
-            page.PageWrapper.Copies = page.PageSettings.Copies;
-            page.PageWrapper.Quality = page.PageSettings.PrintQuality.Quality;
-            page.PageWrapper.RGBColorMode = page.PageSettings.RGBColorMode.ColorMode;
-            page.PageWrapper.AddCropmarks = page.PageSettings.AddCropmarks;
+            PageSettings settings = page.PageSettings;
+            page.PageWrapper.Copies = settings.Copies;
+            page.PageWrapper.Quality = settings.PrintQuality.Quality;
+            page.PageWrapper.RGBColorMode = settings.RGBColorMode.ColorMode;
+            page.PageWrapper.AddCropmarks = settings.AddCropmarks;
+            page.PageWrapper.Rotation = settings.Rotation;
+            page.PageWrapper.SetWantedSize(settings.PrintSize.SizeMM.Width, settings.PrintSize.SizeMM.Height);
+            System.Windows.Rect crop = settings.CropBox.IsEmpty ? new System.Windows.Rect() : settings.CropBox;
+            page.PageWrapper.SetCropBox(crop.Top, crop.Left, crop.Bottom, crop.Right);
+            page.PageWrapper.ClipContentsByMargins = settings.ClipContentsByMargins;
+            page.PageWrapper.AddWatermark = settings.AddWatermark;
+            page.PageWrapper.WatermarkText = settings.WatermarkText;
+            if (settings.PaperSource != null)
+            {
+                page.PageWrapper.RollSelection = RollSelection(settings.PaperSource.MediaSourceType);
+            }
             return page.PageWrapper;
         }
 

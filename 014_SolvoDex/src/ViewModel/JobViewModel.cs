@@ -144,6 +144,8 @@ namespace SolvoDex.ViewModel
             {
                 // Pages are numbered from 1 in the job's order.
                 CheckablePageViewModel pageVM = new CheckablePageViewModel(page, iPgNum++, m_job.JobID, m_mainWindowVM);
+                // A new page takes the job's check (a job checked while it was analysed).
+                pageVM.IsChecked = m_isChecked == true;
 
                 // Set base size
                 if (m_mainWindowVM.CurrentPrinter != null)

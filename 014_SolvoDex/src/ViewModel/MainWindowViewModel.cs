@@ -345,6 +345,7 @@ namespace SolvoDex.ViewModel
         private readonly IUserAgent m_userAgent;
         private readonly IWindowController m_windowController;
         private readonly JobManager m_jobManager = new JobManager();
+        private readonly System.Threading.SynchronizationContext m_context = System.Threading.SynchronizationContext.Current;
         private IApplicationController m_applicationController;
         private ObservableCollection<PrinterViewModel> m_printerList;
         private PrinterViewModel m_currentPrinter;
@@ -427,11 +428,21 @@ namespace SolvoDex.ViewModel
             get { return m_appSettings.CurrentUnit; }
         }
 
-        public bool ShowANSI { get { return m_appSettings.ShowANSI; } }
-        public bool ShowISOA { get { return m_appSettings.ShowISOA; } }
-        public bool ShowISOB { get { return m_appSettings.ShowISOB; } }
-        public bool ShowArch { get { return m_appSettings.ShowArch; } }
-        public bool ShowJIS { get { return m_appSettings.ShowJIS; } }
+        /// <summary>
+        /// The preferences: the standards whose sizes are listed; a change is saved and the list
+        /// made anew.
+        /// </summary>
+        public bool ShowANSI { get { return m_appSettings.ShowANSI; } set { m_appSettings.ShowANSI = value; ShownStandardsChanged("ShowANSI"); } }
+        public bool ShowISOA { get { return m_appSettings.ShowISOA; } set { m_appSettings.ShowISOA = value; ShownStandardsChanged("ShowISOA"); } }
+        public bool ShowISOB { get { return m_appSettings.ShowISOB; } set { m_appSettings.ShowISOB = value; ShownStandardsChanged("ShowISOB"); } }
+        public bool ShowArch { get { return m_appSettings.ShowArch; } set { m_appSettings.ShowArch = value; ShownStandardsChanged("ShowArch"); } }
+        public bool ShowJIS { get { return m_appSettings.ShowJIS; } set { m_appSettings.ShowJIS = value; ShownStandardsChanged("ShowJIS"); } }
+
+        private void ShownStandardsChanged(string propertyName)
+        {
+            RegeneratePrintSizes();
+            OnPropertyChanged(propertyName);
+        }
 
         public bool IsLogged
         {
@@ -580,12 +591,33 @@ namespace SolvoDex.ViewModel
             return service != null && service.Show(printer, m_appSettings.TurboTajFWUrl, m_appSettings.TurboTajFWMD5Hash);
         }
 
+        /// <summary>
+        /// The by-file size first, then the fit-to-roll sizes while the printer has a roll (not a
+        /// sheet printer), then the standard and custom sizes that fit it.
+        /// </summary>
         private void RegeneratePrintSizes()
         {
-            double maxWidth = m_currentPrinter == null || m_currentPrinter.Printer == null ? 0 : m_currentPrinter.PrinterMaxWidthMM;
+            bool hasPrinter = m_currentPrinter != null && m_currentPrinter.Printer != null;
+            double maxWidth = hasPrinter ? m_currentPrinter.PrinterMaxWidthMM : 0;
+            ObservableCollection<JobViewModel> jobs = PackageTreeViewModel == null ? new ObservableCollection<JobViewModel>() : PackageTreeViewModel.Packages[0].Jobs;
+            if (PrintSizes.Count == 0)
+            {
+                PrintSizes.Add(new PrintSize(Constants.getLiteralString("litSpecifybyFile"), Paper.PaperStandard.SETTINGS, 0.0, 0.0, PrintSize.EType.BASE));
+            }
+            if (!hasPrinter || m_currentPrinter.Printer.IsSmallFormatPrinter)
+            {
+                RollPrintSizesManager.RemoveFitToRollPrintSizes(PrintSizes, jobs);
+            }
+            else if (PrintSizes.Count == 1)
+            {
+                RollPrintSizesManager.AddFitToRollPrintSizes(PrintSizes);
+            }
+            else
+            {
+                RollPrintSizesManager.AddFitToRollPrintSizeIfNotAldreadyPresent(PrintSizes);
+            }
             RollPrintSizesManager.RegeneratePrintSizes(PrintSizes, m_paperRepository.StandardPapers, m_paperRepository.CustomPapers,
-                PackageTreeViewModel == null ? new ObservableCollection<JobViewModel>() : PackageTreeViewModel.Packages[0].Jobs,
-                maxWidth, ShowANSI, ShowISOA, ShowISOB, ShowArch, ShowJIS);
+                jobs, maxWidth, ShowANSI, ShowISOA, ShowISOB, ShowArch, ShowJIS);
         }
 
         /// <summary>
@@ -620,6 +652,9 @@ namespace SolvoDex.ViewModel
                     {
                         ShowPrintersWizardTrigger(this, new DiscoveryWizardEventArgs(discovery));
                     }
+                    // The printers added are the user's: kept for the next start, as erase keeps
+                    // their removal.
+                    m_printerRepository.PrinterMgr.SaveListOfUserPrinters();
                     m_printerRepository.Refresh();
                     LoadPrinters();
                 }));
@@ -844,12 +879,25 @@ namespace SolvoDex.ViewModel
         {
             var progress = new ProgressRenderViewModel(m_hpip.m_pAppData);
             OnQueueDepletedEventHandler depleted = null;
+            // The engine's thread tells it: the window closes on the thread that made this view
+            // model, once the show (a modal window there) has opened it.
             depleted = () =>
             {
                 m_hpip.m_pAppData.onQueueDepletedEventHandler -= depleted;
-                if (CloseProgressDialogTrigger != null)
+                System.Threading.SendOrPostCallback close = state =>
                 {
-                    CloseProgressDialogTrigger(this, new ShowProgressRenderEventArgs(progress));
+                    if (CloseProgressDialogTrigger != null)
+                    {
+                        CloseProgressDialogTrigger(this, new ShowProgressRenderEventArgs(progress));
+                    }
+                };
+                if (m_context != null)
+                {
+                    m_context.Post(close, null);
+                }
+                else
+                {
+                    close(null);
                 }
             };
             m_hpip.m_pAppData.onQueueDepletedEventHandler += depleted;
