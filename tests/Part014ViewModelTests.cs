@@ -410,12 +410,22 @@ public class Part014ViewModelTests
         {
             Directory.Delete(spool, true);
         }
+        // The file preview's Apply crops the page and answers the dialog, whose window is bound
+        // to the answer (DialogHelper.DialogResult).
+        FilePreviewViewModel preview = mainWindowVM.FilePreviewVM;
+        bool? answer = null;
+        preview.PropertyChanged += (sender, e) => answer = e.PropertyName == "DialogResult" ? preview.DialogResult : answer;
+        preview.CurrentPageVM = package.Jobs[0].JobPages[0];
+        preview.CropBox = new System.Windows.Rect(10, 20, 100, 200);
+        preview.ApplyCropCommand.Execute(null);
+        Assert.True(answer);
         Assert.True(mainWindowVM.PrintCommand.CanExecute(null));
         mainWindowVM.PrintCommand.Execute(null);
 
         string printed = Path.Combine(spool, package.Jobs[0].Job.JobID + "_plan.pdf");
         PumpUntil(() => File.Exists(printed + ".ticket"));
         Assert.Equal(2, File.ReadAllLines(printed + ".ticket").Length);
+        Assert.Contains("crop=20,10,220,110", File.ReadAllLines(printed + ".ticket")[1]);
         Assert.Single(Directory.GetFiles(spool, "*.pdf"));
     }
 

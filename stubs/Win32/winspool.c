@@ -4,7 +4,7 @@
  * <dllmap> in SyveLor.dll.config and GalbeLix.exe.config. A raw job that a program writes to a
  * printer is kept, as the printer would get it, in $HOME/.config/Win32/spool/<printer name>. The spooler's printers and ports are read, at each call, from
  * $HOME/.config/Win32/winspool.txt, a line each, fields separated by tabs:
- *   printer <name> <driver> <port> <attributes> <driver version a.b.c.d>
+ *   printer <name> <driver> <port> <attributes> <driver version a.b.c.d> <driver's manufacturer>
  *   port <name> <monitor>
  * Strings are UTF-8, as Mono marshals them here; a buffer that is too small fails with
  * ERROR_INSUFFICIENT_BUFFER (122) and the size needed, as on Windows. */
@@ -45,7 +45,7 @@ typedef struct
 
 typedef struct
 {
-	char kind[16], name[256], driver[256], port[256];
+	char kind[16], name[256], driver[256], port[256], maker[256];
 	uint32_t attributes;
 	uint64_t version;
 } ENTRY;
@@ -64,11 +64,11 @@ static int read_entries(const char *kind, ENTRY *entries)
 	while (count < MAX_ENTRIES && fgets(line, sizeof line, file))
 	{
 		ENTRY *e = &entries[count];
-		char *fields[6] = { 0 };
+		char *fields[7] = { 0 };
 		unsigned a = 0, b = 0, c = 0, d = 0;
 		int n = 0;
 		line[strcspn(line, "\r\n")] = '\0';
-		for (char *p = line; p && n < 6; n++)
+		for (char *p = line; p && n < 7; n++)
 		{
 			fields[n] = p;
 			p = strchr(p, '\t');
@@ -81,6 +81,7 @@ static int read_entries(const char *kind, ENTRY *entries)
 		snprintf(e->name, sizeof e->name, "%s", fields[1]);
 		snprintf(e->driver, sizeof e->driver, "%s", fields[2]);
 		snprintf(e->port, sizeof e->port, "%s", fields[3] ? fields[3] : "");
+		snprintf(e->maker, sizeof e->maker, "%s", fields[6] ? fields[6] : "");
 		e->attributes = fields[4] ? (uint32_t)strtoul(fields[4], NULL, 0) : 0;
 		if (fields[5])
 			sscanf(fields[5], "%u.%u.%u.%u", &a, &b, &c, &d);
@@ -182,13 +183,14 @@ int GetPrinterDriver(intptr_t hPrinter, const char *pEnvironment, uint32_t level
 	if (hPrinter < 1 || hPrinter > count)
 		return 0;
 	ENTRY *e = &entries[hPrinter - 1];
-	if (too_small(sizeof(DRIVER_INFO_6) + strlen(e->driver) + 1, cbBuf, pcbNeeded))
+	if (too_small(sizeof(DRIVER_INFO_6) + strlen(e->driver) + strlen(e->maker) + 2, cbBuf, pcbNeeded))
 		return 0;
 	DRIVER_INFO_6 *info = (DRIVER_INFO_6 *)pDriverInfo;
 	char *end = (char *)pDriverInfo + *pcbNeeded;
 	memset(info, 0, sizeof *info);
 	info->cVersion = 3;
 	info->pName = put(&end, e->driver);
+	info->pszMfgName = put(&end, e->maker);
 	info->dwlDriverVersion = e->version;
 	return 1;
 }

@@ -161,7 +161,8 @@ namespace GalbeLix
                 {
                     List<JSONPrinterInfo> printerList = new List<JSONPrinterInfo>();
                     IWinSpoolInterop winspool = new WinSpoolInterop();
-                    PrinterInfo2[] arrayPrinters = winspool.EnumPrinters();
+                    // The spooler gives null when it has no printer.
+                    PrinterInfo2[] arrayPrinters = winspool.EnumPrinters() ?? new PrinterInfo2[0];
                     foreach (PrinterInfo2 printer in arrayPrinters)
                     {
                         DRIVER_INFO_6 driverInfo = winspool.GetPrinterDriver(printer.pPrinterName);

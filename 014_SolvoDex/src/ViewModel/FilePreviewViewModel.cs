@@ -15,6 +15,7 @@ namespace SolvoDex.ViewModel
         private Rect m_cropBox = Rect.Empty;
         private double m_currentZoomFactor = 100;
         private bool m_isRenderPending;
+        private bool? m_dialogResult;
         private RelayCommand m_resetCropCommand;
         private RelayCommand m_applyCropCommand;
         private RelayCommand m_closeCropCommand;
@@ -23,9 +24,18 @@ namespace SolvoDex.ViewModel
 
         /// <summary>
         /// The dialog's answer: true once a crop is applied, false when closed without; null while
-        /// open.
+        /// open. The dialog's window is bound to it (DialogHelper.DialogResult), so an answer
+        /// closes it.
         /// </summary>
-        public bool? DialogResult { get; set; }
+        public bool? DialogResult
+        {
+            get { return m_dialogResult; }
+            set
+            {
+                m_dialogResult = value;
+                OnPropertyChanged("DialogResult");
+            }
+        }
 
         public PageViewModel CurrentPageVM
         {
