@@ -9,14 +9,14 @@ using EldaRel;
 using FenroNor;
 using ObvaTo;
 using SyveLor;
-using ViewModel;
 
 namespace HPePrintNShareProxyUI
 {
     /// <summary>
     /// The uploader without its windows: the coordinator with the web API, the session kept at
-    /// the last sign-in, the service that other programs call, the workers and the view model of
-    /// the history manager. It touches no WPF type, so it runs where WPF does not.
+    /// the last sign-in, the service that other programs call, the workers and the metrics. It
+    /// touches no WPF type, so it runs where WPF does not; the view model of the history manager
+    /// is made with the windows (Program).
     /// </summary>
     public class UploaderCore
     {
@@ -24,10 +24,10 @@ namespace HPePrintNShareProxyUI
         private ServiceHost m_serviceHost;
 
         public ICoordinator Coordinator;
-        public HistoryManagerViewModel HistoryManager;
+        public ApplicationSettings Settings;
         public EldaRel.MetricsUploader MetricsUploader;
 
-        public void Start(IWindowController controller)
+        public void Start()
         {
             ConfigRegistry.InitDefaultValues();
             Coordinator = new Coordinator();
@@ -45,7 +45,7 @@ namespace HPePrintNShareProxyUI
             string settingsFile = Path.Combine(Path.GetDirectoryName(ConfigRegistry.GetEpsSettingsFilePath()), "UploaderSettings.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
             string cloud = (ConfigRegistry.GetSslDisabled() ? "http://" : "https://") + ConfigRegistry.GetServiceUri();
-            var settings = new ApplicationSettings(settingsFile, string.Empty, cloud + "/heleni/metrics");
+            var settings = Settings = new ApplicationSettings(settingsFile, string.Empty, cloud + "/heleni/metrics");
             UploaderService.ApplicationSettings = settings;
             UploaderService.UploaderCoordinator = Coordinator;
             m_serviceHost = new ServiceHost(typeof(UploaderService));
@@ -72,26 +72,6 @@ namespace HPePrintNShareProxyUI
             {
                 MetricsUploader.StartMetricsUploader();
             }
-
-            HistoryManager = new HistoryManagerViewModel(Coordinator, controller, settings,
-                typeof(UploaderCore).Assembly.GetName().Version.ToString(), HTTP.GetUserAgent(), new ServiceUri());
-            // A program that asks for the uploader's status, or for a sign-in without the user's
-            // data, gets the windows for them.
-            Coordinator.PendingProxyRequestChanged += (sender, e) =>
-            {
-                if (e.ProxyRequests == SyveLor.Coordinator.ProxyRequests.ShowStatus)
-                {
-                    controller.ShowHistoryManager();
-                }
-            };
-            Coordinator.UserSessionStatusChanged += (sender, e) =>
-            {
-                if (e.UserSessionStatus == SyveLor.Coordinator.UserSessionStatus.RequestedUserData)
-                {
-                    controller.ShowSignIn(HistoryManager);
-                }
-            };
-            controller.Start(HistoryManager);
         }
 
         /// <summary>

@@ -86,7 +86,7 @@ sealed class UploaderHost : IDisposable
     /// A start of the uploader program's core in place of this host's workers, its service at
     /// an http address of this machine.
     /// </summary>
-    public void StartProgram(ViewModel.IWindowController controller)
+    public void StartProgram()
     {
         using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrintUploader"))
             key.SetValue("UploaderServiceAddress", "http://127.0.0.1:" + FreePort() + "/DesignjetUploadManager");
@@ -95,7 +95,7 @@ sealed class UploaderHost : IDisposable
             StopWorkers();
             if (Program != null) Program.Stop();
             Program = new HPePrintNShareProxyUI.UploaderCore();
-            Program.Start(controller);
+            Program.Start();
             Coordinator = Program.Coordinator;
         });
     }
@@ -439,7 +439,7 @@ public class Part007Tests : IDisposable
     [Fact]
     public void Program_ServesTheUploaderServiceToAWcfClient_AndRestoresTheKeptSessionAtTheNextStart()
     {
-        m_host.StartProgram(new Controller());
+        m_host.StartProgram();
         var prints = new List<RemotePrintJobStatus>();
         m_host.Coordinator.RemotePrintJobStatusChanged += (s, e) => { lock (prints) prints.Add(e.Status); };
         Func<IUploaderService> connect = () => new System.ServiceModel.ChannelFactory<IUploaderService>(
@@ -473,7 +473,7 @@ public class Part007Tests : IDisposable
         Assert.Equal("2", (string)XElement.Parse(contacts).Element("totalResults"));
 
         // The next start signs in with the session kept at the sign-in.
-        m_host.StartProgram(new Controller());
+        m_host.StartProgram();
         client = connect();
         UploaderHost.WaitFor(() => client.Account_GetCurrentUserLogged(out user) == "Logged");
         client.Account_SignOut();
@@ -503,7 +503,7 @@ public class Part007Tests : IDisposable
         File.WriteAllText(Path.Combine(metrics, "a.xml"), "<a/>");
         File.WriteAllText(Path.Combine(metrics, "b.txt"), "not a metric");
 
-        m_host.StartProgram(new Controller());
+        m_host.StartProgram();
         UploaderHost.WaitFor(() => File.ReadAllText(managed) == "Direct\nLegacy new\n");
 
         ((System.Timers.Timer)typeof(EldaRel.MetricsUploader).GetField("m_timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_host.Program.MetricsUploader)).Interval = 1000;

@@ -24,7 +24,7 @@ public class Part014CloudTests : IDisposable
 
     public Part014CloudTests()
     {
-        m_host.StartProgram(new Controller());
+        m_host.StartProgram();
     }
 
     public void Dispose()

@@ -46,5 +46,13 @@ public class Part017Tests : IDisposable
 
         // The next package in the queue is announced in full.
         Assert.True(commander.AnnounceUpload(UploaderHost.Package("Next", 100), out completion), completion.ToString());
+
+        // Nor does one that ended without sending a byte (its announce refused: not a package).
+        string broken = System.IO.Path.GetTempFileName();
+        Assert.False(commander.AnnounceUpload(broken, out completion));
+        commander.StartUpload(UploaderHost.Package("Plan", 100), false);
+        Assert.False(commander.UploadSucessfull());
+        commander.CancelUpload(out completion);
+        Assert.True(commander.AnnounceUpload(UploaderHost.Package("Next", 100), out completion), completion.ToString());
     }
 }

@@ -346,9 +346,9 @@ namespace ServiceRestApi
             {
                 System.Threading.Thread.Sleep(10);
             }
-            // An upload that ended by itself kept its progress and never saw the request: it must
-            // not abort the next post.
-            if (m_webApi.UploadProgress != 0)
+            // An upload that ended by itself, whether it sent bytes or none, never saw the request:
+            // it must not abort the next post.
+            if (!m_uploadInProgress)
             {
                 m_webApi.ClearCancelFilePost();
             }
