@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -269,11 +268,14 @@ namespace HPIP
             int start = text.LastIndexOf(" obj", position, StringComparison.Ordinal);
             int end = text.IndexOf("endobj", position, StringComparison.Ordinal);
             string obj = start < 0 || end < 0 ? "" : text.Substring(start, end - start);
-            Match box = Regex.Match(obj, Box), parent = Regex.Match(obj, @"/Parent\s+(\d+)\s+0\s+R");
-            Match parentObj = parent.Success ? Regex.Match(text, @"(?<![\d])" + parent.Groups[1].Value + @"\s+0\s+obj") : Match.Empty;
+            Match box = Regex.Match(obj, Box);
             if (box.Success)
                 return box;
-            return parentObj.Success && depth < 32 ? MediaBox(text, parentObj.Index + parentObj.Length, depth + 1) : Regex.Match(text, Box);
+            Match parent = Regex.Match(obj, @"/Parent\s+(\d+)\s+0\s+R");
+            Match parentObj = parent.Success ? Regex.Match(text, @"(?<!\d)" + parent.Groups[1].Value + @"\s+0\s+obj") : null;
+            if (parentObj != null && parentObj.Success && depth < 32)
+                return MediaBox(text, parentObj.Index + parentObj.Length, depth + 1);
+            return Regex.Match(text, Box);
         }
 
         static double Parse(string value)
@@ -318,8 +320,8 @@ namespace HPIP
                 PageTicket p = pages[i];
                 ticket.AppendLine("page=" + (p.index + 1) + " copies=" + p.copies + " quality=" + p.quality + " color=" + p.colorMode
                     + " rotation=" + p.rotation + " roll=" + p.roll + " medium=" + p.medium
-                    + string.Format(System.Globalization.CultureInfo.InvariantCulture, " size={0:0.#}x{1:0.#} crop={2}", p.width, p.height,
-                                    string.Join(",", (p.crop ?? new double[4]).Select(edge => edge.ToString(System.Globalization.CultureInfo.InvariantCulture)))));
+                    + string.Format(System.Globalization.CultureInfo.InvariantCulture, " size={0:0.#}x{1:0.#} crop={2:0.#},{3:0.#},{4:0.#},{5:0.#}",
+                                    p.width, p.height, p.crop[0], p.crop[1], p.crop[2], p.crop[3]));
                 queue.callbacks->Get<JobProgressCallback>(1)?.Invoke(pJob, (uint)(i + 1), count, Pending(queue));
             }
             File.Copy(pJob->getString("fullPath"), Path.Combine(folder, name), true);

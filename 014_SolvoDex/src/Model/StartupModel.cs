@@ -42,8 +42,7 @@ namespace SolvoDex.Model
         {
             if (string.IsNullOrEmpty(hPrintAppDataDir))
             {
-                hPrintAppDataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Constants.HPAppDataDir,
-                                                ConfigMgr.Instance.ReadString("/Config/Values/SolvoDexAppDataDir"));
+                hPrintAppDataDir = SolvoDexDirUtils.GetSolvoDexAppDataDir();
             }
             Directory.CreateDirectory(hPrintAppDataDir);
             metric = new Metric(Path.Combine(hPrintAppDataDir, "Metrics"));
