@@ -8,34 +8,37 @@ namespace HPePrintNShareProxyUI
     public static class Program
     {
         /// <summary>
-        /// Starts the uploader's core, then the history manager's view model on it with the
-        /// windows, and runs until the history manager's window is closed.
+        /// Starts the uploader's core with the history manager's view model on it and the windows,
+        /// joined before its workers start, and runs until the history manager's window is closed.
         /// </summary>
         [STAThread]
         public static void Main()
         {
             var application = new Application();
             var core = new UploaderCore();
-            core.Start();
             var controller = new WindowController();
-            var historyManager = new HistoryManagerViewModel(core.Coordinator, controller, core.Settings,
-                typeof(UploaderCore).Assembly.GetName().Version.ToString(), HTTP.GetUserAgent(), new ServiceUri());
-            // A program that asks for the uploader's status, or for a sign-in without the user's
-            // data, gets the windows for them.
-            core.Coordinator.PendingProxyRequestChanged += (sender, e) =>
+            HistoryManagerViewModel historyManager = null;
+            core.Start(() =>
             {
-                if (e.ProxyRequests == SyveLor.Coordinator.ProxyRequests.ShowStatus)
+                historyManager = new HistoryManagerViewModel(core.Coordinator, controller, core.Settings,
+                    typeof(UploaderCore).Assembly.GetName().Version.ToString(), HTTP.GetUserAgent(), new ServiceUri());
+                // A program that asks for the uploader's status, or for a sign-in without the user's
+                // data, gets the windows for them.
+                core.Coordinator.PendingProxyRequestChanged += (sender, e) =>
                 {
-                    controller.ShowHistoryManager();
-                }
-            };
-            core.Coordinator.UserSessionStatusChanged += (sender, e) =>
-            {
-                if (e.UserSessionStatus == SyveLor.Coordinator.UserSessionStatus.RequestedUserData)
+                    if (e.ProxyRequests == SyveLor.Coordinator.ProxyRequests.ShowStatus)
+                    {
+                        controller.ShowHistoryManager();
+                    }
+                };
+                core.Coordinator.UserSessionStatusChanged += (sender, e) =>
                 {
-                    controller.ShowSignIn(historyManager);
-                }
-            };
+                    if (e.UserSessionStatus == SyveLor.Coordinator.UserSessionStatus.RequestedUserData)
+                    {
+                        controller.ShowSignIn(historyManager);
+                    }
+                };
+            });
             controller.Start(historyManager);
             application.Run();
             core.Stop();

@@ -27,7 +27,11 @@ namespace HPePrintNShareProxyUI
         public ApplicationSettings Settings;
         public EldaRel.MetricsUploader MetricsUploader;
 
-        public void Start()
+        /// <summary>
+        /// Starts the core; joinWindows runs before its service and workers, so the windows see all
+        /// that the core tells and asks from its first pass.
+        /// </summary>
+        public void Start(Action joinWindows = null)
         {
             ConfigRegistry.InitDefaultValues();
             Coordinator = new Coordinator();
@@ -48,6 +52,10 @@ namespace HPePrintNShareProxyUI
             var settings = Settings = new ApplicationSettings(settingsFile, string.Empty, cloud + "/heleni/metrics");
             UploaderService.ApplicationSettings = settings;
             UploaderService.UploaderCoordinator = Coordinator;
+            if (joinWindows != null)
+            {
+                joinWindows();
+            }
             m_serviceHost = new ServiceHost(typeof(UploaderService));
             m_serviceHost.AddServiceEndpoint(typeof(IUploaderService), ConfigRegistry.GetUploaderServiceBinding(), ConfigRegistry.GetUploaderServiceAddress());
             m_serviceHost.Open();

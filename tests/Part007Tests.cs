@@ -84,9 +84,9 @@ sealed class UploaderHost : IDisposable
 
     /// <summary>
     /// A start of the uploader program's core in place of this host's workers, its service at
-    /// an http address of this machine.
+    /// an http address of this machine; joinWindows runs where the program joins its windows.
     /// </summary>
-    public void StartProgram()
+    public void StartProgram(Action joinWindows = null)
     {
         using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MellaDor\HPrintUploader"))
             key.SetValue("UploaderServiceAddress", "http://127.0.0.1:" + FreePort() + "/DesignjetUploadManager");
@@ -95,7 +95,7 @@ sealed class UploaderHost : IDisposable
             StopWorkers();
             if (Program != null) Program.Stop();
             Program = new HPePrintNShareProxyUI.UploaderCore();
-            Program.Start();
+            Program.Start(joinWindows);
             Coordinator = Program.Coordinator;
         });
     }
@@ -439,7 +439,17 @@ public class Part007Tests : IDisposable
     [Fact]
     public void Program_ServesTheUploaderServiceToAWcfClient_AndRestoresTheKeptSessionAtTheNextStart()
     {
-        m_host.StartProgram();
+        // A package waits with nobody signed in: the first pass asks the windows for a sign-in,
+        // even when they take their time to be made.
+        string package = UploaderHost.Package("Site plan", 20000);
+        new EldaRel.UploaderService().Repository_SubmitPackageToUpload(package);
+        bool signInAsked = false;
+        m_host.StartProgram(() =>
+        {
+            Thread.Sleep(1000);
+            m_host.Program.Coordinator.UserSessionStatusChanged += (s, e) => signInAsked |= e.UserSessionStatus == Status.RequestedUserData;
+        });
+        UploaderHost.WaitFor(() => signInAsked);
         var prints = new List<RemotePrintJobStatus>();
         m_host.Coordinator.RemotePrintJobStatusChanged += (s, e) => { lock (prints) prints.Add(e.Status); };
         Func<IUploaderService> connect = () => new System.ServiceModel.ChannelFactory<IUploaderService>(
@@ -452,8 +462,6 @@ public class Part007Tests : IDisposable
         UploaderHost.WaitFor(() => client.Account_GetCurrentUserLogged(out user) == "Logged");
         Assert.Equal("ann@example.com", user);
 
-        string package = UploaderHost.Package("Site plan", 20000);
-        client.Repository_SubmitPackageToUpload(package);
         string fileUuid = null;
         UploaderHost.WaitFor(() => m_host.Coordinator.GetUploadItemList().Length == 1
             && m_host.Coordinator.GetUploadEventUuid(m_host.Coordinator.GetUploadItemList()[0], out fileUuid) && !string.IsNullOrEmpty(fileUuid));

@@ -182,6 +182,9 @@ public class Part014CloudTests : IDisposable
         Assert.Equal("plan.pdf", fetched.JobName);
         Part014ViewModelTests.PumpUntil(() => fetched.State is JobStateReady && fetched.JobPages.Count == 2);
         Assert.Equal(File.ReadAllText(pdf), File.ReadAllText(fetched.Path));
+        // The file was selected in the event: its pages come checked, so it can be printed.
+        Part014ViewModelTests.PumpUntil(() => mainWindowVM.PackageTreeViewModel.Packages[0].Jobs.Last().JobPages.Count == 2);
+        Assert.True(mainWindowVM.PackageTreeViewModel.Packages[0].Jobs.Last().JobPages.All(page => page.IsChecked));
 
         var downloader = new JobDownloader(connection.GetHeleniProxy());
         Assert.True(downloader.DownloadAllPreviewFilesSync(((RemoteJob)fetched).FileID, 2));

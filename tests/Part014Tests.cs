@@ -197,8 +197,9 @@ public class Part014Tests
         {
             page.PageSettings.Copies = 2;
         }
-        // The second page turned and set to A2.
+        // The second page turned, set to A2 and on the printer's second roll.
         job.JobPages[1].PageSettings.Rotation = 90;
+        job.JobPages[1].PageSettings.PaperSource = model.m_printerRepository.Printers[0].PaperSourceList[1];
         job.JobPages[1].PageSettings.PrintSize = new PrintSize("ISO A2", Paper.PaperStandard.ISO_A, 420, 594, PrintSize.EType.REAL);
         var manager = new JobManager();
         var done = new AutoResetEvent(false);
@@ -216,6 +217,7 @@ public class Part014Tests
         Assert.Contains("copies=2", ticket[2]);
         Assert.Contains("rotation=90", ticket[2]);
         Assert.Contains("size=420x594", ticket[2]);
+        Assert.Contains("roll=2", ticket[2]);
         Assert.IsType<JobStateReady>(job.State);
 
         string folder = NewFolder();

@@ -343,6 +343,7 @@ namespace GalbeLix
 
             serviceLocator.AddService<IMessageBoxService>(new MessageBoxService());
             serviceLocator.AddService<IAddFileDialogService>(new AddFileDialogService());
+            serviceLocator.AddService<IFolderBrowserService>(new FolderBrowserService());
             serviceLocator.AddService<ILiteralStringLocator>(new LiteralStringLocator());
             serviceLocator.AddService<IShutdownService>(new ShutdownService());
         }

@@ -129,7 +129,7 @@ namespace SolvoDex.Model
             page.PageWrapper.WatermarkText = settings.WatermarkText;
             if (settings.PaperSource != null)
             {
-                page.PageWrapper.RollSelection = RollSelection(settings.PaperSource.MediaSourceType);
+                page.PageWrapper.RollSelection = RollSelection(settings.PaperSource.MediaSourceType, settings.PaperSource.MediaSourceNumber);
             }
             return page.PageWrapper;
         }
@@ -140,10 +140,13 @@ namespace SolvoDex.Model
             m_printed.Set();
         }
 
-        private static RollSelectionW RollSelection(EMediaSourceType mediaSource)
+        private static RollSelectionW RollSelection(EMediaSourceType mediaSource, int mediaSourceNumber = 0)
         {
             switch (mediaSource)
             {
+                case EMediaSourceType.Roll:
+                    return mediaSourceNumber >= 1 && mediaSourceNumber <= 3 ? (RollSelectionW)mediaSourceNumber : RollSelectionW.UnspecifiedRoll;
+                case EMediaSourceType.Sheet: return RollSelectionW.ManualFeed;
                 case EMediaSourceType.Roll1: return RollSelectionW.Roll1;
                 case EMediaSourceType.Roll2: return RollSelectionW.Roll2;
                 case EMediaSourceType.Roll3: return RollSelectionW.Roll3;

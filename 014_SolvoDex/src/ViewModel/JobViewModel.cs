@@ -850,8 +850,12 @@ namespace SolvoDex.ViewModel
             IsNonAnalyzableHPGL2 = m_job.IsNonAnalyzableHPGL2;
             IsClipped = false;
             LoadPages();
-            // Runs after LoadPages so the three-state value reflects the new pages.
-            RecalculateIsChecked();
+            // Runs after LoadPages so the three-state value reflects the new pages; while only the
+            // placeholder is listed, the job keeps its check.
+            if (AreThereCheckablePageViewModels())
+            {
+                RecalculateIsChecked();
+            }
 
             // Update checked and button states if needed
             if (IsOnlyForShare)
