@@ -25,10 +25,10 @@ namespace ACADCustomActions
             string p_Guid = "";
             try
             {
-                // The key is opened writable, so this needs rights to write under HKLM; if it is
+                // The key is opened read-only; if it is
                 // refused, or the key is missing, the outer catch logs the error and an empty
                 // string is returned.
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(MainUnInstallRegistryKey, true))
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(MainUnInstallRegistryKey, false))
                 {
                     LogCustomAction.WriteLog_IS(@"Opened: Software\Microsoft\Windows\CurrentVersion\Uninstall [ExistOldHPIP]");
 
@@ -115,7 +115,7 @@ namespace ACADCustomActions
 
                     // A missing key gives null here, and the resulting exception is caught below,
                     // leaving the result at 0.
-                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(p_GuidPath, true))
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(p_GuidPath, false))
                     {
                         LogCustomAction.WriteLog_IS(@"Opened: " + p_GuidPath + " [UninstallationHPIPType]");
 
