@@ -14,7 +14,7 @@ namespace AppDataWrapperNS
 
         unsafe public HPIPEngineLibWrapper()
         {
-            HPIPEngineLibW_CSharp_Wrapper.HPIPEngineLibW_initWithLog();
+            m_isInitializedOk = HPIPEngineLibW_CSharp_Wrapper.HPIPEngineLibW_initWithLog();
         }
 
         #region IDisposable Members

@@ -1,13 +1,22 @@
 // Stand-in for the native engine library's entry points that the wrapper calls
 // (HPIPEngineLibW_CSharp_Wrapper) and for its native paper options (CPaperOptions).
+using System;
 using HPIP;
 
 public static unsafe class HPIPEngineLibW_CSharp_Wrapper
 {
-    /// <summary>Starts the engine: it reads engine.xml anew.</summary>
-    public static void HPIPEngineLibW_initWithLog()
+    /// <summary>Starts the engine: it reads engine.xml anew; false when it can't be read.</summary>
+    public static bool HPIPEngineLibW_initWithLog()
     {
         Engine.Reset();
+        try
+        {
+            return Engine.Root != null;
+        }
+        catch (Exception)
+        {
+            return false;
+        }
     }
 
     public static void HPIPEngineLibW_close()
