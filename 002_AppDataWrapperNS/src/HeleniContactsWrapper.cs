@@ -34,6 +34,10 @@ namespace AppDataWrapperNS
 
         protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool p)
         {
+            if (this.m_pHeleniContacts == null)
+            {
+                return;
+            }
             if (p)
             {
                 Module1.uw(this.m_pHeleniContacts);
@@ -42,6 +46,7 @@ namespace AppDataWrapperNS
             {
                 this.FinalizeInstance();
             }
+            this.m_pHeleniContacts = null;
         }
 
         /// <summary>
