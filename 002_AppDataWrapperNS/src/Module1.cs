@@ -2187,10 +2187,9 @@ internal unsafe partial class Module1
 					}
 					catch (OutOfMemoryException)
 					{
-						// If the larger growth fails, this retries with only 8 extra bytes while
-						// raising the count by 4. That count gets ahead of the real room by two
-						// slots, so later fullness tests assume space the buffer lacks.
-						IntPtr grown = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)(*__pexit_list_size * 4 + 8)));
+						// If the larger growth fails, this retries with only 16 extra bytes, which
+						// is room for exactly the 4 slots the count is raised by.
+						IntPtr grown = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)(*__pexit_list_size * 4 + 16)));
 						// Rebases end onto the new block by its old offset from begin, so existing
 						// entries stay in place and the new entry goes right after them.
 						end = (delegate*<void>*)((int)grown.ToPointer() - (int)begin + (int)end);
