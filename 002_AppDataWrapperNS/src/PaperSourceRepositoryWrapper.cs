@@ -40,7 +40,11 @@ namespace AppDataWrapperNS
 
         unsafe void init()
         {
-            NativeMethods.ReleasePaperSourceRepository(m_paperSourceRepository);
+            if (m_paperSourceRepository != null)
+            {
+                NativeMethods.ReleasePaperSourceRepository(m_paperSourceRepository);
+                m_paperSourceRepository = null;
+            }
         }
         unsafe void final()
         {
