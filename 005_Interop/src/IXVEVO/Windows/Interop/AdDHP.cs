@@ -58,9 +58,9 @@ namespace IXVEVO.Windows.Interop.AdPDK
             PDK.CAdPrinterToolkit* native = (PDK.CAdPrinterToolkit*)hdoc_.ToPointer();
             if (native != null)
             {
-                // Nothing clears hdoc_ after closing, so a later second Dispose call reaches this
-                // close again with the same handle.
+                // hdoc_ is cleared after closing, so a later second Dispose call skips this close.
                 PDK.AdDocStorageClose(native);
+                hdoc_ = IntPtr.Zero;
             }
         }
 
