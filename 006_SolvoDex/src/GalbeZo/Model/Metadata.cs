@@ -58,8 +58,8 @@ namespace GalbeZo.Model
         }
 
         /// <summary>
-        /// Returns true even when an error occurs, because the catch block swallows every
-        /// exception; callers cannot detect a failure from this value.
+        /// Returns false when an exception occurs while the metadata file is written, and true
+        /// otherwise.
         /// </summary>
         public bool GenerateMetadata(string metadataFileName, Document doc)
         {
@@ -165,6 +165,7 @@ namespace GalbeZo.Model
             }
             catch
             {
+                return false;
             }
             finally
             {
