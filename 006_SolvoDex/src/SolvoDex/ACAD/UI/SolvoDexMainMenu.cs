@@ -29,9 +29,11 @@ namespace SolvoDex.ACAD.UI
         /// </summary>
         void InsertHPIPMainMenu()
         {
-            // Needs an active document; with none open, doc is null and this throws outside the
-            // try.
+            // Needs an active document; with none open, doc is null and nothing is inserted
+            // yet.
             Document doc = AcadApp.DocumentManager.MdiActiveDocument;
+            if (doc == null)
+                return;
             Database db = doc.Database;
             Editor ed = doc.Editor;
             string message;
