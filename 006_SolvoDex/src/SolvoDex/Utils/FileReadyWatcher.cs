@@ -118,6 +118,13 @@ namespace SolvoDex.Utils
             m_watcher.Changed += new FileSystemEventHandler(OnChanged);
             // Begin watching.
             m_watcher.EnableRaisingEvents = true;
+
+            // Check again in case the file was finished before watching began.
+            if (true == IsFileAvailable(m_filename))
+            {
+                m_watcher.EnableRaisingEvents = false;
+                NotifyFileAvailable(m_filename);
+            }
         }
 
         /// <summary>
