@@ -141,13 +141,21 @@ namespace SolvoDex.Utils
         /// <param Name="e"></param> 
         private void OnFileReady(object source, FileReadyWatcher.FileReadyArgs e)
         {
-            // A duplicate notification for the same file makes Add throw on m_completedFiles.
-            m_waitingFiles.Remove(e.Filename);
-            m_completedFiles.Add(e.Filename, "");
+            // A duplicate notification for the same file is ignored.
+            bool allDone;
+            lock (m_waitingFiles)
+            {
+                if (!m_waitingFiles.Remove(e.Filename))
+                {
+                    return;
+                }
+                m_completedFiles.Add(e.Filename, "");
+                allDone = 0 == m_waitingFiles.Count;
+            }
 
             // Once we have finished handling all registered files, we are complete, and can
             // notify back to the original caller.
-            if (0 == m_waitingFiles.Count)
+            if (allDone)
             {
                 // End clears both dictionaries before the event is raised, so handlers cannot see
                 // which files completed.
