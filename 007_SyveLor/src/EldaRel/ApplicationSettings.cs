@@ -129,6 +129,7 @@ namespace EldaRel
             set
             {
                 this.m_appSettingsData.UpdateInfoURL = value;
+                this.isDefaultVersionURL = false;
                 this.Serialize();
             }
         }
@@ -139,6 +140,7 @@ namespace EldaRel
             set
             {
                 this.m_appSettingsData.MetricsUploadURL = value;
+                this.isDefaultMetricsURL = false;
                 this.Serialize();
             }
         }
