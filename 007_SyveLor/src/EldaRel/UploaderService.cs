@@ -198,6 +198,7 @@ namespace EldaRel
               commander.ExecuteBinaryRestApiGetStart(url);
               break;
             case GalriRix.Utils.XmlUri.TypeRequest.Post:
+              UploaderCoordinator.ReleaseWebApi();
               throw new InvalidOperationException();
             case GalriRix.Utils.XmlUri.TypeRequest.Invalid:
             default:
