@@ -56,6 +56,7 @@ namespace FenroNor
         {
           ProxyLogs.LogMessage("Preparing Upload for " + displayName, "Internal error, package names not available");
           m_proxyCoordinator.SetUploadInfo(m_eventId, Coordinator.UploadStatus.Failed, Coordinator.UploadCompletion.InternalError);
+          m_proxyCoordinator.ReleaseWebApi();
           return string.Empty;
         }
 
