@@ -1057,9 +1057,8 @@ namespace SyveLor
             {
                 m_userSessionStatus = newStatus;
 
-                // Going offline stops every item except those already Stored or Failed. This also
-                // stops Completed and Cancelled items, which RestoreUserSessionStatus then puts
-                // back to Pending.
+                // Going offline stops every item except those already Stored, Failed, Completed or
+                // Cancelled. RestoreUserSessionStatus then puts the stopped items back to Pending.
                 if (newStatus == UserSessionStatus.OffLine)
                 {
                     // GetUploadItemList and GetUploadInfo take the upload mutex while the session
@@ -1074,7 +1073,8 @@ namespace SyveLor
                         UploadCompletion completion;
 
                         bool bRetVal = GetUploadInfo(uploadId, out status, out completion);
-                        if (bRetVal && (status != UploadStatus.Stored) && (status != UploadStatus.Failed))
+                        if (bRetVal && (status != UploadStatus.Stored) && (status != UploadStatus.Failed) &&
+                            (status != UploadStatus.Completed) && (status != UploadStatus.Cancelled))
                         {
                             this.SetUploadInfo(uploadId, UploadStatus.Stopped, UploadCompletion.NotCompleted);
                         }
@@ -1533,9 +1533,11 @@ namespace SyveLor
                         this.DeleteUploadItem(uploadId);
                     }
                 }
-
-                // The cancel flag is cleared again after the sweep. A worker that does not poll
-                // IsUploadCancelRequested within this window never sees the request.
+            }
+            else
+            {
+                // The cancel flag stays set while logged out and is cleared once the user is
+                // logged in again.
                 this.ResetCancelRequest();
             }
         }
