@@ -16,7 +16,15 @@ namespace SyveLor
             m_srcMutex = mutex;
             // WaitOne returns false after 20000 ms; it can also throw AbandonedMutexException if
             // the prior owner exited holding it.
-            Acquired = mutex.WaitOne(MaxWaitingTime, false);
+            try
+            {
+                Acquired = mutex.WaitOne(MaxWaitingTime, false);
+            }
+            catch (AbandonedMutexException)
+            {
+                // The wait completed and this thread now owns the mutex.
+                Acquired = true;
+            }
 
             if (!Acquired)
             {

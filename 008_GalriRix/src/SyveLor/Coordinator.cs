@@ -18,7 +18,15 @@ namespace SyveLor
       srcMutex = mutex;
       // The second argument, false, means no synchronization-context exit. A true result means
       // this thread now owns the mutex.
-      Acquired = srcMutex.WaitOne(MaxWaitingTime, false);
+      try
+      {
+        Acquired = srcMutex.WaitOne(MaxWaitingTime, false);
+      }
+      catch (AbandonedMutexException)
+      {
+        // The wait completed and this thread now owns the mutex.
+        Acquired = true;
+      }
       if (!Acquired)
       {
         GalriRix.ProxyLogs.LogMessage("TimeoutMutex", "WaitOne time out expired: " + mutex.ToString());
