@@ -457,9 +457,15 @@ namespace AlviVo
             WebAPIClient.WebAPICommander webApiCommander = null;
             if (GetWebAPIAccess(ref webApiCommander))
             {
-                bSuccess = UpdateContacts(ref webApiCommander);
-                m_ProxyCoordinator.SetUserSessionStatus(Coordinator.UserSessionStatus.RequestContactsUpdateCompleted);
-                m_ProxyCoordinator.ReleaseWebAPI();
+                try
+                {
+                    bSuccess = UpdateContacts(ref webApiCommander);
+                    m_ProxyCoordinator.SetUserSessionStatus(Coordinator.UserSessionStatus.RequestContactsUpdateCompleted);
+                }
+                finally
+                {
+                    m_ProxyCoordinator.ReleaseWebAPI();
+                }
             }
 
             return bSuccess;
