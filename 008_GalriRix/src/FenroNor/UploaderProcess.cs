@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Threading;
 
 using GalriRix;
@@ -389,8 +390,8 @@ namespace FenroNor
         }
 
         /// <summary>
-        /// Polls progress once a second until a cancel is requested, progress reaches exactly 100
-        /// or the progress call fails. Returns true only when the loop ended because of a cancel
+        /// Polls progress once a second until a cancel is requested, progress reaches 100, the
+        /// progress call fails or its text is not a number. Returns true only when the loop ended because of a cancel
         /// request.
         /// </summary>
         bool WaitForUploadToComplete(ref WebAPIClient.WebAPICommander.TaskCompletion completionCode, WebAPIClient.WebAPICommander commander)
@@ -411,9 +412,15 @@ namespace FenroNor
                         ProxyLogs.LogMessage("Upload", "Cannot get upload progress. Stopping...");
                         break; //abort because an error on the progress                       
                     }
-                    // Parsing uses the current culture, and text that is not a number throws.
-                    // Progress is compared to exactly 100.
-                    if(double.Parse(progress) == 100d)
+                    // Parsing uses the invariant culture, and text that is not a number stops polling.
+                    // Progress at or above 100 ends the wait.
+                    double dProgress;
+                    if (double.TryParse(progress, NumberStyles.Float, CultureInfo.InvariantCulture, out dProgress) == false)
+                    {
+                        ProxyLogs.LogMessage("Upload", "Cannot read upload progress. Stopping...");
+                        break; //abort because the progress is not a number
+                    }
+                    if(dProgress >= 100d)
                     {
                         break; //End if 100% was reached
                     }
