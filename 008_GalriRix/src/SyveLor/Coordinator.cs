@@ -255,7 +255,6 @@ namespace SyveLor
       {
         userID = m_UserID;
         sessionToken = m_SessionToken;
-        m_bIsUserLogged = true;
       }
       // True only when both the user ID and the token are non-empty.
       return ((userID.Length > 0) && (sessionToken.Length > 0)); ;
