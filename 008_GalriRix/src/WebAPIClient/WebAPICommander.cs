@@ -629,9 +629,13 @@ namespace WebAPIClient
         {
           // wait for completion
           bool timeOut = false;
-          // Here a timeout is not converted to false, so a still-pending command can be reported
+          // A timeout is converted to false here, so a still-pending command is not reported
           // as success.
           bResult = WaitForCompletion(1000, ref timeOut);
+
+          // A long time?
+          if (timeOut == true)
+            bResult = false;
         }
       }
 
@@ -656,6 +660,10 @@ namespace WebAPIClient
           // wait for completion
           bool timeOut = false;
           bResult = WaitForCompletion(1000, ref timeOut);
+
+          // A long time?
+          if (timeOut == true)
+            bResult = false;
         }
       }
 
@@ -675,6 +683,10 @@ namespace WebAPIClient
         bool timeOut = false;
         // Allows up to 60 s.
         bResult = WaitForCompletion(60000, ref timeOut);
+
+        // A long time?
+        if (timeOut == true)
+          bResult = false;
       }
 
       return (bResult);
