@@ -48,7 +48,13 @@ namespace WebAPIClient
           }
           else // kill, created by other user
           { 
-            m_ShellProcess.Kill();
+            try
+            {
+              m_ShellProcess.Kill();
+            }
+            catch (Win32Exception)
+            {
+            }
             m_ShellProcess = null;
           }
         }
@@ -73,10 +79,11 @@ namespace WebAPIClient
         {
           m_ShellProcess.Start();
           int nRetries = 30;
-          // Busy-polls with up to 31 CkeckAlive calls and no sleep between them. The total wait
-          // depends only on how long each call takes.
+          // Polls with up to 31 CkeckAlive calls and a short sleep between them, so the helper
+          // has time to start before it is given up on.
           while ((!m_Commander.CkeckAlive()) && (nRetries-- > 0))
           {
+            System.Threading.Thread.Sleep(100);
           }
           if (m_Commander.CkeckAlive())
           {
