@@ -797,7 +797,7 @@ namespace GalbeLix
 
         private void ShowFilePreview()
         {
-            if (ConfigMgr.Instance.ReadBool("/Config/Features/FilePreview/Supported"))
+            if (!ConfigMgr.Instance.ReadBool("/Config/Features/FilePreview/Supported"))
             {
                 return;
             }
