@@ -86,6 +86,9 @@ namespace GalbeLix {
       } catch (WebException ex) {
           System.Diagnostics.Trace.WriteLine("Error downloading the version info XML: " + ex.ToString());
           error = true;
+      } catch (Exception ex) {
+          System.Diagnostics.Trace.WriteLine("Error reading the version info XML: " + ex.ToString());
+          error = true;
       }
 
       if (error) {
