@@ -68,6 +68,21 @@ namespace IXVEVO.Windows.Documents
                 fastDecoder = null;
             }
 
+            if (mainDecoder == null)
+            {
+                Rect emptyRect = new Rect(size);
+                if (crop.IsEmpty || crop.Width == 0 || crop.Height == 0)
+                {
+                    crop = emptyRect;
+                }
+
+                var placeholder = new BitmapDocumentPageVisual(emptyRect, crop, emptyRect, emptyRect, null, null);
+                placeholder.Render();
+                IAddChild emptyContent = this;
+                emptyContent.AddChild(placeholder.PageContent);
+                return;
+            }
+
             var frame = mainDecoder.Frames[(int)page];
             // Images at 96 or 72 DPI fill the requested page size. Others keep their physical
             // size, taken from their DPI.
