@@ -37,13 +37,20 @@ namespace IXVEVO.Windows.Documents
         /// </summary>
         private void RenderThread(object path)
         {
-            using (System.Drawing.Imaging.Metafile metafile = new Metafile((string)path))
+            try
             {
-                foreach (Controls.EMFDocumentPageVisual page in pages_)
+                using (System.Drawing.Imaging.Metafile metafile = new Metafile((string)path))
                 {
-                    metafile.SelectActiveFrame(FrameDimension.Page, (int)(page.Index));
-                    page.Update(metafile);
+                    foreach (Controls.EMFDocumentPageVisual page in pages_)
+                    {
+                        metafile.SelectActiveFrame(FrameDimension.Page, (int)(page.Index));
+                        page.Update(metafile);
+                    }
                 }
+            }
+            catch (Exception)
+            {
+                // A metafile that cannot be opened or read leaves the preview in place.
             }
         }
         
