@@ -91,12 +91,13 @@ namespace IXVEVO.Windows.Documents
     }
 
     /// <summary>
-    /// Skips consecutive escape sequences and always returns true. The stream is left after the
-    /// last sequence consumed.
+    /// Skips consecutive escape sequences and returns true if at least one was consumed. The stream
+    /// is left after the last sequence consumed.
     /// </summary>
     static bool GetPCLJob(Stream stream, ref string language)
     {
       var position = stream.Position;
+      var start = position;
       StringBuilder sb = null;
       while (stream.ReadByte() == 27)
       {
@@ -144,7 +145,7 @@ namespace IXVEVO.Windows.Documents
       }
       stream.Seek(position, SeekOrigin.Begin);
       language = "";
-      return true;
+      return position != start;
     }
 
     static bool GetPJLJob(Stream stream, ref string language)
