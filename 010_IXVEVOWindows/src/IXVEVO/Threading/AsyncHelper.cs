@@ -12,6 +12,7 @@ namespace IXVEVO.Threading
     {      
         private Delegate work_;
         private object result_;
+        private Exception error_;
         private AsyncCallback callback_;
         private EventWaitHandle wait_;
 
@@ -58,10 +59,19 @@ namespace IXVEVO.Threading
             // This skips creating a wait handle when the work has already finished.
             if (helper.IsCompleted)
             {
-                return helper.result_;
+                return helper.GetResult();
             }
             helper.AsyncWaitHandle.WaitOne();
-            return helper.result_;
+            return helper.GetResult();
+        }
+
+        private object GetResult()
+        {
+            if (error_ != null)
+            {
+                throw error_;
+            }
+            return result_;
         }
 
         internal void ActualInvoke(object arg)
@@ -69,7 +79,14 @@ namespace IXVEVO.Threading
             Object[] args = (Object[])arg;
             // result_ is stored before IsCompleted turns true, so a reader that sees completion
             // also sees the result.
-            result_ = work_.DynamicInvoke(args);
+            try
+            {
+                result_ = work_.DynamicInvoke(args);
+            }
+            catch (Exception e)
+            {
+                error_ = e;
+            }
             // This shares the lock with AsyncWaitHandle, so a handle created concurrently is
             // either set here or created already signalled, and the completion cannot be missed.
             lock (this)
