@@ -335,7 +335,7 @@ namespace IXVEVO.Windows.Input
                 return ci.Invoke(new object[] { param });
             }
             TypeConverterAttribute conv = TypeDescriptor.GetAttributes(type)[typeof(TypeConverterAttribute)] as TypeConverterAttribute;
-            if (conv != null)
+            if (conv != null && !string.IsNullOrEmpty(conv.ConverterTypeName))
             {
                 // The converter is created through its parameterless constructor and used only if
                 // it accepts the parameter's runtime type.
