@@ -442,7 +442,8 @@ namespace GalbeLix
 
         /// <summary>
         /// Clears the whole selection, then selects the last job in the tree. If that job has
-        /// pages, its first page is selected too and gets the focus, so the previews show that job.
+        /// pages, its first page is selected too and, when its node is shown, gets the focus, so
+        /// the previews show that job.
         /// </summary>
         private void SelectLastJobPage()
         {
@@ -484,11 +485,23 @@ namespace GalbeLix
                     if (item.HasItems)
                     {
                         MultiSelectTreeViewItem page1Item = item.ItemContainerGenerator.ContainerFromIndex(0) as MultiSelectTreeViewItem;
-                        page1Item.IsSelected = true;
-                        Keyboard.Focus(page1Item);
-                        treeView.LastSelectedItem = page1Item;
+                        if (page1Item != null)
+                        {
+                            page1Item.IsSelected = true;
+                            Keyboard.Focus(page1Item);
+                            treeView.LastSelectedItem = page1Item;
 
-                        m_mainWindowVM.MultiSelectionSettings.SelectedItems.Add((CheckablePageViewModel)page1Item.Header);
+                            m_mainWindowVM.MultiSelectionSettings.SelectedItems.Add((CheckablePageViewModel)page1Item.Header);
+                        }
+                        else
+                        {
+                            CheckablePageViewModel page1 = item.Items[0] as CheckablePageViewModel;
+                            if (page1 != null)
+                            {
+                                page1.IsSelected = true;
+                                m_mainWindowVM.MultiSelectionSettings.SelectedItems.Add(page1);
+                            }
+                        }
                     }
 
                     // Stops after the first job found, so at most one job and one page are
