@@ -143,6 +143,14 @@ namespace GalbeLix
         {
             if (e.Cancelled)
                 return;
+            if (e.Error != null)
+            {
+                m_webClient = null;
+                Trace.WriteLine("--> Error occurred when downloading the installer of a new version: " + e.Error.ToString());
+                UpdateButton.IsEnabled = true;
+                NotNowButton.IsEnabled = true;
+                return;
+            }
             m_webClient = null; // download complete
 
             // launch the installer
