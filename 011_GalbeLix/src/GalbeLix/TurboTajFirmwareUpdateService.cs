@@ -38,85 +38,89 @@ namespace GalbeLix
             // OpenOrCreate keeps existing bytes, so a shorter new download would leave old
             // trailing data unless the download truncates the stream.
             Stream firmwareDestinationStream = new FileStream(firmwareFilePath, FileMode.OpenOrCreate);
-
-            IWebRequest request = new RealWebRequest(new Uri(ttajUrl), userAgent);
-
-            // Stays null on every path that reaches the upload, since each branch either assigns
-            // it or returns.
-            ISocket socket = null;
-            if (printer.IsDriverless)
+            try
             {
-                // Only TCP/IP driverless printers are handled; any other connection type returns
-                // false before the wizard opens.
-                if (printer.ConnectionType.Equals("CT_TCPIP"))
+                IWebRequest request = new RealWebRequest(new Uri(ttajUrl), userAgent);
+
+                // Stays null on every path that reaches the upload, since each branch either assigns
+                // it or returns.
+                ISocket socket = null;
+                if (printer.IsDriverless)
                 {
-                    string[] printerInfo = printer.PrinterURL.Split(':');
-                    // Split always returns at least one element, so this branch never runs; an
-                    // empty URL yields an empty host instead.
-                    if (printerInfo.Length == 0)
+                    // Only TCP/IP driverless printers are handled; any other connection type returns
+                    // false before the wizard opens.
+                    if (printer.ConnectionType.Equals("CT_TCPIP"))
                     {
-                        System.Diagnostics.Trace.WriteLine("Could not get IP Address for printer: " + printer.ModelName);
+                        string[] printerInfo = printer.PrinterURL.Split(':');
+                        // Split always returns at least one element, so this branch never runs; an
+                        // empty URL yields an empty host instead.
+                        if (printerInfo.Length == 0)
+                        {
+                            System.Diagnostics.Trace.WriteLine("Could not get IP Address for printer: " + printer.ModelName);
+                            return false;
+                        }
+                        string ipAddress = printerInfo[0];
+
+                        // Port 9100 is the raw printing port; the firmware file is streamed to it
+                        // directly.
+                        socket = new TCPSocket(ipAddress, 9100);
+                    }
+                    else
+                    {
                         return false;
                     }
-                    string ipAddress = printerInfo[0];
-
-                    // Port 9100 is the raw printing port; the firmware file is streamed to it
-                    // directly.
-                    socket = new TCPSocket(ipAddress, 9100);
                 }
                 else
                 {
-                    return false;
+                    socket = new DriverSocket(printer.FriendlyName);
                 }
-            }
-            else
-            {
-                socket = new DriverSocket(printer.FriendlyName);
-            }
 
-            // The download and the upload share one stream, so the upload sends exactly what the
-            // hash check accepted.
-            IFirmwareDownload firmwareDownload = new FirmwareDownload(firmwareDestinationStream, request, ttajMD5Hash);
-            IFirmwareUpload firmwareUpload = new FirmwareUpload(firmwareDestinationStream, socket);
-            IInternetChecker internetChecker = new RealInternetChecker();
+                // The download and the upload share one stream, so the upload sends exactly what the
+                // hash check accepted.
+                IFirmwareDownload firmwareDownload = new FirmwareDownload(firmwareDestinationStream, request, ttajMD5Hash);
+                IFirmwareUpload firmwareUpload = new FirmwareUpload(firmwareDestinationStream, socket);
+                IInternetChecker internetChecker = new RealInternetChecker();
 
-            IFirmwareDownloadViewModel firmwareDownloadViewModel = new FirmwareDownloadViewModel(firmwareDownload, internetChecker);
-            IFirmwareUploadViewModel firmwareUploadViewModel = new FirmwareUploadViewModel(firmwareUpload);
+                IFirmwareDownloadViewModel firmwareDownloadViewModel = new FirmwareDownloadViewModel(firmwareDownload, internetChecker);
+                IFirmwareUploadViewModel firmwareUploadViewModel = new FirmwareUploadViewModel(firmwareUpload);
 
-            INavigationWindow navigationWindow = new FirmwareUpgradeWindow();
+                INavigationWindow navigationWindow = new FirmwareUpgradeWindow();
 
-            FirmwareUpgradeController firmwareUpgradeController = new FirmwareUpgradeController(firmwareDownloadViewModel, firmwareUploadViewModel, navigationWindow,
-                                                                                                () => new FirmwareDownloadPage(), // showDownloadPage
-                                                                                                () => new FirmwareUploadPage(), // showProgressPage
-                                                                                                () => new FirmwareUpgradeCancelPage(), // showProgressCancelPage
-                                                                                                () => new FirmwareUpgradeNoConnectionPage());  // showNoConnectionPage
-            // The view models need the controller back to drive page changes, so this wiring must
-            // happen before the command executes.
-            firmwareDownloadViewModel.Controller = firmwareUpgradeController;
-            firmwareUploadViewModel.Controller = firmwareUpgradeController;
+                FirmwareUpgradeController firmwareUpgradeController = new FirmwareUpgradeController(firmwareDownloadViewModel, firmwareUploadViewModel, navigationWindow,
+                                                                                                    () => new FirmwareDownloadPage(), // showDownloadPage
+                                                                                                    () => new FirmwareUploadPage(), // showProgressPage
+                                                                                                    () => new FirmwareUpgradeCancelPage(), // showProgressCancelPage
+                                                                                                    () => new FirmwareUpgradeNoConnectionPage());  // showNoConnectionPage
+                // The view models need the controller back to drive page changes, so this wiring must
+                // happen before the command executes.
+                firmwareDownloadViewModel.Controller = firmwareUpgradeController;
+                firmwareUploadViewModel.Controller = firmwareUpgradeController;
 
-            if (parent != null)
-            {
-                firmwareUpgradeController.NavigationWindow.WindowOwner = (IWindow)parent;
+                if (parent != null)
+                {
+                    firmwareUpgradeController.NavigationWindow.WindowOwner = (IWindow)parent;
 
-                CreateBlurEffect();
+                    CreateBlurEffect();
 
-                // The command call blocks until the wizard closes, so the blur is removed only
-                // after the user finishes.
-                if (firmwareUpgradeController.DownloadFirmwareCommand.CanExecute(null))
-                    firmwareUpgradeController.DownloadFirmwareCommand.Execute(null);
+                    // The command call blocks until the wizard closes, so the blur is removed only
+                    // after the user finishes.
+                    if (firmwareUpgradeController.DownloadFirmwareCommand.CanExecute(null))
+                        firmwareUpgradeController.DownloadFirmwareCommand.Execute(null);
                 
-                DeleteBlurEffect();
+                    DeleteBlurEffect();
+                }
+                else if (firmwareUpgradeController.DownloadFirmwareCommand.CanExecute(null))
+                {
+                    firmwareUpgradeController.DownloadFirmwareCommand.Execute(null);
+                }
+
+                return firmwareUpgradeController.FirmwareUpgradeProcessCompletedSuccesfully;
             }
-            else if (firmwareUpgradeController.DownloadFirmwareCommand.CanExecute(null))
+            finally
             {
-                firmwareUpgradeController.DownloadFirmwareCommand.Execute(null);
+                // The file is closed on every path, after the upload has used it.
+                firmwareDestinationStream.Close();
             }
-
-            // The file is closed only on this path, after the upload has used it.
-            firmwareDestinationStream.Close();
-
-            return firmwareUpgradeController.FirmwareUpgradeProcessCompletedSuccesfully;
         }
     }
 }
