@@ -649,9 +649,8 @@ namespace GalbeLix.Validation
                     else // change value of node to default value
                     {
                         // Any other character replaces the whole text with MaxNumber, formatted in
-                        // en-US. With the default that is "2147483647". MaxNumber must be non-null
-                        // for this line.
-                        node.Text = status.MaxNumber.Value.ToString(CultureInfo);
+                        // en-US. With the default that is "2147483647". A null MaxNumber gives "0".
+                        node.Text = status.MaxNumber.GetValueOrDefault().ToString(CultureInfo);
                         break;
                     }
                 }
@@ -669,7 +668,8 @@ namespace GalbeLix.Validation
             if (decimalLength <= status.NumDecimals) return;
 
             // Correct the number in case it was a text typing error
-            double number = Double.Parse(textBox.Text, CultureInfo);
+            double number;
+            if (!Double.TryParse(textBox.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo, out number)) return;
 
             // round the value
             string result = Math.Round(number, status.NumDecimals).ToString(cultureInfo);
