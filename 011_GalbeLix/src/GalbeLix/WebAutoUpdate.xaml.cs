@@ -119,6 +119,12 @@ namespace GalbeLix
 
             m_webClient = null;
 
+            if (e.Error != null)
+            {
+                Trace.WriteLine("--> Error occurred when downloading the installer of a new version: " + e.Error);
+                return;
+            }
+
             try
             {
                 Process.Start(m_tempInstallerFile);
