@@ -159,12 +159,14 @@ namespace MisaVik
 					{
 						continue;
 					}
-					// A file already in the folder with the same name is kept as it is, and its
-					// path is listed in place of the attachment.
-					if (!System.IO.File.Exists(sFileName))
+					// A file already in the folder with the same name is kept as it is, and the
+					// attachment is saved under a numbered name instead.
+					int nCopy = 1;
+					while (System.IO.File.Exists(sFileName))
 					{
-						oAttachment.SaveAsFile(sFileName);
+						sFileName = System.IO.Path.Combine(sAttachDir, System.IO.Path.GetFileNameWithoutExtension(sName) + " (" + nCopy++ + ")" + System.IO.Path.GetExtension(sName));
 					}
+					oAttachment.SaveAsFile(sFileName);
 
 					// add file to xml
 					elem = XmlDoc.CreateElement("file");
