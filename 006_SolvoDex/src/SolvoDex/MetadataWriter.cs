@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 
 namespace SolvoDex
 {
@@ -62,15 +63,15 @@ namespace SolvoDex
         }
 
         /// <summary>
-        /// Numbers use the current culture's format, so the decimal separator depends on the user's
-        /// locale.
+        /// Numbers use the invariant culture's format, so the decimal separator is the same on
+        /// every machine.
         /// </summary>
         public void InsertionPoint(double x, double y, double z)
         {
             m_writer.WriteStartElement("InsertionPoint");
-            m_writer.WriteAttributeString("X", x.ToString());
-            m_writer.WriteAttributeString("Y", y.ToString());
-            m_writer.WriteAttributeString("Z", z.ToString());
+            m_writer.WriteAttributeString("X", x.ToString(CultureInfo.InvariantCulture));
+            m_writer.WriteAttributeString("Y", y.ToString(CultureInfo.InvariantCulture));
+            m_writer.WriteAttributeString("Z", z.ToString(CultureInfo.InvariantCulture));
             m_writer.WriteEndElement();
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 
 namespace SolvoDex
 {
@@ -64,11 +65,11 @@ namespace SolvoDex
         public void InsertionPoint(double x, double y, double z)
         {
             m_writer.WriteStartElement("InsertionPoint");
-            // ToString uses the current culture, so the decimal separator in X, Y and Z can differ
-            // between machines.
-            m_writer.WriteAttributeString("X", x.ToString());
-            m_writer.WriteAttributeString("Y", y.ToString());
-            m_writer.WriteAttributeString("Z", z.ToString());
+            // ToString uses the invariant culture, so the decimal separator in X, Y and Z is the
+            // same on every machine.
+            m_writer.WriteAttributeString("X", x.ToString(CultureInfo.InvariantCulture));
+            m_writer.WriteAttributeString("Y", y.ToString(CultureInfo.InvariantCulture));
+            m_writer.WriteAttributeString("Z", z.ToString(CultureInfo.InvariantCulture));
             m_writer.WriteEndElement();
         }
 
