@@ -19,8 +19,8 @@ namespace SolvoDex.Converters
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string first = values[0] as string;
-            string last = values[1] as string;
+            string first = values[0] as string ?? string.Empty;
+            string last = values[1] as string ?? string.Empty;
             string fullName = values[2] as string;
 
             // If one part is empty, the other is returned alone. Both empty gives fullName.
