@@ -66,10 +66,12 @@ namespace SolvoDex.Converters
                     return new BitmapImage(thumbnailMissed);
                 
                 //we need to resize the page manually
-                var image = System.Drawing.Image.FromFile(pageSelected.Thumbnail);
-                var thumb = new Bitmap(image, ThumbnailResizer(displayWidth, displayHeight, image.Width, image.Height));
                 MemoryStream ms = new MemoryStream();
-                thumb.Save(ms, ImageFormat.Jpeg);
+                using (var image = System.Drawing.Image.FromFile(pageSelected.Thumbnail))
+                using (var thumb = new Bitmap(image, ThumbnailResizer(displayWidth, displayHeight, image.Width, image.Height)))
+                {
+                    thumb.Save(ms, ImageFormat.Jpeg);
+                }
 
                 BitmapImage bi = new BitmapImage(); 
                 bi.BeginInit(); 
