@@ -36,7 +36,7 @@ namespace SolvoDex.Converters
                 return Constants.getLiteralString("litInvalidEmailOrPassword");
             if ((verificationFailed ?? false) == true)
                 return Constants.getLiteralString("litConnectionError");
-            return "3";
+            return ""; // empty message
         }
 
         /// <summary>
