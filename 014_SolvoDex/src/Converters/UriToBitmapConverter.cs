@@ -47,10 +47,12 @@ namespace SolvoDex.Converters
             {
                 // The image is read from the string as a local file path, not through the parsed
                 // Uri.
-                var image = Image.FromFile(values[0].ToString());
-                var thumb = new Bitmap(image, ThumbnailResizer(displayWidth, displayHeight, image.Width, image.Height));
                 MemoryStream ms = new MemoryStream();
-                thumb.Save(ms, ImageFormat.Jpeg);
+                using (var image = Image.FromFile(values[0].ToString()))
+                using (var thumb = new Bitmap(image, ThumbnailResizer(displayWidth, displayHeight, image.Width, image.Height)))
+                {
+                    thumb.Save(ms, ImageFormat.Jpeg);
+                }
 
                 BitmapImage bi = new BitmapImage(); 
                 bi.BeginInit(); 
