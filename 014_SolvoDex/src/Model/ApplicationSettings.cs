@@ -280,6 +280,7 @@ namespace SolvoDex.Model
             set
             {
                 m_appSettingsData.MetricsUploadURL = value;
+                isDefaultMetricsURL = false;
                 Serialize();
             }
         }
@@ -290,6 +291,7 @@ namespace SolvoDex.Model
             set
             {
                 m_appSettingsData.TurboTajFWURL = value;
+                isDefaultTTAJFWURL = false;
                 Serialize();
             }
         }
@@ -300,6 +302,7 @@ namespace SolvoDex.Model
             set
             {
                 m_appSettingsData.TurboTajFWMD5Hash = value;
+                isDefaultTTAJFWHASH = false;
                 Serialize();
             }
         }
@@ -378,6 +381,7 @@ namespace SolvoDex.Model
             set
             {
                 m_appSettingsData.UpdateInfoURL = value;
+                isDefaultVersionURL = false;
                 Serialize();
             }
         }
