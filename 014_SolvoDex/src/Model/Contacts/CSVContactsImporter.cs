@@ -230,8 +230,7 @@ namespace SolvoDex.Model.Contacts
         /// <summary>
         /// totalSize is the expected input length used only for progress; with 0 no progress is
         /// reported. Returns false with no Reader or on any exception, and true on cancel even
-        /// though nothing is marked parsed. Rows are appended to data, so a second call adds to the
-        /// rows of the first.
+        /// though nothing is marked parsed. Rows from an earlier call are discarded before reading.
         /// </summary>
         public bool Parse(long totalSize = 0)
         {
@@ -242,6 +241,7 @@ namespace SolvoDex.Model.Contacts
             bool result = true;
             bytesReaded = 0;
             lastReportedProgress = 0;
+            data.Clear();
             try
             {
                 while (CancelParsing == false && Reader.Peek() >= 0)
@@ -292,10 +292,10 @@ namespace SolvoDex.Model.Contacts
         /// </summary>
         private void AutoSelectColumns()
         {
-            if (autoSelectCols == true)
+            if (autoSelectCols == true && Header != null)
             {
-                // Header is null when HasHeader is false, so this loop throws if auto-selection is
-                // asked for on a file without a header row.
+                // Header is null when HasHeader is false, so detection is skipped on a file
+                // without a header row.
                 for (int j = 0; j < Header.Count(); j++)
                 {
                     string header = Header[j].ToLower();
@@ -414,17 +414,17 @@ namespace SolvoDex.Model.Contacts
                 lastChar = currentChar;
             }
 
-            // Last() throws on an empty string, so a field that is empty when the input runs out
-            // throws here and Parse returns false.
-            if (value.Last<char>() == '\n')
+            // Last() throws on an empty string, so each check first makes sure the field is not
+            // empty.
+            if (value.Length > 0 && value.Last<char>() == '\n')
             {
                 value = value.Remove(value.Length - 1);
             }
-            if (value.Last<char>() == '\r')
+            if (value.Length > 0 && value.Last<char>() == '\r')
             {
                 value = value.Remove(value.Length - 1);
             }
-            if (value.Last<char>() == '"')
+            if (value.Length > 0 && value.Last<char>() == '"')
             {
                 value = value.Remove(value.Length - 1);
             }
