@@ -122,7 +122,10 @@ namespace SolvoDex.Model
 
             List<DriverlessPrinter> list = m_printerDiscoverer.GetList();
 
-            return list[0];
+            if (0 < list.Count)
+                return list[0];
+
+            return null;
         }
 
         public List<DriverlessPrinter> RunGlobal(BackgroundWorker bgWorker)
