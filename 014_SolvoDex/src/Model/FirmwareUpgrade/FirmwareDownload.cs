@@ -122,6 +122,11 @@ namespace SolvoDex.Model.FirmwareUpgrade
                 // A cancelled run reports no stream and reads no Result.
                 result = new FirmwareDownloadResult() { Stream = null, IsDownloadedCorrectly = false };
             }
+            else if (e.Error != null)
+            {
+                Trace.WriteLine("Error downloading the firmware upgrade: " + e.Error.ToString());
+                result = new FirmwareDownloadResult() { Stream = fwStream, IsDownloadedCorrectly = false };
+            }
             else
             {
                 result = new FirmwareDownloadResult() { Stream = fwStream, IsDownloadedCorrectly = (bool) e.Result };
