@@ -20,14 +20,12 @@ namespace SolvoDex.Model
         #endregion Constructors & Destructors
 
         /// <summary>
-        /// Returns true whatever happens in Upload, so callers cannot tell from the result whether
-        /// the package reached the server.
+        /// Returns the result of Upload, so callers can tell whether the package reached the
+        /// server.
         /// </summary>
         public bool Execute(List<JobToUpload> jobs, string packageName, string printerName, string authorName, string metadata)
         {
-                Upload(jobs, packageName, printerName, authorName, metadata);
-
-            return true;
+            return Upload(jobs, packageName, printerName, authorName, metadata);
 
         }
 
