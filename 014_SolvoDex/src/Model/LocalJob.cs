@@ -274,7 +274,7 @@ namespace SolvoDex.Model
 		{
 			switch (render)
 			{
-				case WrapperJob.RenderModeType.eRenderMode_BlackAndWhite:
+				case WrapperJob.RenderModeType.eRenderMode_TrueBlack:
 					return true;
 				default:
 					return false;
