@@ -19,6 +19,7 @@ namespace SolvoDex.Model
         private readonly RemotePrinter m_printer;
         private readonly string m_userName;
         private readonly string m_packageName;
+        private int m_smallFormatJobIndex;
 
         public event EventHandler<ScheduledJobProgressChangedEventArgs> ProgressChanged = (c, d) => { };
 
@@ -35,8 +36,8 @@ namespace SolvoDex.Model
         {
             // Up-cast copy of the job list, handed to HeleniEvent to work out what to upload.
             var jobs = m_jobs.Cast<Job>().ToList();
-            // Only the first job's pages are checked here; every later job is still read through
-            // JobPages[0] below, so each job is expected to have at least one page.
+            // Only the first job's pages are checked here; a later job without pages is skipped
+            // in the loop below and marks the result as failed.
             if (m_jobs.Count == 0 || m_jobs[0].JobPages.Count == 0)
             {
                 Trace.WriteLine("Received a job without pages available to print");
@@ -54,6 +55,14 @@ namespace SolvoDex.Model
                 // Each package holds exactly one upload entry.
                 var jobsToUploadFromOneParent = new List<HeleniEvent.JobToUpload>();
                 jobsToUploadFromOneParent.Add(jobToUpload);
+
+                if (m_jobs[index].JobPages.Count == 0)
+                {
+                    Trace.WriteLine("Received a job without pages available to print");
+                    result = false;
+                    index++;
+                    continue;
+                }
 
                 var requestedSize = m_jobs[index].JobPages[0].PageSettings.PrintSize;
                 var mediaQuality = m_jobs[index].JobPages[0].PageSettings.PrintQuality.Quality;
@@ -110,6 +119,7 @@ namespace SolvoDex.Model
                 // EpsPrintTicket; every other printer gets the large-format XML.
                 if (m_printer.IsSmallFormatPrinter)
                 {
+                    m_smallFormatJobIndex = index;
                     xmlParameters = XmlParamsSmallFormat(requestedSize);
                 }
                 else if (m_printer.ModelName.ToLower().Contains("t790") || 
@@ -168,12 +178,12 @@ namespace SolvoDex.Model
         }
     
         /// <summary>
-        /// Always reads the first job's settings, whichever job is being sent.
+        /// Reads the settings of the job currently being sent.
         /// </summary>
         private string XmlParamsSmallFormat(PrintSize requestedSize)
         {
             var printerQuality = Cpgprintticket.Quality.Normal;
-            switch (m_jobs[0].JobPages[0].PageSettings.PrintQuality.Quality)
+            switch (m_jobs[m_smallFormatJobIndex].JobPages[0].PageSettings.PrintQuality.Quality)
             {
                 case EQualityW.QUALITY_NORMALFAST:
                     // Fast also maps to Normal, since this ticket is given no faster setting here.
@@ -208,7 +218,7 @@ namespace SolvoDex.Model
             {
                 size = Cpgprintticket.SupportedPAges.IsoA3;
             }
-            var iH = new Cpgprintticket(size, printerQuality, m_jobs[0].JobPages[0].PageSettings.Copies, autoCut);
+            var iH = new Cpgprintticket(size, printerQuality, m_jobs[m_smallFormatJobIndex].JobPages[0].PageSettings.Copies, autoCut);
             return iH.GetString();
         }
     }
