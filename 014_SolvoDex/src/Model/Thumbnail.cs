@@ -286,7 +286,7 @@ namespace SolvoDex.Model
             // Overwrites the input size, so calling CalculateLayout again rescales from the
             // already fitted size.
             DrawingSize = printSizeOut;
-            PrintSizeOut = PrintSizeIn;
+            PrintSizeOut = printSizeOut;
 
             RollRect = new Rect(0, 0,
                                                     PaperWidth,
