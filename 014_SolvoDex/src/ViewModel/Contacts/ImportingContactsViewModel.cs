@@ -174,7 +174,7 @@ namespace SolvoDex.ViewModel.Contacts
         #region command actions
         public bool CanImport()
         {
-            return true;
+            return !importWorker.IsBusy;
         }
         public void Import()
         {
