@@ -171,14 +171,14 @@ namespace SolvoDex.ViewModel
         }
 
         /// <summary>
-        /// Removes the first queued entry. StartDiscovery clears the list and AddPrinters appends,
-        /// so this assumes the entry being undone is the only one queued; RemoveAt throws on an
-        /// empty list.
+        /// Removes the last queued entry. StartDiscovery clears the list and AddPrinters appends,
+        /// so the entry being undone is the most recent one; an empty list is left as it is.
         /// </summary>
         private void UndiscoverPrinter()
         {
             // Remove from Printer Names added
-            m_printerNamesAdded.RemoveAt(0);
+            if (m_printerNamesAdded.Count > 0)
+                m_printerNamesAdded.RemoveAt(m_printerNamesAdded.Count - 1);
         }
 
         /// <summary>
@@ -311,8 +311,16 @@ namespace SolvoDex.ViewModel
 
         void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // The pattern match skips a null result, which covers both "nothing found" and a
-            // failed search.
+            // A failed search ends the discovery with nothing found.
+            if (e.Error != null)
+            {
+                PrintersFound = false;
+                DiscoveryCompleted = true;
+                DiscoveryProgress = 100;
+                return;
+            }
+
+            // The pattern match skips a null result, which covers "nothing found".
             if (e.Result is List<DriverlessPrinter> dps)
             {
                 foreach (var dp in dps)
