@@ -279,13 +279,15 @@ namespace SolvoDex.ViewModel
         {
             FilterPaperListAccordingToMinMaxExtents();            
             
-            // When no roll sizes pass the filter, m_currentPaperSources and m_currentPaperSource
-            // keep whatever they held before.
+            // When no roll sizes pass the filter, m_currentPaperSources is the empty roll list and
+            // m_currentPaperSource is null.
+            m_currentPaperSources = m_rollPaperSources;
             if (m_rollPaperSources.Count > 0) // If we start with roll selection we do not need to initialise sheets section
             {
-                m_currentPaperSources = m_rollPaperSources;
                 m_currentPaperSource = m_currentPaperSources[0];
             }
+            else
+                m_currentPaperSource = null;
 
             // Sets the field directly instead of IsRoll, so no change events fire and the source
             // list is not swapped.
@@ -318,6 +320,19 @@ namespace SolvoDex.ViewModel
                 newPaperSourcesCollection.Add(newPaperSource);
                 if (m_currentPaperSource == paperSource)
                     m_currentPaperSource = newPaperSource;
+            }
+            var otherPaperSourcesCollection = new ObservableCollection<PaperSourceViewModel>();
+            foreach (PaperSourceViewModel paperSource in (m_isRoll ? m_sheetPaperSources : m_rollPaperSources))
+                otherPaperSourcesCollection.Add(new PaperSourceViewModel(paperSource.PaperSource, m_mainWindowVM));
+            if (m_isRoll)
+            {
+                m_rollPaperSources = newPaperSourcesCollection;
+                m_sheetPaperSources = otherPaperSourcesCollection;
+            }
+            else
+            {
+                m_sheetPaperSources = newPaperSourcesCollection;
+                m_rollPaperSources = otherPaperSourcesCollection;
             }
             m_currentPaperSources = newPaperSourcesCollection;
             OnPropertyChanged("CurrentPaperSources");
