@@ -926,7 +926,16 @@ namespace SolvoDex.ViewModel
 			// apply multiselect settings to new items
 			if(ApplyToAll && e.Action == NotifyCollectionChangedAction.Add)
 			{
-				ApplyMultiSelectionSettingsToItems(e.NewItems);
+				List<ViewModelBase> newItems = new List<ViewModelBase>();
+				foreach(JobViewModel job in e.NewItems)
+				{
+					newItems.Add(job);
+					foreach(PageViewModel page in job.JobPages)
+					{
+						newItems.Add(page);
+					}
+				}
+				ApplyMultiSelectionSettingsToItems(newItems);
 			}
 			
 			// re-build list of all items (mainly there for PageViewModels, to avoid rebuilding every time)
@@ -1433,7 +1442,7 @@ namespace SolvoDex.ViewModel
 							
 							// Custom sizes also copy the displayed width and height. Those getters
 							// return a value only when exactly one page is selected.
-							if(m_printSize.Type == PrintSize.EType.CUSTOM)
+							if(m_printSize.Type == PrintSize.EType.CUSTOM && PrintSizeWidth != null && PrintSizeHeight != null)
 							{
 								pageVM.PageSettings.PrintSizeDisplayWidth = PrintSizeWidth.Value;
 								pageVM.PageSettings.PrintSizeDisplayHeight = PrintSizeHeight.Value;
@@ -1714,7 +1723,7 @@ namespace SolvoDex.ViewModel
 			// deleted. For example, with 5 jobs and the first selected job at 3, index 2 is
 			// selected. With the first selected job at 0 and two jobs deleted, index 1 is
 			// selected.
-			int minIndex = m_allJobs.IndexOf(selectedJobs.First());
+			int minIndex = selectedJobs.Count > 0 ? m_allJobs.IndexOf(selectedJobs.First()) : -1;
 			
 			// check if first element of the list
 			if(minIndex == 0 && m_allJobs.Count > selectedJobs.Count)
