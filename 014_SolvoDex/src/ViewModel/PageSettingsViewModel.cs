@@ -211,6 +211,10 @@ namespace SolvoDex.ViewModel
                 // The edit is written into the current PrintSize object, which may be the shared
                 // base, half or custom instance.
                 double width = Unit.Convert(value, m_mainWindowVM.m_appSettings.CurrentUnit.UnitStandard, Unit.Standard.MM);
+                if (ClipContentsByMargins)
+                {
+                    width += m_mainWindowVM.Thumbnail.Margins.LeftMM + m_mainWindowVM.Thumbnail.Margins.RightMM;
+                }
                 double height = m_pageSettings.CustomPrintSize.SizeMM.Height;
                 if (m_pageSettings.BasePrintSize.SizeMM.Width != 0)
                 {
