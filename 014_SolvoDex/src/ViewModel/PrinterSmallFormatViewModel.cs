@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Runtime.CompilerServices;
 using SolvoDex.Model;
 using AppDataWrapperNS;
 using TorleTec.Utils;
@@ -11,13 +12,23 @@ namespace SolvoDex.ViewModel
     /// </summary>
     public class PrinterSmallFormatViewModel : PrinterViewModel
     {
+        // Printers whose maximum width has already been reduced
+        private static readonly ConditionalWeakTable<IPrinter, object> s_reducedPrinters = new ConditionalWeakTable<IPrinter, object>();
         internal PrinterSmallFormatViewModel(IPrinter printer, MainWindowViewModel mainWindowVM)
             : base(printer, mainWindowVM)
         {
             // Reduces the maximum width by 3% through the setter, so the printer object itself is
-            // changed. For example, 216 mm becomes 209.52 mm. Each new view model for the same
-            // printer shrinks it again.
-            PrinterMaxWidthMM = PrinterMaxWidthMM * 0.97;
+            // changed. For example, 216 mm becomes 209.52 mm. This is applied only once per
+            // printer object.
+            lock (s_reducedPrinters)
+            {
+                object marker;
+                if (!s_reducedPrinters.TryGetValue(printer, out marker))
+                {
+                    s_reducedPrinters.Add(printer, new object());
+                    PrinterMaxWidthMM = PrinterMaxWidthMM * 0.97;
+                }
+            }
             // Fill the Size list 
             BuildSmallFormatPrintSizes(m_printer.PrinterMaxWidthMM);
         }
