@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Data;
 
 namespace SolvoDex.ViewModel
@@ -52,13 +53,20 @@ namespace SolvoDex.ViewModel
 
             double millimeters = 0;
 
+            if (string.IsNullOrWhiteSpace(valueOftheTextBox))
+                return millimeters;
+
+            double parsed;
+            if (!double.TryParse(valueOftheTextBox, out parsed))
+                return DependencyProperty.UnsetValue;
+
             if (UnitType == "in")
             {
-                millimeters = System.Convert.ToDouble(valueOftheTextBox) * 25.4;
+                millimeters = parsed * 25.4;
             }
             else
             {
-                millimeters = System.Convert.ToDouble(valueOftheTextBox);
+                millimeters = parsed;
             }
 
             return millimeters;
