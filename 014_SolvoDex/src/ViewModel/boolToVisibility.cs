@@ -9,11 +9,10 @@ namespace SolvoDex.ViewModel
         public object Convert(object value, Type targetType, object parameter,
                               System.Globalization.CultureInfo culture)
         {
-            // The cast throws for null before the null check runs, so a null value never returns
-            // Visible.
-            var visible = (bool)value;
-            if (value == null)
+            // A null or non-bool value (such as an unset value) returns Visible.
+            if (!(value is bool))
                 return Visibility.Visible;
+            var visible = (bool)value;
             if (visible)
                 return Visibility.Visible;
             else
