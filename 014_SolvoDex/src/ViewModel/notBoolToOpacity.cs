@@ -16,13 +16,13 @@ namespace SolvoDex.ViewModel
             bool isDisabled = value is bool && (bool)value;
             if (value == null)
             {
-                return 0;
+                return 0.0;
             }
             if (isDisabled)
             {
-                return 0;
+                return 0.0;
             }
-            return 1;
+            return 1.0;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
