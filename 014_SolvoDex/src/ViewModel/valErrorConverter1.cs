@@ -24,16 +24,16 @@ namespace SolvoDex.ViewModel
             if (values[0] is bool && validations != null)
             {
                 bool isActiveTCP = (bool)values[0];
-                // Once here, values[2] must be a bool and values[3] an error collection; neither
-                // is checked.
-                bool isActiveIP = (bool)values[2];
+                // Once here, values[2] and values[3] may still be unset; each is checked
+                // before use.
+                bool isActiveIP = values[2] is bool && (bool)values[2];
 
 
                 if (isActiveTCP && validations.Count > 0)
                 {
                     return false;
                 }
-                if (isActiveIP && ipvalidations.Count > 0)
+                if (isActiveIP && ipvalidations != null && ipvalidations.Count > 0)
                 {
                     return false;
                 }
