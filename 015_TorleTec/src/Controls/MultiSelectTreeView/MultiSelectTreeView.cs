@@ -55,6 +55,11 @@ namespace TorleTec.Controls.MultiSelectTreeView
                                                      new FrameworkPropertyMetadata(typeof (MultiSelectTreeView)));
         }
 
+        public MultiSelectTreeView()
+        {
+            SetCurrentValue(SelectedItemsSourceProperty, new ObservableCollection<object>());
+        }
+
         #endregion
 
         #region Events
@@ -102,14 +107,26 @@ namespace TorleTec.Controls.MultiSelectTreeView
             {
                 if( value == null )
                 {
-                    Items.Cast<MultiSelectTreeViewItem>().Select(x => x.IsSelected = false);
+                    SyncContainerSelection(this, null);
                     ClearValue( SelectedItemsSourceProperty );
                 }
                 else
                 {
-                    Items.Cast<MultiSelectTreeViewItem>().Select(x => x.IsSelected = SelectedItems.Contains(x));
+                    SyncContainerSelection(this, value);
                     SetValue(SelectedItemsSourceProperty, value);
                 }
+            }
+        }
+
+        private void SyncContainerSelection(ItemsControl container, IList selected)
+        {
+            for (var i = 0; i < container.Items.Count; ++i)
+            {
+                var subNode = container.ItemContainerGenerator.ContainerFromIndex(i) as MultiSelectTreeViewItem;
+                if (subNode == null)
+                    continue;
+                subNode.IsSelected = selected != null && selected.Contains(subNode.Header);
+                SyncContainerSelection(subNode, selected);
             }
         }
 
@@ -179,6 +196,8 @@ namespace TorleTec.Controls.MultiSelectTreeView
                         if (index != -1 && lastIndex != -1)
                             break;
                     }
+                    if (lastIndex == -1)
+                        lastIndex = index;
                     // Puts the two ends in order so the loop below always runs upward. Example:
                     // anchor at 5 and clicked item at 2 are swapped, and indices 2 through 5 are
                     // selected, four items in all.
@@ -191,7 +210,7 @@ namespace TorleTec.Controls.MultiSelectTreeView
                     for (var i = index; i <= lastIndex; i++)
                     {
                         flattenedTreeViewItems[i].IsSelected = true;
-                        eventSelectedItems.Add(flattenedTreeViewItems[i]);
+                        eventSelectedItems.Add(flattenedTreeViewItems[i].Header);
                         if (!SelectedItems.Contains(flattenedTreeViewItems[i].Header))
                         {
                             SelectedItems.Add(flattenedTreeViewItems[i].Header);
