@@ -160,6 +160,11 @@ namespace ServiceRestApi
 
             var paramData = GetParametersForMultipartForm(header, boundary);
             var fileData = GetUploadedFile(fileParam, fileName, boundary);
+            if (fileData == null)
+            {
+                m_consoleTraces.WriteLine("Internal error: cannot read file " + fileName);
+                return null;
+            }
 
             var request = GetHttpRequest(url);
             if (request != null)
@@ -172,7 +177,7 @@ namespace ServiceRestApi
                 if (m_webProxy != null) request.Proxy = m_webProxy;
                 // ContentLength must equal exactly the bytes written. The parameter block and the
                 // file block are built fully in memory first so their sizes are known before the
-                // stream opens. If either is null (no header, or a missing file), this line
+                // stream opens. If the parameter block is null (no header), this line
                 // throws.
                 request.ContentLength = paramData.Length + fileData.Length;
                 m_consoleTraces.WriteLine("Begin HTTP request ------------------------------------------------");
@@ -468,7 +473,7 @@ namespace ServiceRestApi
                     m_consoleTraces.WriteLine(response.StatusDescription);
                     // Headers are traced only for 200 OK, but the body is read and parsed as XML
                     // for any status that did not throw. A non-XML body makes LoadXml throw an
-                    // XmlException, which is not caught here.
+                    // XmlException, which is logged below and yields null.
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
                         foreach(string h in response.Headers)
@@ -492,6 +497,10 @@ namespace ServiceRestApi
                 }
             }
             catch(WebException e)
+            {
+                m_consoleTraces.WriteLine(e.Message);
+            }
+            catch(XmlException e)
             {
                 m_consoleTraces.WriteLine(e.Message);
             }
