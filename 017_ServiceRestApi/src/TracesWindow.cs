@@ -18,6 +18,7 @@ namespace ServiceRestApi
 		private System.Windows.Forms.Button buttonClearTraces;
 
 		private String m_logpath;
+		private bool m_closeRequested;
 
 		protected override void Dispose(bool disposing)
 		{
@@ -110,6 +111,7 @@ namespace ServiceRestApi
 				CloseTracesCallback d = new CloseTracesCallback(CloseTraces);
 				Invoke(d, new object[] { });
 			} else {
+				m_closeRequested = true;
 				this.Close();
 			}
 		}
@@ -137,8 +139,8 @@ namespace ServiceRestApi
 		private void UploadDialogFormClosing(System.Object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{		
 			// Only a close by the user is cancelled and turned into minimizing; closes for other
-			// reasons, such as Windows shutdown or Application.Exit, go ahead.
-			if (e.CloseReason == CloseReason.UserClosing) {
+			// reasons, such as CloseTraces, Windows shutdown or Application.Exit, go ahead.
+			if (e.CloseReason == CloseReason.UserClosing && !m_closeRequested) {
 				e.Cancel = true;
 				this.WindowState = FormWindowState.Minimized;
 			}
