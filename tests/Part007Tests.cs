@@ -333,6 +333,16 @@ public class Part007Tests : IDisposable
         Assert.Contains("Cancelled Success", completions);
         Assert.DoesNotContain("Completed Success", completions);
         Assert.False(m_host.Coordinator.IsUploadCancelRequested());
+
+        // Offline and back, the cancelled upload is not sent again.
+        string item = m_host.Coordinator.GetUploadItemList().Single();
+        m_host.Coordinator.SaveUserSessionStatus();
+        m_host.Coordinator.SetUserSessionStatus(Status.OffLine);
+        m_host.Coordinator.RestoreUserSessionStatus();
+        Upload status;
+        Completion completion;
+        m_host.Coordinator.GetUploadInfo(item, out status, out completion);
+        Assert.Equal(Upload.Cancelled, status);
     }
 
     [Fact]
@@ -411,6 +421,9 @@ public class Part007Tests : IDisposable
         Assert.Equal(true, reread.DoNotUpload);
         Assert.Equal("http://mine.invalid/", reread.UpdateInfoURL);
         Assert.Equal("http://metrics2.invalid/", reread.MetricsUploadURL);
+        reread.MetricsUploadURL = "http://mymetrics.invalid/";
+        Assert.Equal("http://mymetrics.invalid/", reread.MetricsUploadURL);
+        Assert.Equal("http://mymetrics.invalid/", new ApplicationSettings(file, "http://other.invalid/", "http://metrics2.invalid/").MetricsUploadURL);
         EldaRel.UploaderService.ApplicationSettings = reread;
         Assert.True(new EldaRel.UploaderService().GetDoNotUpload());
 

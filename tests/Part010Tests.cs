@@ -110,6 +110,10 @@ namespace IXVEVO.Windows.Documents
         Assert.Equal("NotSupportedException", Open("g.prn", Bytes(Esc, "%0A", "IN;")));
         Assert.Equal("NotSupportedException", Open("h.prn", Bytes("@PJL JOB\nPS;")));
         Assert.Equal("NotSupportedException", Open("i.prn", Bytes("BEGMF \"job\";")));
+        // An escape that starts no sequence ends the search.
+        var loneEscape = System.Threading.Tasks.Task.Run(() => Open("j.prn", Bytes(Esc, "\x01", "IN;")));
+        Assert.True(loneEscape.Wait(10000));
+        Assert.Equal("NotSupportedException", loneEscape.Result);
     }
 
     [Fact]
@@ -127,5 +131,9 @@ namespace IXVEVO.Windows.Documents
         Assert.Equal("page3", fromCallback);
         Assert.Equal("state", async.AsyncState);
         Assert.False(async.CompletedSynchronously);
+
+        // The worker's exception is handed to EndInvoke.
+        IAsyncResult failed = AsyncHelper.BeginInvoke(new Func<string>(() => { throw new IOException("unreadable"); }), null, null);
+        Assert.IsType<IOException>(Assert.Throws<TargetInvocationException>(() => AsyncHelper.EndInvoke(failed)).InnerException);
     }
 }
