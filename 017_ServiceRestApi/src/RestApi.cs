@@ -197,21 +197,21 @@ namespace ServiceRestApi
         {
             // Build up post fields
             Dictionary<string, string> postFields = new Dictionary<string, string>();
-            Dictionary<string, bool> urlEncoding = new Dictionary<string, bool>();
+            Dictionary<string, bool> displayParamValue = new Dictionary<string, bool>();
 
             postFields["username"] = username;
-            urlEncoding["username"] = true;
+            displayParamValue["username"] = true;
 
             postFields["password"] = password;
-            // The password alone is sent without URL encoding, unlike the other fields.
-            urlEncoding["password"] = false;
+            // The password alone is masked in the traces; every value is URL encoded.
+            displayParamValue["password"] = false;
 
             postFields["sessionExpire"] = expireSession ? @"Y" : @"N";
-            urlEncoding["sessionExpire"] = true;
+            displayParamValue["sessionExpire"] = true;
 
             // The previous session is replaced even when login fails, so a failed Login leaves the
             // client logged out.
-            m_currentSession = new Session(m_webApi.SimplePost(GetUri(LoginApi), postFields, urlEncoding));
+            m_currentSession = new Session(m_webApi.SimplePost(GetUri(LoginApi), postFields, displayParamValue));
             errorCode = m_currentSession.SessionCode;
 
             return m_currentSession.Valid;
@@ -238,12 +238,12 @@ namespace ServiceRestApi
             {
                 // Build up post fields
                 Dictionary<string, string> postFields = new Dictionary<string, string>();
-                Dictionary<string, bool> urlEncoding = new Dictionary<string, bool>();
+                Dictionary<string, bool> displayParamValue = new Dictionary<string, bool>();
 
                 postFields["sessionToken"] = m_currentSession.SessionToken;
-                urlEncoding["sessionToken"] = true;
+                displayParamValue["sessionToken"] = true;
 
-                bool logOffSucessfull = ValidOperation(m_webApi.SimplePost(GetUri(m_currentSession.UserId, LogoutApi), postFields, urlEncoding), out errorCode);
+                bool logOffSucessfull = ValidOperation(m_webApi.SimplePost(GetUri(m_currentSession.UserId, LogoutApi), postFields, displayParamValue), out errorCode);
                 if (logOffSucessfull)
                 {
                     // The session is cleared only when the server confirms; on failure the token
@@ -355,17 +355,17 @@ namespace ServiceRestApi
 
             // Build up post fields
             Dictionary<string, string> postFields = new Dictionary<string, string>();
-            Dictionary<string, bool> urlEncoding = new Dictionary<string, bool>();
+            Dictionary<string, bool> displayParamValue = new Dictionary<string, bool>();
 
             // The cancel request is sent without checking that the session or announce are valid,
             // so empty tokens may be posted.
             postFields["sessionToken"] = m_currentSession.SessionToken;
-            urlEncoding["sessionToken"] = true;
+            displayParamValue["sessionToken"] = true;
 
             postFields["authorizationToken"] = m_uploadParams.AuthorizationToken;
-            urlEncoding["authorizationToken"] = true;
+            displayParamValue["authorizationToken"] = true;
 
-            return ValidOperation(m_webApi.SimplePost(GetUri(m_currentSession.UserId, m_uploadParams.CompletionToken, CancelApi), postFields, urlEncoding), out errorCode);
+            return ValidOperation(m_webApi.SimplePost(GetUri(m_currentSession.UserId, m_uploadParams.CompletionToken, CancelApi), postFields, displayParamValue), out errorCode);
         }
 
         /// <summary>
@@ -398,18 +398,18 @@ namespace ServiceRestApi
                 {
                     // Build up post fields
                     Dictionary<string, string> postFields = new Dictionary<string, string>();
-                    Dictionary<string, bool> urlEncoding = new Dictionary<string, bool>();
+                    Dictionary<string, bool> displayParamValue = new Dictionary<string, bool>();
 
                     postFields["sessionToken"] = m_currentSession.SessionToken;
-                    urlEncoding["sessionToken"] = true;
+                    displayParamValue["sessionToken"] = true;
 
                     postFields["authorizationToken"] = m_uploadParams.AuthorizationToken;
-                    urlEncoding["authorizationToken"] = true;
+                    displayParamValue["authorizationToken"] = true;
 
                     // The uuid is filled only after a successful background upload; otherwise it
                     // stays empty.
                     fileUuid = m_uploadParams.FileUuid;
-                    return ValidOperation(m_webApi.SimplePost(GetUri(m_currentSession.UserId, m_uploadParams.CompletionToken, CompleteUploadApi), postFields, urlEncoding), out errorCode);
+                    return ValidOperation(m_webApi.SimplePost(GetUri(m_currentSession.UserId, m_uploadParams.CompletionToken, CompleteUploadApi), postFields, displayParamValue), out errorCode);
                 }
                 else
                 {
@@ -511,14 +511,14 @@ namespace ServiceRestApi
         /// <returns></returns>
         public bool GetXmlFromPost(string request, Dictionary<string, string> fields, out string result)
         {
-            Dictionary<string, bool> urlEncoding = new Dictionary<string, bool>();
-            // Every field is URL encoded when the post is built.
+            Dictionary<string, bool> displayParamValue = new Dictionary<string, bool>();
+            // Every field is shown in the traces; all are URL encoded when the post is built.
             foreach (var p in fields)
             {
-                urlEncoding[p.Key] = true;
+                displayParamValue[p.Key] = true;
             }
 
-            XmlDocument ans = m_webApi.SimplePost(GetUri(request), fields, urlEncoding);
+            XmlDocument ans = m_webApi.SimplePost(GetUri(request), fields, displayParamValue);
 
             if (ans != null)
             {
