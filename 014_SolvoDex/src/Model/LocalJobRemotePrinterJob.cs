@@ -19,7 +19,6 @@ namespace SolvoDex.Model
         private readonly RemotePrinter m_printer;
         private readonly string m_userName;
         private readonly string m_packageName;
-        private int m_smallFormatJobIndex;
 
         public event EventHandler<ScheduledJobProgressChangedEventArgs> ProgressChanged = (c, d) => { };
 
@@ -119,8 +118,7 @@ namespace SolvoDex.Model
                 // EpsPrintTicket; every other printer gets the large-format XML.
                 if (m_printer.IsSmallFormatPrinter)
                 {
-                    m_smallFormatJobIndex = index;
-                    xmlParameters = XmlParamsSmallFormat(requestedSize);
+                    xmlParameters = XmlParamsSmallFormat(requestedSize, index);
                 }
                 else if (m_printer.ModelName.ToLower().Contains("t790") || 
                     m_printer.ModelName.ToLower().Contains("t1300") ||
@@ -178,12 +176,12 @@ namespace SolvoDex.Model
         }
     
         /// <summary>
-        /// Reads the settings of the job currently being sent.
+        /// Reads the settings of the job at jobIndex, the one being sent.
         /// </summary>
-        private string XmlParamsSmallFormat(PrintSize requestedSize)
+        private string XmlParamsSmallFormat(PrintSize requestedSize, int jobIndex)
         {
             var printerQuality = Cpgprintticket.Quality.Normal;
-            switch (m_jobs[m_smallFormatJobIndex].JobPages[0].PageSettings.PrintQuality.Quality)
+            switch (m_jobs[jobIndex].JobPages[0].PageSettings.PrintQuality.Quality)
             {
                 case EQualityW.QUALITY_NORMALFAST:
                     // Fast also maps to Normal, since this ticket is given no faster setting here.
@@ -218,7 +216,7 @@ namespace SolvoDex.Model
             {
                 size = Cpgprintticket.SupportedPAges.IsoA3;
             }
-            var iH = new Cpgprintticket(size, printerQuality, m_jobs[m_smallFormatJobIndex].JobPages[0].PageSettings.Copies, autoCut);
+            var iH = new Cpgprintticket(size, printerQuality, m_jobs[jobIndex].JobPages[0].PageSettings.Copies, autoCut);
             return iH.GetString();
         }
     }
