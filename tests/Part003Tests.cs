@@ -1,7 +1,9 @@
+using System;
 using System.Collections;
 using System.Configuration.Install;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Microsoft.Win32;
 using Xunit;
 
@@ -23,7 +25,10 @@ public class Part003Tests
     {
         string copy = Path.Combine(Path.GetTempPath(), "CyriZo");
         File.Copy("/bin/sleep", copy, true);
-        return Process.Start(copy, "60");
+        Process fake = Process.Start(copy, "60");
+        // Start returns before the copy runs under its own name.
+        for (int i = 0; i < 100 && !Array.Exists(Process.GetProcessesByName("CyriZo"), p => p.Id == fake.Id); i++) Thread.Sleep(50);
+        return fake;
     }
 
     [Fact]
@@ -36,7 +41,10 @@ public class Part003Tests
 
         Process uploader = StartFakeUploader();
         setup.Uninstall(new Hashtable());
-        Assert.True(uploader.WaitForExit(5000));
+        bool stopped = uploader.WaitForExit(5000);
+        // One left running would pass for the uploader in later tests.
+        if (!stopped) uploader.Kill();
+        Assert.True(stopped);
         Assert.Null(RunValue());
     }
 
