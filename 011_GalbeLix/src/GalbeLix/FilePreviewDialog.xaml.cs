@@ -45,7 +45,6 @@ namespace GalbeLix
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             var vm = (FilePreviewViewModel)DataContext;
-            var jobStream = File.Open(vm.JobPath, FileMode.Open, FileAccess.Read, FileShare.Read);
             // The page size is held in tenths of a millimetre; WPF units are 1/96 inch. For
             // example, 2100 (210 mm) becomes about 793.7.
             var pageSize = new Size(
@@ -54,6 +53,7 @@ namespace GalbeLix
 
             try
             {
+                var jobStream = File.Open(vm.JobPath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 using (var thumbStream = File.Open(vm.CurrentPageVM.Thumbnail, FileMode.Open,
                    FileAccess.Read, FileShare.Read))
                 {
