@@ -16,11 +16,10 @@ namespace SolvoDex.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The hard cast means a non-string value throws, and a null value fails on the length
-            // check.
+            // The hard cast means a non-string value throws; a null value is passed on as it is.
             string printerName = (string)value;
 
-            if (printerName.Length > 20)
+            if (printerName != null && printerName.Length > 20)
             {
                 printerName = printerName.Remove(20) + "...";
             }
