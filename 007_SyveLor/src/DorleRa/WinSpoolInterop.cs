@@ -6,7 +6,7 @@ namespace DorleRa
   public class WinSpoolInterop : IWinSpoolInterop
   {
     private const int PrinterEnumLocal = 0x00000002;
-    private const int PrinterAllAccess = 0x000F000C;
+    private const int PrinterAccessUse = 0x00000008;
     private const int ErrorInsufficientBuffer = 122;
 
     // http://msdn.microsoft.com/en-us/library/windows/desktop/dd162692(v=vs.85).aspx
@@ -105,7 +105,7 @@ namespace DorleRa
       {
         pDatatype = IntPtr.Zero,
         pDevMode = IntPtr.Zero,
-        DesiredAccess = PrinterAllAccess
+        DesiredAccess = PrinterAccessUse
       };
 
       IntPtr hPrinter = IntPtr.Zero;
